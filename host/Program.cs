@@ -1,0 +1,184 @@
+// The host: does Unity's part for the game. It registers the scene table, loads the first scene,
+// runs frames and turns typed commands into a player's taps, drags and clicks.
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static class Program
+{
+    static readonly Assembly Game = typeof(GamePageManager).Assembly;
+
+    public static int Main(string[] args)
+    {
+        TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
+        RegisterScenes();
+        StandIn.LoadSceneNow("HomePage");
+        string line;
+        while ((line = input.ReadLine()) != null)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#")) continue;
+            StandIn.Log("> " + line);
+            if (line == "quit") break;
+            StandIn.Guard(() => Run(line));
+        }
+        StandIn.Quit();
+        return 0;
+    }
+
+    /// <summary>The scene table: each scene's root component type, and the facts of scene
+    /// structure that no blank-scene rule gives.</summary>
+    static void RegisterScenes()
+    {
+        StandIn.RegisterScene("HomePage", Game.GetType("HomeController"));
+        StandIn.RegisterScene("Comic", Game.GetType("ComicManager"));
+        StandIn.RegisterScene("Map", Game.GetType("MapController"));
+        for (int i = 1; i <= 7; i++) StandIn.RegisterScene("Lv" + i, Game.GetType("Lv" + i + "Controller"));
+        StandIn.RegisterPrefab("IapPopUp", Game.GetType("IapPopUp"));
+    }
+
+    static void Run(string line)
+    {
+        string[] w = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+        switch (w[0])
+        {
+            case "wait": StandIn.Run(Number(w[1])); break;
+            case "tap": Tap(Find(w[1])); break;
+            case "click": Click(Find(w[1])); break;
+            case "drag": Drag(w); break;
+            case "swipe": Swipe(Number(w[1]), Number(w[2])); break;
+            case "type": Find(w[1]).GetComponent<Text>().text = string.Join(" ", w.Skip(2)); break;
+            case "call": Call(w[1], w.Length > 2 ? string.Join(" ", w.Skip(2)) : null); break;
+            case "prefs":
+                foreach (var p in PlayerPrefs.All()) StandIn.Log("pref " + p.Key + " = " + p.Value);
+                break;
+            case "tree":
+                foreach (GameObject root in w.Length > 1 ? new[] { Find(w[1]) } : StandIn.AllObjects().Where(g => g.transform.parent == null).ToArray())
+                    Tree(root.transform, 0);
+                break;
+            default: StandIn.Log("unknown command: " + w[0]); break;
+        }
+    }
+
+    static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+
+    /// <summary>A live object by name, or by a path as GameObject.Find takes; the host makes
+    /// nothing.</summary>
+    static GameObject Find(string name)
+    {
+        GameObject found = name.Contains("/")
+            ? StandIn.AllObjects().FirstOrDefault(g => g.activeInHierarchy && Path(g.transform).EndsWith(name.TrimStart('/')))
+            : StandIn.AllObjects().FirstOrDefault(g => g.activeInHierarchy && g.name == name);
+        if (found == null) throw new ArgumentException("no active object named " + name);
+        return found;
+    }
+
+    static string Path(Transform t) { return t.parent == null ? t.name : Path(t.parent) + "/" + t.name; }
+
+    static Vector2 Screen(Vector3 world) { return Camera.main.WorldToScreenPoint(world); }
+
+    static void Tap(GameObject go)
+    {
+        Vector2 at = Screen(go.transform.position);
+        Input.SetPointer(at, true);
+        StandIn.Step();
+        Input.SetPointer(at, false);
+        StandIn.Step();
+    }
+
+    static void Click(GameObject go)
+    {
+        if (!EventRunner.Click(go, Screen(go.transform.position))) StandIn.Log("nothing to click on " + go.name);
+        StandIn.Step();
+    }
+
+    static void Drag(string[] w)
+    {
+        GameObject go = Find(w[1]);
+        GameObject target = Find(w[2]);
+        Transform tip = w.Length > 3 && !char.IsDigit(w[3][0]) ? go.transform.Find(w[3]) : null;
+        string last = w[w.Length - 1];
+        float seconds = w.Length > 3 && char.IsDigit(last[0]) ? Number(last) : 0.5f;
+        Vector2 start = Screen(go.transform.position);
+        Vector2 offset = tip != null ? Screen(tip.position) - start : Vector2.zero;
+        Vector2 end = Screen(target.transform.position) - offset;
+        Input.SetPointer(start, true);
+        EventRunner.Drag(go, start, Vector2.zero, 0);
+        StandIn.Step();
+        Vector2 at = start;
+        for (int i = 1; i <= 10; i++) at = Move(go, at, start + (end - start) * (i / 10f));
+        int frames = (int)(seconds / StandIn.FrameTime);
+        for (int i = 0; i < frames; i++)
+        {
+            double a = i * Math.PI / 4;
+            at = Move(go, at, end + new Vector2((float)Math.Cos(a), (float)Math.Sin(a)) * 8f);
+        }
+        Input.SetPointer(at, false);
+        EventRunner.Drag(go, at, Vector2.zero, 2);
+        StandIn.Step();
+    }
+
+    static Vector2 Move(GameObject go, Vector2 from, Vector2 to)
+    {
+        Input.SetPointer(to, true);
+        EventRunner.Drag(go, to, to - from, 1);
+        StandIn.Step();
+        return to;
+    }
+
+    static void Swipe(float dx, float dy)
+    {
+        var start = new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f);
+        Input.SetTouch(start, TouchPhase.Began);
+        StandIn.Step();
+        for (int i = 1; i <= 5; i++)
+        {
+            Input.SetTouch(start + new Vector2(dx, dy) * (i / 5f), TouchPhase.Moved);
+            StandIn.Step();
+        }
+        Input.SetTouch(start + new Vector2(dx, dy), TouchPhase.Ended);
+        StandIn.Step();
+    }
+
+    /// <summary>Runs a public handler that the scene wires in the inspector, on the live component
+    /// of that type.</summary>
+    static void Call(string target, string arg)
+    {
+        int dot = target.LastIndexOf('.');
+        string typeName = target.Substring(0, dot), method = target.Substring(dot + 1);
+        Component c = StandIn.AllObjects().Where(g => g.activeInHierarchy)
+            .SelectMany(g => g.GetComponents<Component>()).FirstOrDefault(x => x.GetType().Name == typeName);
+        if (c == null) throw new ArgumentException("no live " + typeName);
+        MethodInfo m = c.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+            .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == (arg == null ? 0 : 1));
+        if (m == null) throw new ArgumentException(typeName + " has no public " + method);
+        object[] args = arg == null ? null : new[] { Convert(arg, m.GetParameters()[0].ParameterType) };
+        StandIn.Guard(() => m.Invoke(c, args));
+        StandIn.Step();
+    }
+
+    static object Convert(string arg, Type type)
+    {
+        if (type == typeof(string)) return arg;
+        if (type == typeof(int)) return int.Parse(arg, CultureInfo.InvariantCulture);
+        if (type == typeof(float)) return Number(arg);
+        if (type == typeof(bool)) return bool.Parse(arg);
+        GameObject go = Find(arg);
+        if (type == typeof(GameObject)) return go;
+        return go.GetComponent(type);
+    }
+
+    static void Tree(Transform t, int depth)
+    {
+        SpriteRenderer sr = t.GetComponents<SpriteRenderer>().FirstOrDefault();
+        Image img = t.GetComponents<Image>().FirstOrDefault();
+        Sprite s = sr != null ? sr.sprite : img != null ? img.sprite : null;
+        StandIn.Log(new string(' ', depth * 2) + t.name + (t.gameObject.activeSelf ? "" : " (inactive)") + (s != null ? " [" + s.name + "]" : ""));
+        foreach (Transform c in t) Tree(c, depth + 1);
+    }
+}
