@@ -290,7 +290,10 @@ namespace UnityEngine
         {
             MethodInfo m = FindMethod(b.GetType(), name, 0);
             if (m == null) return;
-            try { m.Invoke(b, null); }
+            try
+            {
+                if (m.Invoke(b, null) is IEnumerator routine && b is MonoBehaviour mb) StartCoroutine(mb, routine);
+            }
             catch (Exception e) { LogException(e); }
         }
 
