@@ -16,19 +16,30 @@ public static class Program
     public static int Main(string[] args)
     {
         TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
-        RegisterScenes();
-        StandIn.LoadSceneNow("HomePage");
+        Boot();
         string line;
-        while ((line = input.ReadLine()) != null)
-        {
-            line = line.Trim();
-            if (line.Length == 0 || line.StartsWith("#")) continue;
-            StandIn.Log("> " + line);
-            if (line == "quit") break;
-            StandIn.Guard(() => Run(line));
-        }
+        while ((line = input.ReadLine()) != null && Execute(line)) { }
         StandIn.Quit();
         return 0;
+    }
+
+    /// <summary>Loads the first scene and runs its first frame.</summary>
+    public static void Boot()
+    {
+        RegisterScenes();
+        StandIn.LoadSceneNow("HomePage");
+        StandIn.Step();
+    }
+
+    /// <summary>Runs one typed command; false once the player quits.</summary>
+    public static bool Execute(string line)
+    {
+        line = line.Trim();
+        if (line.Length == 0 || line.StartsWith("#")) return true;
+        StandIn.Log("> " + line);
+        if (line == "quit") return false;
+        StandIn.Guard(() => Run(line));
+        return true;
     }
 
     /// <summary>The scene table: each scene's root component type, and the facts of scene

@@ -27,6 +27,15 @@ namespace UnityEngine
 
         internal static event Action<float, float> TweenTick;
 
+        static readonly List<KeyValuePair<float, Action>> s_later = new List<KeyValuePair<float, Action>>();
+
+        /// <summary>For the stand-ins of outside services: runs an answer after some seconds of
+        /// unscaled time, as a native callback would arrive.</summary>
+        internal static void Later(float seconds, Action answer)
+        {
+            s_later.Add(new KeyValuePair<float, Action>(Time.unscaledTime + seconds, answer));
+        }
+
         /// <summary>Every line of the record, in order.</summary>
         public static readonly List<string> Record = new List<string>();
 
@@ -602,6 +611,8 @@ namespace UnityEngine
             foreach (MonoBehaviour b in live)
                 if (b.m_started && b.isActiveAndEnabled && Object.Alive(b)) Call(b, "Update");
             RunRoutines(false);
+            foreach (KeyValuePair<float, Action> l in s_later.ToList())
+                if (l.Key <= Time.unscaledTime) { s_later.Remove(l); Guard(l.Value); }
             TweenTick?.Invoke(Time.deltaTime, Time.unscaledDeltaTime);
             foreach (MonoBehaviour b in live)
                 if (b.m_started && b.isActiveAndEnabled && Object.Alive(b)) Call(b, "LateUpdate");

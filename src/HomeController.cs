@@ -1,0 +1,29 @@
+using UnityEngine;
+
+/// <summary>
+/// Root of the HomePage scene: Init preloads the view and the UI, and the view's intro starts once
+/// the loading screen is gone.
+/// </summary>
+public class HomeController : GamePageManager
+{
+	public static HomeController Instance;
+
+	public HomeView view;
+	public HomeUI uiController;
+
+	void Awake()
+	{
+		Instance = this;
+	}
+
+	protected override void Init()
+	{
+		view.PreLoad();
+		uiController.PreLoad();
+	}
+
+	protected override void OnLoadingRemoved()
+	{
+		view.StartUp();
+	}
+}

@@ -1,0 +1,89 @@
+using UnityEngine;
+
+/// <summary>
+/// Persistent unlock state, kept in PlayerPrefs: the purchased products, the map scenes unlocked
+/// by a watched video, and whether the player rated the app. The product ids are the store ids
+/// passed to PluginManager.PurchaseById and compared with its purchase and restore results.
+/// </summary>
+public class UnlockManager
+{
+    public static readonly string full_version = "full_version";
+    public static readonly string all_content = "all_content";
+    public static readonly string all_level = "all_level";
+    public static readonly string no_ads = "no_ads";
+
+    private const string KEY_FULL_VERSION = "UnlockFullVersion";
+    private const string KEY_ALL_CONTENT = "UnlockAllContent";
+    private const string KEY_ALL_LEVEL = "UnlockAllLevel";
+    private const string KEY_RATE_USED = "RateUsed";
+    private const string KEY_SCENE_PREFIX = "UnlockScene_";
+
+    private static UnlockManager m_instance;
+    public static UnlockManager instance
+    {
+        get
+        {
+            if (m_instance == null)
+            {
+                m_instance = new UnlockManager();
+            }
+            return m_instance;
+        }
+    }
+
+    public bool GetUnlockFullVersion()
+    {
+        return PlayerPrefs.GetInt(KEY_FULL_VERSION, 0) == 1;
+    }
+
+    public bool GetUnlockAllContent()
+    {
+        return PlayerPrefs.GetInt(KEY_ALL_CONTENT, 0) == 1;
+    }
+
+    public bool GetUnlockAllLevel()
+    {
+        return PlayerPrefs.GetInt(KEY_ALL_LEVEL, 0) == 1;
+    }
+
+    // The Save* unlocks are called only after the store has confirmed a purchase or a restore.
+    public void SaveUnlockFullVersion()
+    {
+        Save(KEY_FULL_VERSION);
+    }
+
+    public void SaveUnlockAllContent()
+    {
+        Save(KEY_ALL_CONTENT);
+    }
+
+    public void SaveUnlockAllLevel()
+    {
+        Save(KEY_ALL_LEVEL);
+    }
+
+    public void SaveRateused()
+    {
+        Save(KEY_RATE_USED);
+    }
+
+    /// <summary>
+    /// A map scene ("lv2".."lv6") is open once unlocked by a watched video, or when all levels or
+    /// the full version were bought.
+    /// </summary>
+    public bool GetMapSceneUnlockStatus(string sceneId)
+    {
+        return PlayerPrefs.GetInt(KEY_SCENE_PREFIX + sceneId, 0) == 1 || GetUnlockAllLevel() || GetUnlockFullVersion();
+    }
+
+    public void SaveMapSceneUnlocked(string sceneId)
+    {
+        Save(KEY_SCENE_PREFIX + sceneId);
+    }
+
+    private void Save(string key)
+    {
+        PlayerPrefs.SetInt(key, 1);
+        PlayerPrefs.Save();
+    }
+}
