@@ -97,16 +97,17 @@ public abstract class GamePageManager : BasePageManager
         {
             if (!PluginManager.Instance.IsAdRemovedByIAP )
             {
-                // In the ad path cb is not called. OnCandyAdsRemoveHandler removes the block layer
-                // and the loading screen when the ad closes.
+                // When an ad shows, cb is not called: OnCandyAdsRemoveHandler removes the block
+                // layer and the loading screen when the ad closes.
                 NewBlockLayer.Show(Color.black, false, () =>
                 {
                     RemoveNativeBlack();
                     if (!PluginManager.Instance.adsPlugin.ShowAd((int)AdType.CandyAd))
                     {
                         // ShowAd returning false means no ad appeared, so the black layer comes
-                        // off at once.
+                        // off at once and the page goes on through cb.
                         NewBlockLayer.Remove(0f, false);
+                        if (cb != null) cb();
                     }
                 });
             }
