@@ -74,7 +74,7 @@ public class IapPopUp : MonoBehaviour
         LoadSprToController(closePath, btnClose.gameObject);
         LoadSprToController(restorePath, btnRestore.gameObject);
         // The store button is optional: its art loads only when a path is set, and the
-        // completeness check skips it when the button is null.
+        // completeness check skips it when the button is null or has no path.
         if (!string.IsNullOrEmpty(storePath))
         {
             LoadSprToController(storePath, btnStore.gameObject);
@@ -126,7 +126,7 @@ public class IapPopUp : MonoBehaviour
         if (!temp1) return temp1;
         temp1 = btnRestore.GetComponent<Image>().sprite != null;
         if (!temp1) return temp1;
-        if (btnStore != null)
+        if (btnStore != null && !string.IsNullOrEmpty(storePath))
         {
             temp1 = btnStore.GetComponent<Image>().sprite != null;
             if (!temp1) return temp1;

@@ -14,7 +14,8 @@ public class UnlockManager
 
     private const string KEY_FULL_VERSION = "UnlockFullVersion";
     private const string KEY_ALL_CONTENT = "UnlockAllContent";
-    private const string KEY_ALL_LEVEL = "UnlockAllLevel";
+    // The map reads this key to show every opened level as unlocked.
+    private const string KEY_ALL_LEVEL = "CandyLv";
     private const string KEY_RATE_USED = "RateUsed";
     private const string KEY_SCENE_PREFIX = "UnlockScene_";
 
@@ -47,9 +48,13 @@ public class UnlockManager
     }
 
     // The Save* unlocks are called only after the store has confirmed a purchase or a restore.
+    /// <summary>
+    /// The full version covers every other product, levels included.
+    /// </summary>
     public void SaveUnlockFullVersion()
     {
         Save(KEY_FULL_VERSION);
+        Save(KEY_ALL_LEVEL);
     }
 
     public void SaveUnlockAllContent()

@@ -123,3 +123,23 @@ public sealed class GameRun
         throw new MissingMemberException(target.GetType().Name, member);
     }
 }
+
+public static class GameRunExtensions
+{
+    /// <summary>Records each named Messenger event that the game dispatches from now on.</summary>
+    public static System.Collections.Generic.List<string> Listen(this GameRun run, params string[] events)
+    {
+        var heard = new System.Collections.Generic.List<string>();
+        foreach (string e in events)
+        {
+            string name = e;
+            run.Static("Messenger", "AddListener", name, (System.Action)(() => heard.Add(name)));
+        }
+        return heard;
+    }
+
+    public static object Call(object target, string method, params object[] args)
+    {
+        return target.GetType().GetMethod(method).Invoke(target, args);
+    }
+}
