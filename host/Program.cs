@@ -51,6 +51,15 @@ public static class Program
         StandIn.RegisterScene("Map", Game.GetType("MapController"));
         for (int i = 1; i <= 7; i++) StandIn.RegisterScene("Lv" + i, Game.GetType("Lv" + i + "Controller"));
         StandIn.RegisterPrefab("IapPopUp", Game.GetType("IapPopUp"));
+        StandIn.RegisterSceneFact("Map", "Lv1Obj", "lvArmList[0]");
+        StandIn.RegisterSceneFact("Map", "Lv2Obj", "lvArmList[1]");
+        StandIn.RegisterSceneFact("Map", "Lv3Obj", "lvArmList[2]");
+        StandIn.RegisterSceneFact("Map", "Lv4Obj", "lvArmList[3]");
+        StandIn.RegisterSceneFact("Map", "Lv5Obj", "lvArmList[4]");
+        StandIn.RegisterSceneFact("Map", "Lv6Obj", "lvArmList[5]");
+        // The competition's armature (gymCompetetionArm) is Lv7Obj's own, the one its tap reads.
+        StandIn.RegisterSceneFact("Map", "Lv7Obj", "gymCompetetionArm");
+        StandIn.RegisterSceneFact("Map", "Lv7Obj", "lvArmList[6]");
     }
 
     static void Run(string line)

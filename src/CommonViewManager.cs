@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using Bones2D;
 using UnityEngine;
 
 /// <summary>
@@ -9,6 +10,11 @@ using UnityEngine;
 /// </summary>
 public class CommonViewManager : MonoBehaviour
 {
+    /// <summary>
+    /// The girl, dressed as the levels left her.
+    /// </summary>
+    public Armature girlArm;
+
     private void Awake()
     {
         if (!FindObjectOfType<SpriteLayerInputManager>())
@@ -24,6 +30,28 @@ public class CommonViewManager : MonoBehaviour
     }
 
     public virtual void StartUp()
+    {
+    }
+
+    /// <summary>
+    /// Re-applies to girlArm the makeup that MainRole holds. MainRole holds none until the makeup
+    /// level keeps it, so nothing changes yet.
+    /// </summary>
+    protected void PreLoadByMakeUp()
+    {
+    }
+
+    /// <summary>
+    /// Re-applies to girlArm the clothes and skates that MainRole holds; none are held yet.
+    /// </summary>
+    protected void PreLoadByCloth()
+    {
+    }
+
+    /// <summary>
+    /// Re-applies to girlArm the hairstyle and hair colour that MainRole holds; none are held yet.
+    /// </summary>
+    protected void PreLoadByHairUp()
     {
     }
 

@@ -535,7 +535,9 @@ public class MapView : CommonViewManager
 
         // The crop is a square sized to the screen height. On an 800 px-tall screen it is 160 px,
         // and on a 1600 px-tall screen it is 320 px. Its bottom-left corner sits at rolePos
-        // projected into screen space.
+        // projected into screen space, moved inside the texture where the square would not fit.
+        pos.x = Mathf.Clamp(pos.x, 0, m_Rt.width - 160 * Screen.height / 800);
+        pos.y = Mathf.Clamp(pos.y, 0, m_Rt.height - 160 * Screen.height / 800);
         m_roleSpr = Sprite.Create(texture2D, new Rect(pos.x, pos.y, (160 * Screen.height / 800), (160 * Screen.height / 800)), Vector2.zero);
 
         m_tempRoleSpr = Sprite.Create(texture2D1, new Rect(pos.x, pos.y, (160 * Screen.height / 800), (160 * Screen.height / 800)), Vector2.zero);

@@ -184,6 +184,7 @@ public class RoleInfoController : MonoBehaviour
 
     public void UpdateCountry()
     {
+        LoadSprToController(PlayerPrefs.GetString("RoleCountry"), countryImg.gameObject);
     }
 
     public void UpdateName()

@@ -19,7 +19,7 @@ public class ComicTests
     {
         GameRun run = new GameRun().Saved(("story", 1), ("candyAd", 1)).Start("wait 7", "tap PlaySpr", "wait 2.5");
         Assert.Equal("0", run.Pref("candyAd"));
-        Assert.Contains(run.Record, l => l.EndsWith(": Map"));
+        Assert.Contains("scene loaded: Map", run.Record);
         Assert.DoesNotContain(run.Record, l => l.EndsWith(": Comic"));
     }
 

@@ -356,8 +356,9 @@ namespace UnityEngine
             var map = new Dictionary<object, object>();
             GameObject clone = CloneTree(source, parent, map);
             clone.name = source.name + "(Clone)";
+            // The transforms are set up by CloneTree, under the clone's own parent.
             foreach (KeyValuePair<object, object> pair in map.ToList())
-                if (pair.Key is Component from) CopyFields(from, (Component)pair.Value, map);
+                if (pair.Key is Component from && !(from is Transform)) CopyFields(from, (Component)pair.Value, map);
             if (clone.m_isPlaceholder)
                 foreach (Transform t in clone.transform.SelfAndDescendants())
                     if (t.gameObject.m_isPlaceholder) PlaceAtNewSpot(t);

@@ -1,0 +1,7 @@
+/// <summary>
+/// The player's character, as the profile shows it.
+/// </summary>
+public class RoleData
+{
+    public int fans;
+}
