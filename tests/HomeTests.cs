@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -37,5 +39,28 @@ public class HomeTests
     {
         GameRun run = GameRun.New("wait 1", "call HomeUI.ShowPrivacy");
         Assert.Equal(new[] { "audio play: UI/button_common", "url opened: http://www.kidstudio.example/privacy/" }, run.After("call HomeUI.ShowPrivacy"));
+    }
+
+    [Fact]
+    public void ArtLoadsFromStreamingAssetsAndMissingArtIsNamedOnce()
+    {
+        GameRun run = GameRun.New();
+        object texture = Activator.CreateInstance(run.Engine("UnityEngine.Texture2D"), 3, 2);
+        string path = Path.Combine(run.Folder, "StreamingAssets", "DALMELIA0022", "Lv0", "022_home.png");
+        Directory.CreateDirectory(Path.GetDirectoryName(path));
+        File.WriteAllBytes(path, (byte[])GameRunExtensions.Call(texture, "EncodeToPNG"));
+        run.Start("wait 8", "tap LogoSpr");
+        object sprite = GameRun.Get(run.Component("BgSpr", "UnityEngine.SpriteRenderer"), "sprite");
+        Assert.Equal(3, (int)GameRun.Get(GameRun.Get(sprite, "texture"), "width"));
+        Assert.DoesNotContain(run.Record, l => l.StartsWith("missing art:") && l.EndsWith("022_home.png"));
+        Assert.Single(run.Record, l => l.StartsWith("missing art:") && l.EndsWith("DALMELIA0022/Lv0/Logo.png"));
+    }
+
+    [Fact]
+    public void APressOnPlayReleasedElsewhereStartsNothing()
+    {
+        GameRun run = GameRun.New("wait 7", "drag PlaySpr BgSpr", "wait 3");
+        Assert.DoesNotContain("audio play: UI/button_play", run.Record);
+        Assert.Single(run.Record, l => l.StartsWith("scene"));
     }
 }
