@@ -107,8 +107,6 @@ namespace UnityEngine
             }
         }
 
-        public byte[] EncodeToJPG() { return EncodeToJPG(75); }
-
         public bool LoadImage(byte[] bytes)
         {
             ImageResult img;
@@ -164,11 +162,8 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        public Texture mainTexture { get; set; }
-        public Color color { get; set; } = Color.white;
         readonly System.Collections.Generic.Dictionary<string, float> m_floats = new System.Collections.Generic.Dictionary<string, float>();
         public void SetFloat(string name, float value) { m_floats[name] = value; }
-        public float GetFloat(string name) { float v; return m_floats.TryGetValue(name, out v) ? v : 0f; }
     }
 
     /// <summary>A blank clip: it has a name and no sound, so it lasts no time.</summary>

@@ -18,7 +18,6 @@ namespace UnityEngine
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
         public Vector2 size { get; set; } = Vector2.one;
-        public bool flipX { get; set; }
     }
 
     public class MeshRenderer : Renderer { }
@@ -50,10 +49,8 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         int m_state;
-        public float speed { get; set; } = 1f;
         public static int StringToHash(string name) { return name == null ? 0 : name.GetHashCode(); }
         public void Play(string stateName) { m_state = StringToHash(stateName); }
-        public void Play(string stateName, int layer, float normalizedTime) { Play(stateName); }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { shortNameHash = m_state }; }
     }
 
@@ -123,12 +120,10 @@ namespace UnityEngine
         public string sortingLayerName { get; set; } = "Default";
         public int sortingOrder { get; set; }
         public float planeDistance { get; set; } = 100f;
-        public Camera worldCamera { get; set; }
     }
 
     public sealed class Camera : Behaviour
     {
-        public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5f;
         public Color backgroundColor { get; set; } = Color.black;
         public RenderTexture targetTexture { get; set; }

@@ -17,13 +17,10 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float fixedDeltaTime { get { return 0.02f; } }
-        public static int frameCount { get; private set; }
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
         public static float timeScale { get { return s_timeScale; } set { s_timeScale = value; } }
 
         internal static void Advance(float frame)
         {
-            frameCount++;
             unscaledDeltaTime = frame;
             unscaledTime += frame;
             deltaTime = frame * s_timeScale;
@@ -91,24 +88,15 @@ namespace UnityEngine
             int i;
             return Values.TryGetValue(key, out v) && int.TryParse(v, out i) ? i : defaultValue;
         }
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            string v;
-            float f;
-            return Values.TryGetValue(key, out v) && float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out f) ? f : defaultValue;
-        }
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue)
         {
             string v;
             return Values.TryGetValue(key, out v) ? v : defaultValue;
         }
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
 
         public static void SetInt(string key, int value) { Values[key] = value.ToString(CultureInfo.InvariantCulture); }
-        public static void SetFloat(string key, float value) { Values[key] = value.ToString(CultureInfo.InvariantCulture); }
         public static void SetString(string key, string value) { Values[key] = value ?? ""; }
-        public static void DeleteKey(string key) { Values.Remove(key); }
 
         public static void Save()
         {
@@ -122,7 +110,6 @@ namespace UnityEngine
     public class Debug
     {
         public static void Log(object message) { StandIn.Log("log: " + message); }
-        public static void LogWarning(object message) { StandIn.Log("warning: " + message); }
         public static void LogError(object message) { StandIn.Log("error: " + message); }
     }
 
@@ -143,7 +130,6 @@ namespace UnityEngine
             if (type == typeof(AudioClip)) made = new AudioClip { name = path };
             else if (type == typeof(Sprite)) made = Sprite.Blank(path);
             else if (type == typeof(Texture2D) || type == typeof(Texture)) made = Texture2D.Blank(path);
-            else if (type == typeof(TextAsset)) made = new TextAsset { name = path };
             else if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) made = Prefab(path, type);
             else return null;
             s_cache[key] = made;
@@ -169,11 +155,6 @@ namespace UnityEngine
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
     }
 
-    public class TextAsset : Object
-    {
-        public string text { get { return ""; } }
-    }
-
     public sealed class Screen
     {
         public static int width { get { return 1024; } }
@@ -184,9 +165,7 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position;
-        public Vector2 deltaPosition;
         public TouchPhase phase;
     }
 
@@ -217,8 +196,7 @@ namespace UnityEngine
         /// <summary>Stand-in only: the host's finger for the next frame (null lifts it).</summary>
         public static void SetTouch(Vector2 screen, TouchPhase phase)
         {
-            Vector2 last = s_touches.Count > 0 ? s_touches[0].position : screen;
-            s_nextTouch = new Touch { fingerId = 0, position = screen, deltaPosition = screen - last, phase = phase };
+            s_nextTouch = new Touch { position = screen, phase = phase };
         }
 
         internal static void BeginFrame()
@@ -230,7 +208,7 @@ namespace UnityEngine
             {
                 s_touches.Add(s_nextTouch.Value);
                 if (s_nextTouch.Value.phase == TouchPhase.Ended || s_nextTouch.Value.phase == TouchPhase.Canceled) s_nextTouch = null;
-                else { Touch t = s_nextTouch.Value; t.phase = TouchPhase.Stationary; t.deltaPosition = Vector2.zero; s_nextTouch = t; }
+                else { Touch t = s_nextTouch.Value; t.phase = TouchPhase.Stationary; s_nextTouch = t; }
             }
         }
     }
@@ -263,8 +241,6 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         public Collider2D collider { get; internal set; }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Vector2 point { get; internal set; }
     }
 
     /// <summary>Plain 2D geometry over the enabled colliders of active objects.</summary>
@@ -290,7 +266,7 @@ namespace UnityEngine
             {
                 float t;
                 if (Hit(c.bounds, origin, direction, distance, out t))
-                    hits.Add(new KeyValuePair<float, RaycastHit2D>(t, new RaycastHit2D { collider = c, point = origin + direction * t }));
+                    hits.Add(new KeyValuePair<float, RaycastHit2D>(t, new RaycastHit2D { collider = c }));
             }
             return hits.OrderBy(h => h.Key).Select(h => h.Value).ToArray();
         }

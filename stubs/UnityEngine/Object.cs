@@ -41,7 +41,6 @@ namespace UnityEngine
 
         public static void DestroyImmediate(Object obj) { StandIn.DestroyNow(obj); }
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { StandIn.DestroyNow(obj); }
-        public static void DestroyObject(Object obj) { Destroy(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -100,7 +99,6 @@ namespace UnityEngine
             get { return !m_isAsset && m_activeSelf && (m_transform.m_parent == null || m_transform.m_parent.gameObject.activeInHierarchy); }
         }
         public string tag { get { return m_tag; } set { m_tag = value; } }
-        public bool CompareTag(string t) { return m_tag == t; }
 
         public void SetActive(bool value)
         {
@@ -197,10 +195,6 @@ namespace UnityEngine
             return made;
         }
 
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return StandIn.AllObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
-        }
     }
 
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
@@ -213,7 +207,6 @@ namespace UnityEngine
         public Transform transform { get { return m_gameObject.m_transform; } }
         public override string name { get { return m_gameObject.name; } set { m_gameObject.name = value; } }
         public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
-        public bool CompareTag(string t) { return m_gameObject.CompareTag(t); }
 
         public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
@@ -275,11 +268,8 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) { return StandIn.StartCoroutine(this, routine); }
-        public void StopCoroutine(Coroutine routine) { StandIn.StopCoroutine(this, routine); }
         public void StopAllCoroutines() { StandIn.StopCoroutines(this); }
         public void Invoke(string methodName, float time) { StandIn.Invoke(this, methodName, time); }
-        public void CancelInvoke() { StandIn.CancelInvoke(this); }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class Transform : Component, IEnumerable
@@ -367,9 +357,6 @@ namespace UnityEngine
         }
 
         public void SetAsFirstSibling() { MoveSibling(0); }
-        public void SetAsLastSibling() { MoveSibling(int.MaxValue); }
-        public void SetSiblingIndex(int index) { MoveSibling(index); }
-        public int GetSiblingIndex() { return m_parent == null ? StandIn.Roots().IndexOf(gameObject) : m_parent.m_children.IndexOf(this); }
 
         void MoveSibling(int index)
         {
@@ -421,7 +408,6 @@ namespace UnityEngine
         }
 
         public Vector2 sizeDelta { get { return m_sizeDelta; } set { m_sizeDelta = value; } }
-        public Rect rect { get { return new Rect(-m_sizeDelta.x / 2, -m_sizeDelta.y / 2, m_sizeDelta.x, m_sizeDelta.y); } }
     }
 
     public class YieldInstruction
@@ -442,8 +428,6 @@ namespace UnityEngine
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public sealed class AsyncOperation : YieldInstruction
     {
@@ -466,18 +450,10 @@ namespace UnityEngine
         public override bool keepWaiting { get { return !m_predicate(); } }
     }
 
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_predicate;
-        public WaitWhile(Func<bool> predicate) { m_predicate = predicate; }
-        public override bool keepWaiting { get { return m_predicate(); } }
-    }
-
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
     [AttributeUsage(AttributeTargets.Field)] public class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
     [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
