@@ -38,7 +38,11 @@ public static class Program
         if (line.Length == 0 || line.StartsWith("#")) return true;
         StandIn.Log("> " + line);
         if (line == "quit") return false;
-        StandIn.Guard(() => Run(line));
+        StandIn.Guard(() =>
+        {
+            try { Run(line); }
+            catch (ArgumentException e) { StandIn.Log("host: " + e.Message); }
+        });
         return true;
     }
 
