@@ -131,15 +131,12 @@ public class ResManager
     }
 
     /// <summary>
-    /// A local file is read at once, so the load has finished when isDone is first read. A missing
+    /// A local file is read at once, so the load has finished as soon as the WWW is made. A missing
     /// or unreadable image gives a blank texture.
     /// </summary>
     private void Load(Asset asset)
     {
         WWW www = new WWW(streamingAssetPath + asset.path);
-        while (!www.isDone)
-        {
-        }
         Texture2D texture = string.IsNullOrEmpty(www.error) ? www.texture : new Texture2D(2, 2);
         www.Dispose();
         texture.name = asset.path;

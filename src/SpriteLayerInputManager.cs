@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 
 /// <summary>
-/// Sprite-layer touch input. Each frame it finds the 2D collider under the pointer (the top one by
+/// Sprite-layer touch input. On press and on release it finds the 2D collider under the pointer (the top one by
 /// sorting order), and sends "OnDown" on press, "OnUp" on release and "OnClick" when released over
 /// the pressed object, with the TouchEvent, by message to the view that holds the pressed object.
 /// </summary>
@@ -20,27 +20,24 @@ public class SpriteLayerInputManager : MonoBehaviour
 
     void Update()
     {
-        GameObject pointerOn = ObjectUnderPointer();
-
         if (Input.GetMouseButtonDown(0))
         {
+            GameObject pointerOn = ObjectUnderPointer();
             m_touch = new TouchEvent();
             m_touch.pressObject = pointerOn;
             m_touch.pointerOnObject = pointerOn;
             Send("OnDown");
         }
-        else if (m_touch != null)
+        else if (m_touch != null && Input.GetMouseButtonUp(0))
         {
+            GameObject pointerOn = ObjectUnderPointer();
             m_touch.pointerOnObject = pointerOn;
-            if (Input.GetMouseButtonUp(0))
+            Send("OnUp");
+            if (m_touch.pressObject != null && m_touch.pressObject == pointerOn)
             {
-                Send("OnUp");
-                if (m_touch.pressObject != null && m_touch.pressObject == pointerOn)
-                {
-                    Send("OnClick");
-                }
-                m_touch = null;
+                Send("OnClick");
             }
+            m_touch = null;
         }
     }
 

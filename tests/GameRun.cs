@@ -96,7 +96,7 @@ public sealed class GameRun
         return all.Where(p => p.Key == key).Select(p => p.Value).FirstOrDefault();
     }
 
-    /// <summary>A live object's member, read by reflection (for example a transform's localScale).</summary>
+    /// <summary>The live object of that name, as GameObject.Find gives it.</summary>
     public object Find(string name)
     {
         return Static("UnityEngine.GameObject", "Find", name);

@@ -201,8 +201,9 @@ namespace UnityEngine
             {
                 if (m_texture == null)
                 {
+                    // A file that is not an image leaves the texture blank.
                     m_texture = Texture2D.Blank(Path.GetFileName(m_path));
-                    if (m_bytes != null && !m_texture.LoadImage(m_bytes)) m_texture = Texture2D.Blank(Path.GetFileName(m_path));
+                    if (m_bytes != null) m_texture.LoadImage(m_bytes);
                 }
                 return m_texture;
             }

@@ -257,15 +257,13 @@ namespace UnityEngine
 
         public static Collider2D[] OverlapPointAll(Vector2 point) { return Live().Where(c => c.OverlapPoint(point)).ToArray(); }
 
-        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction) { return RaycastAll(origin, direction, float.PositiveInfinity); }
-
-        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance)
+        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction)
         {
             var hits = new List<KeyValuePair<float, RaycastHit2D>>();
             foreach (Collider2D c in Live())
             {
                 float t;
-                if (Hit(c.bounds, origin, direction, distance, out t))
+                if (Hit(c.bounds, origin, direction, float.PositiveInfinity, out t))
                     hits.Add(new KeyValuePair<float, RaycastHit2D>(t, new RaycastHit2D { collider = c }));
             }
             return hits.OrderBy(h => h.Key).Select(h => h.Value).ToArray();

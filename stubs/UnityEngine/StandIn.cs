@@ -502,11 +502,6 @@ namespace UnityEngine
             return r.handle;
         }
 
-        internal static void StopCoroutine(MonoBehaviour owner, Coroutine c)
-        {
-            foreach (Routine r in s_routines.Where(x => x.handle == c).ToList()) Finish(r);
-        }
-
         internal static void StopCoroutines(MonoBehaviour owner)
         {
             foreach (Routine r in s_routines.Where(x => x.owner == owner && x.invoke == null).ToList()) Finish(r);
