@@ -111,6 +111,11 @@ public class AudioManager : MonoBehaviour
     /// Replaces the background music. The meaning of flag is not visible from the callers; it is
     /// not used.
     /// </summary>
+    public void PlayBgMusic(AudioClip clip, bool loop = true)
+    {
+        // TODO
+    }
+
     public void PlayBgMusic(string path, bool loop = true, bool flag = false)
     {
         m_bgSource.Stop();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// Base of the page UI scripts. The page's controller calls PreLoad, which binds the child
@@ -8,12 +9,98 @@ using UnityEngine;
 /// </summary>
 public class CommonUIManager : MonoBehaviour
 {
+    public Button buttonFinish;
+    public RectTransform firSelectTrans;
+    public RectTransform secSelectTrans;
+    public RectTransform secondContent;
+    public GameObject maskObj;
+
     public virtual void PreLoad()
     {
     }
 
     public virtual void BindController()
     {
+    }
+
+    public virtual void OnClickFinish()
+    {
+    }
+
+    public void ShowFinishBtn()
+    {
+        // TODO
+    }
+
+    public void HideFinishBtn()
+    {
+        // TODO
+    }
+
+    public void ShowFirSelect()
+    {
+        // TODO
+    }
+
+    public void HideFirSelect()
+    {
+        // TODO
+    }
+
+    protected void ShowSecSelect(RectTransform icons)
+    {
+        // TODO
+    }
+
+    public void ShowProgress(bool show)
+    {
+        // TODO
+    }
+
+    public void SetProgress(float value, string audioPath = null)
+    {
+        // TODO
+    }
+
+    public void TipWindowOpen(GameObject window, Action cb)
+    {
+        // TODO
+    }
+
+    public void TipWindowClose(GameObject window, Action cb)
+    {
+        // TODO
+    }
+
+    protected Transform CloneShowDialog(string name, Vector2 pos = default(Vector2))
+    {
+        // TODO
+        return null;
+    }
+
+    protected void SetCaracterInfo(Transform dialogTrans, string armPath, string animName, float scale, Vector2 pos, Action cb = null)
+    {
+        // TODO
+    }
+
+    protected void SetTxtInfo(Transform dialogTrans, string txt, Vector2 pos)
+    {
+        // TODO
+    }
+
+    protected void SetDialogInfo(Transform dialogTrans, Vector2 size, Vector2 offset1, Vector2 offset2, Vector2 offset3, bool flag)
+    {
+        // TODO
+    }
+
+    protected void ShowCaracter(Transform dialogTrans, Action cb)
+    {
+        // TODO
+    }
+
+    protected void ScaleDialogOnly(Transform dialogTrans, bool show = true)
+    {
+        // TODO
     }
 
     /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections;
 using Bones2D;
 using UnityEngine;
@@ -14,6 +15,18 @@ public class CommonViewManager : MonoBehaviour
     /// The girl, dressed as the levels left her.
     /// </summary>
     public Armature girlArm;
+
+    public Transform finger;
+    public SpriteRenderer frontHc;
+    public SpriteRenderer hc1;
+    public SpriteRenderer hc2;
+    public SpriteRenderer hc3;
+    public SpriteRenderer hc4;
+    public Material hairMt;
+    public Material hairOtherMt;
+    public Material hairColorMt;
+
+    protected int m_soundCount;
 
     private void Awake()
     {
@@ -71,5 +84,90 @@ public class CommonViewManager : MonoBehaviour
         {
             cb();
         }
+    }
+
+    protected void PlayFinishPs()
+    {
+        // TODO
+    }
+
+    protected void ResetSoundCount()
+    {
+        m_soundCount = 0;
+    }
+
+    protected void RandomPlayAnimatorByGirl()
+    {
+        // TODO
+    }
+
+    protected void ToolFly(Transform trans, Vector3 target, Action cb)
+    {
+        // TODO
+    }
+
+    protected void UnLockTools(List<Transform> tools)
+    {
+        // TODO
+    }
+
+    protected void LockToolsOnlyOne(Transform tool)
+    {
+        // TODO
+    }
+
+    protected void LocalByDifOne(List<Transform> tools, Transform one, Action onBegin, Action onEnd, Action onChange)
+    {
+        // TODO
+    }
+
+    protected void ToolAddListener(Transform tool, Action<Transform> onDrag)
+    {
+        // TODO
+    }
+
+    protected void ToolDoListener(Transform tool, Transform target, string targetName, ref bool trigger, ref Transform selected)
+    {
+        // TODO
+    }
+
+    protected void ToolDoListerByOnly(Transform tool, Transform target, string targetName, ref bool trigger, ref Transform selected)
+    {
+        // TODO
+    }
+
+    protected void DragLister(Transform tool)
+    {
+        // TODO
+    }
+
+    protected void RemoveSdAndBc2d(Transform tool)
+    {
+        // TODO
+    }
+
+    protected void FingerScaleByOne(Vector3 pos, bool show = true)
+    {
+        // TODO
+    }
+
+    protected void BgChangeAni(GameObject oldObj, GameObject newObj, SpriteRenderer whiteSr, Action cb)
+    {
+        // TODO
+    }
+
+    protected void LoadOrReplaceTex(string path, SpriteRenderer sr, Action<Texture2D> cb = null)
+    {
+        // TODO
+    }
+
+    protected void LoadT2DReplaceFrame(string path, Armature arm, string slotName, Action cb = null)
+    {
+        // TODO
+    }
+
+    protected void LoadTexture2DReplaceCloth(string path, Armature arm, string slotName, Action cb = null)
+    {
+        // TODO
     }
 }

@@ -1,3 +1,5 @@
+using UnityEngine;
+
 /// <summary>
 /// The player's character. Plain C# singleton, so it outlives scene loads. The map fills role.fans
 /// and rank from what the competition saved (MapUi.SetRoleInfo).
@@ -9,4 +11,17 @@ public class MainRole
     public RoleData role = new RoleData();
 
     public int rank;
+
+    // The makeup painted in Lv2.
+    public Texture browTex, eyeLineTex, eyeShadowTex, eyeLashTex, blusherTex, lipstickDTex, lipstickUTex;
+
+    // The clothes and skates chosen in Lv3: paths under the streaming assets.
+    public string clothPath, bClothPath, assPath, bAssPath, lHipPath, rHipPath, earingPath, headPath, bHeadPath;
+    public string shoesState1Path, shoesState2Path, shoesState3Path, shoesState4Path, shoesState5Path;
+    public string rollState1Path, rollState2Path, rollState3Path, rollState4Path;
+
+    // The hairstyle and hair colour chosen in Lv4.
+    public string headStyleFront, headStyleFrontD, headStyle1Path, headStyle1DPath, headStyle2Path, headStyle2DPath, headStyle3Path;
+    public string headColorFrontPath, headColorPath1, headColorPath2, headColorPath3;
+    public float headH, headS, headColorH, headColorS;
 }

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Plugins;
+using cross_platform_api_ext;
 
 /// <summary>
 /// The game's side of the native services: ads, billing, the alert dialog and the rating page.
@@ -106,5 +107,22 @@ public class PluginManager
         }
         m_adsPlugin.ShowCrossPromo();
         return false;
+    }
+
+    public event Action OnImageSaveSuccessed;
+    public event Action OnImageSaveFailed;
+    public event Action OnShareDidSuccessed;
+    public event Action OnShareDidFailed;
+
+    public Action<bool, string> OnPermissionAction;
+
+    public ShareControllerScript sharePlugin
+    {
+        get { return GameManager.Instance.sharePlugin; }
+    }
+
+    public void RequestPermission()
+    {
+        // TODO
     }
 }

@@ -127,7 +127,7 @@ public class ToolIconButton : MonoBehaviour, IPointerClickHandler
 			{
 				if (!eventData.dragging)
 				{
-					PluginManager.Instance.adsPlugin.ShowAd(AdType.ActivateADs);
+					PluginManager.Instance.adsPlugin.ShowAd((int)AdType.ActivateADs);
 					PluginManager.Instance.OnAdsRemoveHandler += AdsRemoveHadler;
 				}
 			}

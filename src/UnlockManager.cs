@@ -86,6 +86,22 @@ public class UnlockManager
         Save(KEY_SCENE_PREFIX + sceneId);
     }
 
+    public bool GetSideIconUnlockStatus(ToolIconButton icon)
+    {
+        // TODO
+        return false;
+    }
+
+    public void SaveSideIconUnlock(ToolIconButton icon)
+    {
+        // TODO
+    }
+
+    public void SaveSideIconUnlockByLv(string lv)
+    {
+        // TODO
+    }
+
     private void Save(string key)
     {
         PlayerPrefs.SetInt(key, 1);

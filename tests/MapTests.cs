@@ -49,7 +49,7 @@ public class MapTests
         Assert.Equal(new[] { "audio play: UI/button_common" }, run.After("tap Lv1Obj"));
         Assert.Equal(1.05f, ScaleX(run, "Lv1Obj"), 3);
         run.Do("wait 1");
-        Assert.Equal(new[] { "scene not available: Lv1" }, run.After("wait 1"));
+        Assert.Equal("scene loaded: Lv1", run.After("wait 1").First());
     }
 
     [Fact]
@@ -59,13 +59,13 @@ public class MapTests
         Assert.Equal(new[] { White, Grey, White, Grey, Grey, Grey, Grey },
             Enumerable.Range(0, 7).Select(i => Tint(run, "lvArmList[" + i + "]")));
         run.Do("tap Lv3Obj", "wait 2");
-        Assert.Contains("scene not available: Lv3", run.After("wait 2"));
+        Assert.Contains("scene loaded: Lv3", run.After("wait 2"));
 
         run = Map(("OpenLv", 3), ("WriteLv1", 1), ("WriteLv3", 1), ("CandyLv", 1));
         Assert.Equal(White, Tint(run, "lvArmList[1]"));
         Assert.Equal(Grey, Tint(run, "lvArmList[3]"));
         run.Do("tap Lv2Obj", "wait 2");
-        Assert.Contains("scene not available: Lv2", run.After("wait 2"));
+        Assert.Contains("scene loaded: Lv2", run.After("wait 2"));
         Assert.Equal("1", run.Pref("WriteLv2"));
     }
 
@@ -113,7 +113,7 @@ public class MapTests
         Assert.Equal(White, Tint(run, "lvArmList[1]"));
         Assert.Equal(White, GameRun.Get(run.Component("star1", "UnityEngine.SpriteRenderer"), "color").ToString());
         run.Do("tap Lv2Obj", "wait 2");
-        Assert.Contains("scene not available: Lv2", run.After("wait 2"));
+        Assert.Contains("scene loaded: Lv2", run.After("wait 2"));
     }
 
     [Fact]
@@ -124,7 +124,7 @@ public class MapTests
         run.Do("wait 10");
         Assert.Equal(new[] { "3", "1", "1" }, new[] { "MAPStar", "WriteLv7", "FirLv7" }.Select(run.Pref));
         run.Start("wait 8", "tap PlaySpr", "wait 4", "tap Lv7Obj", "wait 2");
-        Assert.Contains("scene not available: Lv7", run.After("wait 2"));
+        Assert.Contains("scene loaded: Lv7", run.After("wait 2"));
 
         run = Map(("WriteLv1", 1), ("GYMStar", 2), ("MAPStar", 0));
         Assert.Equal("0", run.Pref("MAPStar"));
@@ -142,7 +142,7 @@ public class MapTests
         Assert.Empty(run.After("tap Lv1Obj"));
         run.Do("call RankingController.OnClickClose", "wait 1", "tap Lv1Obj", "wait 2");
         Assert.Equal(new[] { "MAP_WINDOW_OPEN", "MAP_WINDOW_CLOSE", "MAP_RANKING_AFTER" }, heard);
-        Assert.Contains("scene not available: Lv1", run.After("wait 2"));
+        Assert.Contains("scene loaded: Lv1", run.After("wait 2"));
     }
 
     [Fact]
@@ -155,7 +155,7 @@ public class MapTests
         run.Do("tap Lv1Obj");
         Assert.Empty(run.After("tap Lv1Obj"));
         run.Do("call RankingController.OnClickClose", "wait 1", "tap Lv1Obj", "wait 2");
-        Assert.Contains("scene not available: Lv1", run.After("wait 2"));
+        Assert.Contains("scene loaded: Lv1", run.After("wait 2"));
     }
 
     [Fact]
@@ -204,6 +204,6 @@ public class MapTests
         run.Do("call VideoShowController.OnClickClose", "wait 1", "tap Lv1Obj", "wait 2");
         Assert.Equal(new[] { "audio play: UI/button_shop_close" }, run.After("call VideoShowController.OnClickClose"));
         Assert.Equal(new[] { "MAP_WINDOW_OPEN", "MAP_WINDOW_CLOSE" }, heard);
-        Assert.Contains("scene not available: Lv1", run.After("wait 2"));
+        Assert.Contains("scene loaded: Lv1", run.After("wait 2"));
     }
 }

@@ -9,5 +9,12 @@ namespace Bones2D
     {
         /// <summary>The tint of every part of the skeleton.</summary>
         public Color color { get; set; } = Color.white;
+
+        public int sortingOrder { get; set; }
+
+        public void ChangeSpriteMesh(string spriteMeshName, Texture texture, Material mat, bool flag)
+        {
+            // TODO
+        }
     }
 }

@@ -164,6 +164,7 @@ namespace UnityEngine
     {
         readonly System.Collections.Generic.Dictionary<string, float> m_floats = new System.Collections.Generic.Dictionary<string, float>();
         public void SetFloat(string name, float value) { m_floats[name] = value; }
+        public Texture mainTexture { get; set; }
     }
 
     /// <summary>A blank clip: it has a name and no sound, so it lasts no time.</summary>

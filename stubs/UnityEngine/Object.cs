@@ -32,6 +32,7 @@ namespace UnityEngine
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
+        public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
 
         public static void Destroy(Object obj, float t)
         {
@@ -270,6 +271,7 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine) { return StandIn.StartCoroutine(this, routine); }
         public void StopAllCoroutines() { StandIn.StopCoroutines(this); }
         public void Invoke(string methodName, float time) { StandIn.Invoke(this, methodName, time); }
+        public static void print(object message) { Debug.Log(message); }
     }
 
     public class Transform : Component, IEnumerable

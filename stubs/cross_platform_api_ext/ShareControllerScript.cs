@@ -8,5 +8,10 @@ namespace cross_platform_api_ext
 
         /// <summary>Names the GameObject that the native side sends its share results to.</summary>
         public void SetGameObjectNameForShare(string gameObjectName) { m_gameObjectName = gameObjectName; }
+
+        public void SaveImage(string title, byte[] bytes, int length) { /* TODO */ }
+        public void ShareToFacebook(string text, string imagePath) { /* TODO */ }
+        public void ShareToTwitter(string text, string imagePath) { /* TODO */ }
+        public void ShareToEmail(string subject, string body, string imagePath) { /* TODO */ }
     }
 }

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Book : MonoBehaviour
+{
+    public void SetPic()
+    {
+        // TODO
+    }
+}

@@ -1,0 +1,7 @@
+public static class SoundManager
+{
+    public static void PlayOneShot(string path)
+    {
+        // TODO
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class SpriteAddBubbleTool : MonoBehaviour
+{
+    public Sprite usedSprite;
+    public float progress;
+}

@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+public class SpriteDrag : MonoBehaviour
+{
+    public Transform dragTarget;
+
+    public event Action<SpriteDrag> OnDragAction;
+}

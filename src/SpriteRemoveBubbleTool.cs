@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+public class SpriteRemoveBubbleTool : MonoBehaviour
+{
+    public SpriteAddBubbleTool bubbleTool;
+
+    public event Action<float> onProgress;
+}
