@@ -64,6 +64,13 @@ public static class Program
         // The competition's armature (gymCompetetionArm) is Lv7Obj's own, the one its tap reads.
         StandIn.RegisterSceneFact("Map", "Lv7Obj", "gymCompetetionArm");
         StandIn.RegisterSceneFact("Map", "Lv7Obj", "lvArmList[6]");
+        // Lv1's tool ticks are shown as each tool is done.
+        StandIn.RegisterInactiveFact("Lv1", "view/PzObj/pz1Tool/MildyWashTool/RightSpr");
+        StandIn.RegisterInactiveFact("Lv1", "view/PzObj/pz1Tool/SprinklerTool/RightSpr");
+        StandIn.RegisterInactiveFact("Lv1", "view/PzObj/pz1Tool/SteamMachineTool/RightSpr");
+        StandIn.RegisterInactiveFact("Lv1", "view/PzObj/pz2Tool/TweezersTool/RightSpr");
+        StandIn.RegisterInactiveFact("Lv1", "view/PzObj/pz2Tool/ApnTool/RightSpr");
+        StandIn.RegisterInactiveFact("Lv1", "view/PzObj/pz2Tool/CreamTool/RightSpr");
     }
 
     static void Run(string line)

@@ -52,14 +52,27 @@ public class CommonUIManager : MonoBehaviour
         // TODO
     }
 
+    /// <summary>
+    /// Shows or hides the tool's progress bar at the top.
+    /// </summary>
     public void ShowProgress(bool show)
     {
-        // TODO
+        transform.Find("AnchorTop/Progress").gameObject.SetActive(show);
     }
 
+    /// <summary>
+    /// Fills the tool's progress bar to value (0..1). A sound, when given, plays each time the
+    /// fill passes another tenth, as the tool keeps working.
+    /// </summary>
     public void SetProgress(float value, string audioPath = null)
     {
-        // TODO
+        Image bar = transform.Find("AnchorTop/Progress/Bar").GetComponent<Image>();
+        int lastTenth = (int)(bar.fillAmount * 10f);
+        bar.fillAmount = value;
+        if (!string.IsNullOrEmpty(audioPath) && (int)(value * 10f) != lastTenth)
+        {
+            AudioManager.Instance.PlaySoundEffect(audioPath);
+        }
     }
 
     public void TipWindowOpen(GameObject window, Action cb)

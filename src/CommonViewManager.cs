@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using Bones2D;
+using DG.Tweening;
 using UnityEngine;
 
 /// <summary>
@@ -86,9 +87,18 @@ public class CommonViewManager : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// The level's finish celebration, when LV_FINISH comes: the view's FinishPs particles and
+    /// their sound.
+    /// </summary>
     protected void PlayFinishPs()
     {
-        // TODO
+        Transform ps = transform.Find("FinishPs");
+        if (ps == null)
+            return;
+        ps.gameObject.SetActive(true);
+        ps.GetComponent<ParticleSystem>().Play();
+        AudioManager.Instance.PlaySoundEffect("Tools/particle");
     }
 
     protected void ResetSoundCount()
@@ -101,54 +111,176 @@ public class CommonViewManager : MonoBehaviour
         // TODO
     }
 
+    /// <summary>
+    /// Flies a tray, the girl or a board to its local target in one second, then runs cb.
+    /// </summary>
     protected void ToolFly(Transform trans, Vector3 target, Action cb)
     {
-        // TODO
+        trans.DOLocalMove(target, 1f).OnComplete(delegate
+        {
+            if (cb != null)
+                cb();
+        });
     }
 
+    /// <summary>
+    /// Makes the tools draggable again where they still have their SpriteDrag and collider. The
+    /// tint stays: the level's own unlock pulse turns each tool white.
+    /// </summary>
     protected void UnLockTools(List<Transform> tools)
     {
-        // TODO
+        foreach (Transform tool in tools)
+        {
+            SpriteDrag drag = tool.GetComponent<SpriteDrag>();
+            if (drag != null)
+                drag.enabled = true;
+            BoxCollider2D bc2d = tool.GetComponent<BoxCollider2D>();
+            if (bc2d != null)
+                bc2d.enabled = true;
+        }
     }
 
+    /// <summary>
+    /// Locks one tool: it cannot be dragged, and the sprites of its tool group are tinted grey.
+    /// </summary>
     protected void LockToolsOnlyOne(Transform tool)
     {
-        // TODO
+        SpriteDrag drag = tool.GetComponent<SpriteDrag>();
+        if (drag != null)
+            drag.enabled = false;
+        BoxCollider2D bc2d = tool.GetComponent<BoxCollider2D>();
+        if (bc2d != null)
+            bc2d.enabled = false;
+        foreach (SpriteRenderer sr in tool.parent.GetComponentsInChildren<SpriteRenderer>())
+            sr.color = new Color(LOCK_GREY, LOCK_GREY, LOCK_GREY, sr.color.a);
     }
 
+    private const float LOCK_GREY = 0.588f;
+
+    /// <summary>
+    /// Hooks a tool's drag: while it is dragged the other tools are locked (until the next
+    /// UnLockTools), onBegin runs when it is picked up, onChange on every move and onEnd when it
+    /// is dropped.
+    /// </summary>
     protected void LocalByDifOne(List<Transform> tools, Transform one, Action onBegin, Action onEnd, Action onChange)
     {
-        // TODO
+        DragLister(one);
+        SpriteDrag drag = one.GetComponent<SpriteDrag>();
+        drag.OnDragStartAction += delegate
+        {
+            foreach (Transform tool in tools)
+            {
+                SpriteDrag other = tool.GetComponent<SpriteDrag>();
+                if (tool != one && other != null)
+                    other.enabled = false;
+            }
+            if (onBegin != null)
+                onBegin();
+        };
+        drag.OnDragAction += delegate
+        {
+            if (onChange != null)
+                onChange();
+        };
+        drag.OnDragEndAction += delegate
+        {
+            if (onEnd != null)
+                onEnd();
+        };
     }
 
+    /// <summary>
+    /// Runs onDrag with the tool on every move of its drag.
+    /// </summary>
     protected void ToolAddListener(Transform tool, Action<Transform> onDrag)
     {
-        // TODO
+        tool.GetComponent<SpriteDrag>().OnDragAction += delegate
+        {
+            onDrag(tool);
+        };
     }
 
+    /// <summary>
+    /// trigger tells whether the probe is over the target's live collider now; while it is, the
+    /// probe is the hit.
+    /// </summary>
     protected void ToolDoListener(Transform tool, Transform target, string targetName, ref bool trigger, ref Transform selected)
     {
-        // TODO
+        trigger = IsOver(tool, target);
+        if (trigger)
+            selected = tool;
     }
 
+    /// <summary>
+    /// One target among several: the probe over the target's live collider selects the target,
+    /// unless another is already selected. The callers clear the selection and the trigger.
+    /// </summary>
     protected void ToolDoListerByOnly(Transform tool, Transform target, string targetName, ref bool trigger, ref Transform selected)
     {
-        // TODO
+        if (IsOver(tool, target) && (selected == null || selected == target))
+        {
+            selected = target;
+            trigger = true;
+        }
     }
 
+    private static bool IsOver(Transform probe, Transform target)
+    {
+        Collider2D c2d = target.GetComponent<Collider2D>();
+        return c2d != null && c2d.enabled && target.gameObject.activeInHierarchy && c2d.OverlapPoint(probe.position);
+    }
+
+    /// <summary>
+    /// A dragged tool is drawn above the others, and drops back to its own order when released.
+    /// Code that takes a tool over during a drag puts its order back itself.
+    /// </summary>
     protected void DragLister(Transform tool)
     {
-        // TODO
+        SpriteRenderer sr = tool.GetComponent<SpriteRenderer>();
+        SpriteDrag drag = tool.GetComponent<SpriteDrag>();
+        int order = 0;
+        drag.OnDragStartAction += delegate
+        {
+            order = sr.sortingOrder;
+            sr.sortingOrder = order + DRAG_ORDER_RAISE;
+        };
+        drag.OnDragEndAction += delegate
+        {
+            sr.sortingOrder = order;
+        };
     }
 
+    private const int DRAG_ORDER_RAISE = 5;
+
+    /// <summary>
+    /// A finished tool can no longer be dragged: its SpriteDrag (disabled first, which ends a drag
+    /// in progress) and its collider go for good.
+    /// </summary>
     protected void RemoveSdAndBc2d(Transform tool)
     {
-        // TODO
+        SpriteDrag drag = tool.GetComponent<SpriteDrag>();
+        if (drag != null)
+        {
+            drag.enabled = false;
+            Destroy(drag);
+        }
+        BoxCollider2D bc2d = tool.GetComponent<BoxCollider2D>();
+        if (bc2d != null)
+            Destroy(bc2d);
     }
 
+    /// <summary>
+    /// Shows the hint finger at a local position, pulsing, or hides it.
+    /// </summary>
     protected void FingerScaleByOne(Vector3 pos, bool show = true)
     {
-        // TODO
+        finger.DOKill();
+        finger.gameObject.SetActive(show);
+        if (!show)
+            return;
+        finger.localPosition = pos;
+        finger.localScale = Vector3.one;
+        finger.DOScale(Vector3.one * 0.8f, 0.5f).SetLoops(-1, LoopType.Yoyo);
     }
 
     protected void BgChangeAni(GameObject oldObj, GameObject newObj, SpriteRenderer whiteSr, Action cb)

@@ -72,6 +72,10 @@ namespace UnityEngine
         /// hierarchy names <paramref name="child"/>.</summary>
         public static void RegisterSceneFact(string scene, string path, string child) { s_sceneFacts.Add(new[] { scene, path, child }); }
 
+        /// <summary>A fact of a scene that no blank-scene rule gives: in scene <paramref name="scene"/>, the
+        /// object at <paramref name="path"/> (made under the scene root) starts inactive.</summary>
+        public static void RegisterInactiveFact(string scene, string path) { s_sceneFacts.Add(new[] { scene, path, null }); }
+
         /// <summary>A prefab that Resources.Load gives holding a component of the given type.</summary>
         public static void RegisterPrefab(string name, Type componentType) { s_prefabs[name] = componentType; }
 
@@ -100,6 +104,11 @@ namespace UnityEngine
             foreach (string[] fact in s_sceneFacts.Where(f => f[0] == name))
             {
                 Transform holder = sceneRoot.transform.Find(fact[1]);
+                if (fact[2] == null)
+                {
+                    holder.gameObject.SetActive(false);
+                    continue;
+                }
                 Transform child = sceneRoot.transform.SelfAndDescendants().FirstOrDefault(t => t.name == fact[2]);
                 if (holder != null && child != null)
                 {
