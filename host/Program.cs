@@ -137,17 +137,17 @@ public static class Program
         float seconds = w.Length > 3 && char.IsDigit(last[0]) ? Number(last) : 0.5f;
         Vector2 start = Screen(go.transform.position);
         Vector2 offset = tip != null ? Screen(tip.position) - start : Vector2.zero;
-        Vector2 end = Screen(target.transform.position) - offset;
         Input.SetPointer(start, true);
         EventRunner.Drag(go, start, Vector2.zero, 0);
         StandIn.Step();
         Vector2 at = start;
-        for (int i = 1; i <= 10; i++) at = Move(go, at, start + (end - start) * (i / 10f));
+        // The end follows the target, which may be moving.
+        for (int i = 1; i <= 10; i++) at = Move(go, at, start + (Screen(target.transform.position) - offset - start) * (i / 10f));
         int frames = (int)(seconds / StandIn.FrameTime);
         for (int i = 0; i < frames; i++)
         {
             double a = i * Math.PI / 4;
-            at = Move(go, at, end + new Vector2((float)Math.Cos(a), (float)Math.Sin(a)) * 8f);
+            at = Move(go, at, Screen(target.transform.position) - offset + new Vector2((float)Math.Cos(a), (float)Math.Sin(a)) * 8f);
         }
         Input.SetPointer(at, false);
         EventRunner.Drag(go, at, Vector2.zero, 2);
