@@ -1,5 +1,7 @@
 using System;
 using System.Collections;
+using Bones2D;
+using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -15,6 +17,8 @@ public class CommonUIManager : MonoBehaviour
     public RectTransform secondContent;
     public GameObject maskObj;
 
+    private RectTransform m_secIcons;
+
     public virtual void PreLoad()
     {
     }
@@ -29,27 +33,50 @@ public class CommonUIManager : MonoBehaviour
 
     public void ShowFinishBtn()
     {
-        // TODO
+        // Called again on every check: a button already in (active and enabled) stays as it is.
+        if (buttonFinish.gameObject.activeSelf && buttonFinish.enabled)
+        {
+            return;
+        }
+        buttonFinish.gameObject.SetActive(true);
+        buttonFinish.enabled = true;
+        buttonFinish.transform.DOKill();
+        buttonFinish.transform.DOLocalMoveX(0f, 0.5f).SetEase(Ease.OutBack);
     }
 
     public void HideFinishBtn()
     {
-        // TODO
+        buttonFinish.transform.DOKill();
+        buttonFinish.gameObject.SetActive(false);
     }
 
     public void ShowFirSelect()
     {
-        // TODO
+        firSelectTrans.DOKill();
+        firSelectTrans.DOAnchorPosX(465f, 0.75f).SetEase(Ease.OutCubic);
     }
 
     public void HideFirSelect()
     {
-        // TODO
+        firSelectTrans.DOKill();
+        firSelectTrans.DOAnchorPosX(0f, 0.75f).SetEase(Ease.OutCubic);
     }
 
     protected void ShowSecSelect(RectTransform icons)
     {
-        // TODO
+        // Only the chosen item list shows in the second panel.
+        if (m_secIcons && m_secIcons != icons)
+        {
+            m_secIcons.gameObject.SetActive(false);
+        }
+        icons.gameObject.SetActive(true);
+        m_secIcons = icons;
+        firSelectTrans.DOKill();
+        firSelectTrans.DOAnchorPosX(0f, 0.75f).SetEase(Ease.OutCubic).OnComplete(delegate
+        {
+            secSelectTrans.DOKill();
+            secSelectTrans.DOAnchorPosX(465f, 0.75f).SetEase(Ease.OutCubic);
+        });
     }
 
     public void ShowProgress(bool show)
@@ -74,33 +101,70 @@ public class CommonUIManager : MonoBehaviour
 
     protected Transform CloneShowDialog(string name, Vector2 pos = default(Vector2))
     {
-        // TODO
-        return null;
+        Transform template = transform.Find("Show");
+        Transform dialogTrans = Instantiate(template, template.parent);
+        dialogTrans.name = name;
+        dialogTrans.gameObject.SetActive(true);
+        dialogTrans.localPosition = pos;
+        return dialogTrans;
     }
 
     protected void SetCaracterInfo(Transform dialogTrans, string armPath, string animName, float scale, Vector2 pos, Action cb = null)
     {
-        // TODO
+        Armature arm = Instantiate(Resources.Load<Armature>(armPath), dialogTrans.Find("Caracter"));
+        arm.name = "cObj";
+        arm.transform.localScale = Vector3.one * scale;
+        arm.transform.localPosition = pos;
+        arm.GetComponent<Animator>().Play(animName);
+        if (cb != null)
+        {
+            cb();
+        }
     }
 
     protected void SetTxtInfo(Transform dialogTrans, string txt, Vector2 pos)
     {
-        // TODO
+        Transform txtTrans = dialogTrans.Find("Dialog/Txt");
+        txtTrans.GetComponent<TextMesh>().text = txt;
+        txtTrans.localPosition = pos;
     }
 
     protected void SetDialogInfo(Transform dialogTrans, Vector2 size, Vector2 offset1, Vector2 offset2, Vector2 offset3, bool flag)
     {
-        // TODO
+        // The bubble body is its Up and Down halves; the tail is Left (flag) or Right.
+        Transform up = dialogTrans.Find("Dialog/Up");
+        Transform down = dialogTrans.Find("Dialog/Down");
+        Transform tail = dialogTrans.Find(flag ? "Dialog/Left" : "Dialog/Right");
+        up.GetComponent<SpriteRenderer>().size = size;
+        down.GetComponent<SpriteRenderer>().size = size;
+        up.localPosition = offset1;
+        down.localPosition = offset2;
+        tail.localPosition = offset3;
+        tail.gameObject.SetActive(true);
+        dialogTrans.Find(flag ? "Dialog/Right" : "Dialog/Left").gameObject.SetActive(false);
     }
 
     protected void ShowCaracter(Transform dialogTrans, Action cb)
     {
-        // TODO
+        // The bubble waits, closed, while the guide rises in from below.
+        dialogTrans.Find("Dialog").localScale = Vector3.zero;
+        Transform caracter = dialogTrans.Find("Caracter");
+        caracter.DOKill();
+        caracter.localPosition = new Vector3(0f, -1000f, 0f);
+        caracter.DOLocalMoveY(0f, 0.5f).SetEase(Ease.OutBack).OnComplete(delegate
+        {
+            if (cb != null)
+            {
+                cb();
+            }
+        });
     }
 
     protected void ScaleDialogOnly(Transform dialogTrans, bool show = true)
     {
-        // TODO
+        Transform dialog = dialogTrans.Find("Dialog");
+        dialog.DOKill();
+        dialog.DOScale(show ? Vector3.one : Vector3.zero, 0.3f).SetEase(show ? Ease.OutBack : Ease.InBack);
     }
 
     /// <summary>
