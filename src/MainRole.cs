@@ -20,8 +20,8 @@ public class MainRole
     public string shoesState1Path, shoesState2Path, shoesState3Path, shoesState4Path, shoesState5Path;
     public string rollState1Path, rollState2Path, rollState3Path, rollState4Path;
 
-    // The hairstyle and hair colour chosen in Lv4.
+    // The hairstyle and hair colour chosen in Lv4. Hue 0 and saturation 1 leave the hair as drawn.
     public string headStyleFront, headStyleFrontD, headStyle1Path, headStyle1DPath, headStyle2Path, headStyle2DPath, headStyle3Path;
     public string headColorFrontPath, headColorPath1, headColorPath2, headColorPath3;
-    public float headH, headS, headColorH, headColorS;
+    public float headH, headS = 1f, headColorH, headColorS = 1f;
 }
