@@ -64,6 +64,45 @@ public static class Program
         // The competition's armature (gymCompetetionArm) is Lv7Obj's own, the one its tap reads.
         StandIn.RegisterSceneFact("Map", "Lv7Obj", "gymCompetetionArm");
         StandIn.RegisterSceneFact("Map", "Lv7Obj", "lvArmList[6]");
+        // The salon's inspector lists and fields are the trays' tools, ticks and strands that Lv4View
+        // and Lv4Ui also find by path; the ticks start hidden; one item of each style list.
+        StandIn.RegisterSceneLink("Lv4", "view/PzObj", "view/pzTrans");
+        StandIn.RegisterSceneLink("Lv4", "view/WoodTool/ToolObj", "view/toolsTrans");
+        StandIn.RegisterSceneLink("Lv4", "view/PzObj/pz1Tool/ShampooTool/ShampooSpr", "view/useToolsTransList[0]");
+        StandIn.RegisterSceneLink("Lv4", "view/PzObj/pz1Tool/SprinklerTool/SprinklerSpr", "view/useToolsTransList[1]");
+        StandIn.RegisterSceneLink("Lv4", "view/PzObj/pz2Tool/BlowerTool/BlowerSpr", "view/useToolsTransList[2]");
+        StandIn.RegisterSceneLink("Lv4", "view/PzObj/pz2Tool/CombTool/CombSpr", "view/useToolsTransList[3]");
+        StandIn.RegisterSceneLink("Lv4", "view/PzObj/pz3Tool/HaircurlerTool/Haircurler1Spr", "view/useToolsTransList[4]");
+        StandIn.RegisterSceneLink("Lv4", "view/PzObj/pz3Tool/RebondingTool/RebondingSpr", "view/useToolsTransList[5]");
+        StandIn.RegisterSceneLink("Lv4", "view/WoodTool/ToolObj/HairstyleTool/HairstyleSpr", "view/useToolsTransList[6]");
+        StandIn.RegisterSceneLink("Lv4", "view/WoodTool/ToolObj/HighlightsTool/HighlightsSpr", "view/useToolsTransList[7]");
+        StandIn.RegisterSceneLink("Lv4", "view/WoodTool/ToolObj/HairDyeTool/HairDyeSpr", "view/useToolsTransList[8]");
+        StandIn.RegisterSceneLink("Lv4", "view/PzObj/pz3Tool/HaircurlerTool/Haircurler1Spr", "view/hairCur1Trans");
+        StandIn.RegisterSceneLink("Lv4", "view/PzObj/pz3Tool/HaircurlerTool/Haircurler2Spr", "view/hairCur2Trans");
+        StandIn.RegisterSceneLink("Lv4", "view/PzObj/pz3Tool/HaircurlerTool/Haircurler3Spr", "view/hairCur3Trans");
+        StandIn.RegisterSceneLink("Lv4", "view/PzObj/pz3Tool/HaircurlerTool/Haircurler4Spr", "view/hairCur4Trans");
+        StandIn.RegisterSceneLink("Lv4", "view/CaracterObj/ani4", "view/backGirlArm");
+        StandIn.RegisterSceneLink("Lv4", "view/CaracterObj/ani4", "view/blackGirlArm");
+        StandIn.RegisterSceneLink("Lv4", "view/CaracterObj/ani4 (1)", "view/changeArm");
+        StandIn.RegisterSceneLink("Lv4", "view/CaracterObj/ani4 (1)/slots/roll_straight_2/hair2Bc2d", "view/hairBc2dList[0]");
+        StandIn.RegisterSceneLink("Lv4", "view/CaracterObj/ani4 (1)/slots/roll_straight_3/hair3Bc2d", "view/hairBc2dList[1]");
+        StandIn.RegisterSceneLink("Lv4", "view/CaracterObj/ani4 (1)/slots/roll_straight_4/hair4Bc2d", "view/hairBc2dList[2]");
+        StandIn.RegisterSceneLink("Lv4", "view/CaracterObj/ani4 (1)/slots/roll_straight_5/hair5Bc2d", "view/hairBc2dList[3]");
+        StandIn.RegisterSceneLink("Lv4", "view/WoodTool/ToolObj/HairstyleTool/RightSpr", "ui/HeadStyleDoneObj");
+        StandIn.RegisterSceneLink("Lv4", "view/WoodTool/ToolObj/HighlightsTool/RightSpr", "ui/HighLightsDoneObj");
+        StandIn.RegisterSceneLink("Lv4", "view/WoodTool/ToolObj/HairDyeTool/RightSpr", "ui/HairDyeDoneObj");
+        StandIn.RegisterSceneObject("Lv4", "view/PzObj/pz1Tool/ShampooTool/RightSpr", false);
+        StandIn.RegisterSceneObject("Lv4", "view/PzObj/pz1Tool/SprinklerTool/RightSpr", false);
+        StandIn.RegisterSceneObject("Lv4", "view/PzObj/pz2Tool/BlowerTool/RightSpr", false);
+        StandIn.RegisterSceneObject("Lv4", "view/PzObj/pz2Tool/CombTool/RightSpr", false);
+        StandIn.RegisterSceneObject("Lv4", "view/PzObj/pz3Tool/HaircurlerTool/RightSpr", false);
+        StandIn.RegisterSceneObject("Lv4", "view/PzObj/pz3Tool/RebondingTool/RightSpr", false);
+        StandIn.RegisterSceneObject("Lv4", "view/WoodTool/ToolObj/HairstyleTool/RightSpr", false);
+        StandIn.RegisterSceneObject("Lv4", "view/WoodTool/ToolObj/HighlightsTool/RightSpr", false);
+        StandIn.RegisterSceneObject("Lv4", "view/WoodTool/ToolObj/HairDyeTool/RightSpr", false);
+        StandIn.RegisterSceneObject("Lv4", "ui/hicons/Item_3", true);
+        StandIn.RegisterSceneObject("Lv4", "ui/hcicons/Item_2", true);
+        StandIn.RegisterSceneObject("Lv4", "ui/ticons/Item_4", true);
     }
 
     static void Run(string line)

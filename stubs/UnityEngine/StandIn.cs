@@ -72,6 +72,15 @@ namespace UnityEngine
         /// hierarchy names <paramref name="child"/>.</summary>
         public static void RegisterSceneFact(string scene, string path, string child) { s_sceneFacts.Add(new[] { scene, path, child }); }
 
+        /// <summary>A fact of a scene: the inspector reference that rule 4 filled with the placeholder at
+        /// <paramref name="field"/> (a path under the scene root, as "view/pzTrans") is the object at
+        /// <paramref name="path"/>, the one the code finds there.</summary>
+        public static void RegisterSceneLink(string scene, string path, string field) { s_sceneFacts.Add(new[] { scene, path, field, "link" }); }
+
+        /// <summary>A fact of a scene: it holds an object at <paramref name="path"/>, shown or hidden at
+        /// the start.</summary>
+        public static void RegisterSceneObject(string scene, string path, bool active) { s_sceneFacts.Add(new[] { scene, path, active ? "shown" : "hidden", "object" }); }
+
         /// <summary>A prefab that Resources.Load gives holding a component of the given type.</summary>
         public static void RegisterPrefab(string name, Type componentType) { s_prefabs[name] = componentType; }
 
@@ -100,6 +109,12 @@ namespace UnityEngine
             foreach (string[] fact in s_sceneFacts.Where(f => f[0] == name))
             {
                 Transform holder = sceneRoot.transform.Find(fact[1]);
+                if (fact.Length > 3)
+                {
+                    if (fact[3] == "link") Link(sceneRoot.transform.Find(fact[2]).gameObject, holder);
+                    else holder.gameObject.SetActive(fact[2] == "shown");
+                    continue;
+                }
                 Transform child = sceneRoot.transform.SelfAndDescendants().FirstOrDefault(t => t.name == fact[2]);
                 if (holder != null && child != null)
                 {
@@ -107,6 +122,36 @@ namespace UnityEngine
                     child.localPosition = Vector3.zero;
                 }
             }
+        }
+
+        /// <summary>Points every serialized reference to the placeholder <paramref name="from"/> at
+        /// <paramref name="to"/> instead, and drops the placeholder.</summary>
+        static void Link(GameObject from, Transform to)
+        {
+            foreach (Component c in Roots().SelectMany(r => r.GetComponentsInChildren<Component>(true)).ToList())
+                foreach (FieldInfo f in GameFields(c.GetType()).Where(IsSerialized))
+                {
+                    object v = f.GetValue(c);
+                    if (v is IList list && !(v is string))
+                    {
+                        for (int i = 0; i < list.Count; i++)
+                            if (Refers(list[i], from)) list[i] = LinkTarget(list[i], to);
+                    }
+                    else if (Refers(v, from)) f.SetValue(c, LinkTarget(v, to));
+                }
+            DestroyNow(from);
+        }
+
+        static bool Refers(object v, GameObject go)
+        {
+            return (v is GameObject g && g == go) || (v is Component c && c.m_gameObject == go);
+        }
+
+        static object LinkTarget(object v, Transform to)
+        {
+            if (v is GameObject) return to.gameObject;
+            if (v is Transform) return to;
+            return to.gameObject.GetComponent(v.GetType());
         }
 
         // ---- hierarchy ----
