@@ -65,7 +65,8 @@ public static class Program
         StandIn.RegisterSceneFact("Map", "Lv7Obj", "gymCompetetionArm");
         StandIn.RegisterSceneFact("Map", "Lv7Obj", "lvArmList[6]");
         // The salon's inspector lists and fields are the trays' tools, ticks and strands that Lv4View
-        // and Lv4Ui also find by path; the ticks start hidden; one item of each style list.
+        // and Lv4Ui also find by path; the shampoo lathers; the ticks start hidden; one item of each
+        // style list.
         StandIn.RegisterSceneLink("Lv4", "view/PzObj", "view/pzTrans");
         StandIn.RegisterSceneLink("Lv4", "view/WoodTool/ToolObj", "view/toolsTrans");
         StandIn.RegisterSceneLink("Lv4", "view/PzObj/pz1Tool/ShampooTool/ShampooSpr", "view/useToolsTransList[0]");
@@ -91,6 +92,7 @@ public static class Program
         StandIn.RegisterSceneLink("Lv4", "view/WoodTool/ToolObj/HairstyleTool/RightSpr", "ui/HeadStyleDoneObj");
         StandIn.RegisterSceneLink("Lv4", "view/WoodTool/ToolObj/HighlightsTool/RightSpr", "ui/HighLightsDoneObj");
         StandIn.RegisterSceneLink("Lv4", "view/WoodTool/ToolObj/HairDyeTool/RightSpr", "ui/HairDyeDoneObj");
+        StandIn.RegisterSceneComponent("Lv4", "view/PzObj/pz1Tool/ShampooTool/ShampooSpr", Game.GetType("SpriteAddBubbleTool"));
         StandIn.RegisterSceneObject("Lv4", "view/PzObj/pz1Tool/ShampooTool/RightSpr", false);
         StandIn.RegisterSceneObject("Lv4", "view/PzObj/pz1Tool/SprinklerTool/RightSpr", false);
         StandIn.RegisterSceneObject("Lv4", "view/PzObj/pz2Tool/BlowerTool/RightSpr", false);

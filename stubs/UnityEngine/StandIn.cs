@@ -81,6 +81,10 @@ namespace UnityEngine
         /// the start.</summary>
         public static void RegisterSceneObject(string scene, string path, bool active) { s_sceneFacts.Add(new[] { scene, path, active ? "shown" : "hidden", "object" }); }
 
+        /// <summary>A fact of a scene: the object at <paramref name="path"/> holds a component of that
+        /// type.</summary>
+        public static void RegisterSceneComponent(string scene, string path, Type type) { s_sceneFacts.Add(new[] { scene, path, type.AssemblyQualifiedName, "component" }); }
+
         /// <summary>A prefab that Resources.Load gives holding a component of the given type.</summary>
         public static void RegisterPrefab(string name, Type componentType) { s_prefabs[name] = componentType; }
 
@@ -112,6 +116,7 @@ namespace UnityEngine
                 if (fact.Length > 3)
                 {
                     if (fact[3] == "link") Link(sceneRoot.transform.Find(fact[2]).gameObject, holder);
+                    else if (fact[3] == "component") holder.gameObject.AddComponent(Type.GetType(fact[2]));
                     else holder.gameObject.SetActive(fact[2] == "shown");
                     continue;
                 }
