@@ -160,8 +160,15 @@ namespace UnityEngine
         }
     }
 
+    public sealed class Shader : Object
+    {
+        public static Shader Find(string name) { return new Shader { name = name }; }
+    }
+
     public class Material : Object
     {
+        internal Material() { }
+        public Material(Shader shader) { name = shader.name; }
         readonly System.Collections.Generic.Dictionary<string, float> m_floats = new System.Collections.Generic.Dictionary<string, float>();
         public void SetFloat(string name, float value) { m_floats[name] = value; }
         public Texture mainTexture { get; set; }
@@ -226,9 +233,12 @@ namespace UnityEngine
 
     public class Graphics
     {
+        /// <summary>Copies the source's pixels into the render texture, scaled to its size.</summary>
         public static void Blit(Texture source, RenderTexture dest)
         {
-            if (source.width == dest.width && source.height == dest.height) Array.Copy(source.m_pixels, dest.m_pixels, dest.m_pixels.Length);
+            for (int y = 0; y < dest.height; y++)
+                for (int x = 0; x < dest.width; x++)
+                    dest.m_pixels[y * dest.width + x] = source.m_pixels[y * source.height / dest.height * source.width + x * source.width / dest.width];
         }
     }
 }
