@@ -21,11 +21,7 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
 
     public void OnDrag(PointerEventData eventData)
     {
-        // A popup over the level stops the drag.
-        if (GameManager.Instance.canDrag)
-        {
-            transform.position = Camera.main.ScreenToWorldPoint(eventData.position) + m_offset;
-        }
+        transform.position = Camera.main.ScreenToWorldPoint(eventData.position) + m_offset;
     }
 
     public void OnEndDrag(PointerEventData eventData)
