@@ -64,20 +64,6 @@ public static class Program
         // The competition's armature (gymCompetetionArm) is Lv7Obj's own, the one its tap reads.
         StandIn.RegisterSceneFact("Map", "Lv7Obj", "gymCompetetionArm");
         StandIn.RegisterSceneFact("Map", "Lv7Obj", "lvArmList[6]");
-        // Lv2: each makeup tool paints its face part's painter; the eye-shadow object is that part's
-        // painter, and the girl's animator is on her armature.
-        StandIn.RegisterSceneAlias("Lv2", "view/CaracterObj/bigAni/slots/brow/brow/browRtp", "ui/browTool/painter");
-        StandIn.RegisterSceneAlias("Lv2", "view/CaracterObj/bigAni/slots/eyeline/eyeline/eyeLineRtp", "ui/eyelineTool/painter");
-        StandIn.RegisterSceneAlias("Lv2", "view/CaracterObj/bigAni/slots/eye_shadow/eye_shadow/eyeShadowRtp", "ui/eyeshadowTool/painter");
-        StandIn.RegisterSceneAlias("Lv2", "view/CaracterObj/bigAni/slots/eyelash/eyelash/eyeLashRtp", "ui/eyelashTool/painter");
-        StandIn.RegisterSceneAlias("Lv2", "view/CaracterObj/bigAni/slots/blusher/blusher/blusherRtp", "ui/blusherTool/painter");
-        StandIn.RegisterSceneAlias("Lv2", "view/CaracterObj/bigAni/slots/mouth_u/mouth_u/lipstickURtp", "ui/lipstickTool/painter");
-        StandIn.RegisterSceneAlias("Lv2", "view/CaracterObj/bigAni/slots/mouth_d/mouth_d/lipstickDRtp", "ui/lipstickTool/painter2");
-        StandIn.RegisterSceneAlias("Lv2", "view/CaracterObj/bigAni/slots/eye_shadow/eye_shadow/eyeShadowRtp", "ui/eShadowObj");
-        StandIn.RegisterSceneAlias("Lv2", "view/girlArm", "ui/girlAnimator");
-        // Lv2's makeup tools wait off screen until a shade is picked, and no category starts ticked.
-        StandIn.RegisterSceneHidden("Lv2", "ui/browTool", "ui/eyelineTool", "ui/eyeshadowTool", "ui/eyelashTool", "ui/blusherTool", "ui/lipstickTool");
-        StandIn.RegisterSceneHidden("Lv2", "ui/browDoneObj", "ui/eyeLinerDoneObj", "ui/eyeShadowDoneObj", "ui/lashDoneObj", "ui/blusherDoneObj", "ui/lipstickDoneObj");
     }
 
     static void Run(string line)

@@ -19,8 +19,6 @@ namespace UnityEngine
         static readonly List<KeyValuePair<Object, float>> s_destroyQueue = new List<KeyValuePair<Object, float>>();
         static readonly Dictionary<string, Type> s_scenes = new Dictionary<string, Type>();
         static readonly List<string[]> s_sceneFacts = new List<string[]>();
-        static readonly List<string[]> s_sceneAliases = new List<string[]>();
-        static readonly List<string[]> s_sceneHidden = new List<string[]>();
         static readonly Dictionary<string, Type> s_prefabs = new Dictionary<string, Type>();
         static readonly HashSet<string> s_logOnce = new HashSet<string>();
         static string s_pendingScene;
@@ -74,32 +72,6 @@ namespace UnityEngine
         /// hierarchy names <paramref name="child"/>.</summary>
         public static void RegisterSceneFact(string scene, string path, string child) { s_sceneFacts.Add(new[] { scene, path, child }); }
 
-        /// <summary>A fact of a scene that no blank-scene rule gives: in scene <paramref name="scene"/>, the
-        /// objects at <paramref name="path"/> and <paramref name="other"/> (under the scene root) are one
-        /// object: each serialized reference to the second, or to a component on it, is turned to the
-        /// first, and the second is dropped.</summary>
-        public static void RegisterSceneAlias(string scene, string path, string other) { s_sceneAliases.Add(new[] { scene, path, other }); }
-
-        /// <summary>A fact of a scene that no blank-scene rule gives: in scene <paramref name="scene"/>, the
-        /// objects at <paramref name="paths"/> (under the scene root) start inactive.</summary>
-        public static void RegisterSceneHidden(string scene, params string[] paths)
-        {
-            foreach (string path in paths) s_sceneHidden.Add(new[] { scene, path });
-        }
-
-        static void Alias(Transform root, GameObject real, GameObject other)
-        {
-            foreach (Transform t in root.SelfAndDescendants().ToList())
-                foreach (Component c in t.gameObject.m_components.ToList())
-                    foreach (FieldInfo f in GameFields(c.GetType()).Where(IsSerialized))
-                    {
-                        object v = f.GetValue(c);
-                        if (ReferenceEquals(v, other)) f.SetValue(c, real);
-                        else if (v is Component k && ReferenceEquals(k.gameObject, other)) f.SetValue(c, real.GetComponent(k.GetType()));
-                    }
-            DestroyNow(other);
-        }
-
         /// <summary>A prefab that Resources.Load gives holding a component of the given type.</summary>
         public static void RegisterPrefab(string name, Type componentType) { s_prefabs[name] = componentType; }
 
@@ -135,10 +107,6 @@ namespace UnityEngine
                     child.localPosition = Vector3.zero;
                 }
             }
-            foreach (string[] alias in s_sceneAliases.Where(a => a[0] == name))
-                Alias(sceneRoot.transform, sceneRoot.transform.Find(alias[1]).gameObject, sceneRoot.transform.Find(alias[2]).gameObject);
-            foreach (string[] hidden in s_sceneHidden.Where(h => h[0] == name))
-                sceneRoot.transform.Find(hidden[1]).gameObject.SetActive(false);
         }
 
         // ---- hierarchy ----
