@@ -105,6 +105,31 @@ public static class Program
         StandIn.RegisterSceneObject("Lv4", "ui/hicons/Item_3", true);
         StandIn.RegisterSceneObject("Lv4", "ui/hcicons/Item_2", true);
         StandIn.RegisterSceneObject("Lv4", "ui/ticons/Item_4", true);
+        // Lv2: each makeup tool paints the painter of its face part (the lipstick both lips); the
+        // eye-shadow object is that part's painter; the girl's animator is on her armature, bigAni.
+        // The tools wait off screen until a shade is picked, and no category starts ticked.
+        StandIn.RegisterSceneLink("Lv2", "view/CaracterObj/bigAni/slots/brow/brow/browRtp", "ui/browTool/painter");
+        StandIn.RegisterSceneLink("Lv2", "view/CaracterObj/bigAni/slots/eyeline/eyeline/eyeLineRtp", "ui/eyelineTool/painter");
+        StandIn.RegisterSceneLink("Lv2", "view/CaracterObj/bigAni/slots/eye_shadow/eye_shadow/eyeShadowRtp", "ui/eyeshadowTool/painter");
+        StandIn.RegisterSceneLink("Lv2", "view/CaracterObj/bigAni/slots/eyelash/eyelash/eyeLashRtp", "ui/eyelashTool/painter");
+        StandIn.RegisterSceneLink("Lv2", "view/CaracterObj/bigAni/slots/blusher/blusher/blusherRtp", "ui/blusherTool/painter");
+        StandIn.RegisterSceneLink("Lv2", "view/CaracterObj/bigAni/slots/mouth_u/mouth_u/lipstickURtp", "ui/lipstickTool/painter");
+        StandIn.RegisterSceneLink("Lv2", "view/CaracterObj/bigAni/slots/mouth_d/mouth_d/lipstickDRtp", "ui/lipstickTool/painter2");
+        StandIn.RegisterSceneLink("Lv2", "view/CaracterObj/bigAni/slots/eye_shadow/eye_shadow/eyeShadowRtp", "ui/eShadowObj");
+        StandIn.RegisterSceneLink("Lv2", "view/CaracterObj/bigAni", "ui/girlAnimator");
+        StandIn.RegisterSceneLink("Lv2", "view/CaracterObj/bigAni", "view/girlArm");
+        StandIn.RegisterSceneObject("Lv2", "ui/browTool", false);
+        StandIn.RegisterSceneObject("Lv2", "ui/eyelineTool", false);
+        StandIn.RegisterSceneObject("Lv2", "ui/eyeshadowTool", false);
+        StandIn.RegisterSceneObject("Lv2", "ui/eyelashTool", false);
+        StandIn.RegisterSceneObject("Lv2", "ui/blusherTool", false);
+        StandIn.RegisterSceneObject("Lv2", "ui/lipstickTool", false);
+        StandIn.RegisterSceneObject("Lv2", "ui/browDoneObj", false);
+        StandIn.RegisterSceneObject("Lv2", "ui/eyeLinerDoneObj", false);
+        StandIn.RegisterSceneObject("Lv2", "ui/eyeShadowDoneObj", false);
+        StandIn.RegisterSceneObject("Lv2", "ui/lashDoneObj", false);
+        StandIn.RegisterSceneObject("Lv2", "ui/blusherDoneObj", false);
+        StandIn.RegisterSceneObject("Lv2", "ui/lipstickDoneObj", false);
     }
 
     static void Run(string line)
