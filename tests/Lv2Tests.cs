@@ -67,5 +67,8 @@ public class Lv2Tests
         Assert.Equal(new[] { "3", "1" }, new[] { "OpenLv", "StyleLv" }.Select(run.Pref));
         Assert.Equal(new[] { "LV_FINISH" }, finished);
         Assert.DoesNotContain(run.Record, l => l.StartsWith("exception"));
+        run.Static("UnityEngine.StandIn", "LoadSceneNow", "Map");
+        run.Do("wait 1");
+        Assert.Same(Kept(run, "browTex"), GameRun.Get(run.Component("Map/view/girlArm/slots/brow/brow", "Bones2D.SpriteMesh"), "texture"));
     }
 }
