@@ -233,12 +233,9 @@ namespace UnityEngine
 
     public class Graphics
     {
-        /// <summary>Copies the source's pixels into the render texture, scaled to its size.</summary>
         public static void Blit(Texture source, RenderTexture dest)
         {
-            for (int y = 0; y < dest.height; y++)
-                for (int x = 0; x < dest.width; x++)
-                    dest.m_pixels[y * dest.width + x] = source.m_pixels[y * source.height / dest.height * source.width + x * source.width / dest.width];
+            if (source.width == dest.width && source.height == dest.height) Array.Copy(source.m_pixels, dest.m_pixels, dest.m_pixels.Length);
         }
     }
 }
