@@ -160,8 +160,15 @@ namespace UnityEngine
         }
     }
 
+    public sealed class Shader : Object
+    {
+        public static Shader Find(string name) { return new Shader { name = name }; }
+    }
+
     public class Material : Object
     {
+        internal Material() { }
+        public Material(Shader shader) { name = shader.name; }
         readonly System.Collections.Generic.Dictionary<string, float> m_floats = new System.Collections.Generic.Dictionary<string, float>();
         public void SetFloat(string name, float value) { m_floats[name] = value; }
         public Texture mainTexture { get; set; }
