@@ -105,6 +105,17 @@ public static class Program
         StandIn.RegisterSceneObject("Lv4", "ui/hicons/Item_3", true);
         StandIn.RegisterSceneObject("Lv4", "ui/hcicons/Item_2", true);
         StandIn.RegisterSceneObject("Lv4", "ui/ticons/Item_4", true);
+        // Lv6: the finish button is the top-right Done, hidden until the five parts are ticked; no part
+        // starts ticked; one item of each part's list.
+        StandIn.RegisterSceneLink("Lv6", "ui/AnchorTopRight/DoneObj/Done", "ui/buttonFinish");
+        StandIn.RegisterSceneObject("Lv6", "ui/AnchorTopRight/DoneObj/Done", false);
+        foreach (string part in new[] { "chartlit", "decoration", "shoelace", "shoes", "wheels" })
+            StandIn.RegisterSceneObject("Lv6", "ui/" + part + "DoneObj", false);
+        StandIn.RegisterSceneObject("Lv6", "ui/chartlitIcons/Item_2", true);
+        StandIn.RegisterSceneObject("Lv6", "ui/decorationIcons/Item_3", true);
+        StandIn.RegisterSceneObject("Lv6", "ui/shoelaceIcons/Item_4", true);
+        StandIn.RegisterSceneObject("Lv6", "ui/shoesIcons/Item_5", true);
+        StandIn.RegisterSceneObject("Lv6", "ui/wheelsIcons/Item_6", true);
     }
 
     static void Run(string line)
