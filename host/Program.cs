@@ -64,12 +64,6 @@ public static class Program
         // The competition's armature (gymCompetetionArm) is Lv7Obj's own, the one its tap reads.
         StandIn.RegisterSceneFact("Map", "Lv7Obj", "gymCompetetionArm");
         StandIn.RegisterSceneFact("Map", "Lv7Obj", "lvArmList[6]");
-        // Dress-up: each list holds the items Item_1..Item_12 (the _13 art is the default that a reset
-        // puts back), and the five category ticks start hidden.
-        foreach (string list in new[] { "clothIcons", "dressIcons", "shoesIcons", "earingIcons", "headIcons" })
-            for (int i = 1; i <= 12; i++) StandIn.RegisterSceneFact("Lv3", "ui/" + list + "/Item_" + i, null);
-        foreach (string tick in new[] { "clothDoneObj", "dressDoneObj", "shoesDoneObj", "earingDoneObj", "headDoneObj" })
-            StandIn.RegisterHiddenFact("Lv3", tick);
     }
 
     static void Run(string line)

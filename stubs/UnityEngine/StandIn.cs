@@ -69,12 +69,8 @@ namespace UnityEngine
 
         /// <summary>A fact of a scene that no blank-scene rule gives: in scene <paramref name="scene"/>, the
         /// object at <paramref name="path"/> (made under the scene root) holds the object that the root's
-        /// hierarchy names <paramref name="child"/>; with no child, it is only there.</summary>
+        /// hierarchy names <paramref name="child"/>.</summary>
         public static void RegisterSceneFact(string scene, string path, string child) { s_sceneFacts.Add(new[] { scene, path, child }); }
-
-        /// <summary>A fact of a scene: the object that the root's hierarchy names <paramref name="name"/>
-        /// starts inactive.</summary>
-        public static void RegisterHiddenFact(string scene, string name) { s_sceneFacts.Add(new[] { scene, null, name }); }
 
         /// <summary>A prefab that Resources.Load gives holding a component of the given type.</summary>
         public static void RegisterPrefab(string name, Type componentType) { s_prefabs[name] = componentType; }
@@ -103,16 +99,12 @@ namespace UnityEngine
             AddComponent(sceneRoot, root, 0);
             foreach (string[] fact in s_sceneFacts.Where(f => f[0] == name))
             {
-                Transform holder = fact[1] == null ? null : sceneRoot.transform.Find(fact[1]);
+                Transform holder = sceneRoot.transform.Find(fact[1]);
                 Transform child = sceneRoot.transform.SelfAndDescendants().FirstOrDefault(t => t.name == fact[2]);
                 if (holder != null && child != null)
                 {
                     child.SetParent(holder, false);
                     child.localPosition = Vector3.zero;
-                }
-                else if (fact[1] == null && child != null)
-                {
-                    child.gameObject.SetActive(false);
                 }
             }
         }
