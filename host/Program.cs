@@ -105,6 +105,12 @@ public static class Program
         StandIn.RegisterSceneObject("Lv4", "ui/hicons/Item_3", true);
         StandIn.RegisterSceneObject("Lv4", "ui/hcicons/Item_2", true);
         StandIn.RegisterSceneObject("Lv4", "ui/ticons/Item_4", true);
+        // Dress-up: each list holds the items Item_1..Item_12 (the _13 art is the default that a reset
+        // puts back); the five category ticks and the finish button start hidden.
+        foreach (string list in new[] { "clothIcons", "dressIcons", "shoesIcons", "earingIcons", "headIcons" })
+            for (int i = 1; i <= 12; i++) StandIn.RegisterSceneObject("Lv3", "ui/" + list + "/Item_" + i, true);
+        foreach (string tick in new[] { "clothDoneObj", "dressDoneObj", "shoesDoneObj", "earingDoneObj", "headDoneObj", "buttonFinish" })
+            StandIn.RegisterSceneObject("Lv3", "ui/" + tick, false);
     }
 
     static void Run(string line)

@@ -21,21 +21,25 @@ public class Lv3Tests
         return (string)mainRole.GetField(field).GetValue(mainRole.GetField("Instance").GetValue(null));
     }
 
+    static bool FinishShown(GameRun run)
+    {
+        return (bool)GameRun.Get(GameRun.Get(GameRun.Get(run.Component("ui", "Lv3Ui"), "buttonFinish"), "gameObject"), "activeSelf");
+    }
+
     [Fact]
     public void EachPickDressesTheGirlForRealAndTheLookOutlivesTheLevel()
     {
-        var run = new GameRun().Saved(("story", 1), ("OpenLv", 3), ("WriteLv1", 1), ("WriteLv3", 1));
+        GameRun run = GameRun.New();
         foreach (string art in new[] { "cloth/cloth_3.png", "headwear/headwear_5.png" })
         {
             string path = Path.Combine(run.Folder, "StreamingAssets", "CTW0022", "Lv3", art);
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             File.WriteAllBytes(path, Convert.FromBase64String(Red3x2Png));
         }
-        run.Start("wait 8", "call HomeUI.OnClickShop", "wait 2");
+        run.Static("UnityEngine.StandIn", "LoadSceneNow", "Lv3");
+        run.Do("wait 3");
         GameRunExtensions.Call(run.Engine("Plugins.BillingPlugin").GetField("Instance").GetValue(null), "MarkOwned", "all_level");
-        run.Do("call IapPopUp.OnClickClose", "wait 2", "tap PlaySpr", "wait 4", "tap Lv3Obj", "wait 12");
-
-        run.Do("call Lv3Ui.OnClothSelect", "wait 1", "call Lv3View.OnClothClick Item_3");
+        run.Do("wait 10", "call Lv3Ui.OnClothSelect", "wait 1", "call Lv3View.OnClothClick Item_3");
         Assert.Equal(3, Width(run, "Lv3", "cloth", "SpriteMesh"));
         Assert.Equal("CTW0022/Lv3/cloth/cloth_3.png", Held(run, "clothPath"));
         run.Do("call Lv3View.OnResetClothClick");
@@ -45,9 +49,14 @@ public class Lv3Tests
         foreach (string category in new[] { "Dress", "Shoes", "Earing", "Head" })
             run.Do("call Lv3Ui.BackFirSelectByDressUp", "wait 2", "call Lv3Ui.On" + category + "Select", "wait 1", "call Lv3View.On" + category + "Click Item_5");
         Assert.Equal(3, Width(run, "Lv3", "headwear_04", "SpriteFrame"));
-        run.Do("call Lv3Ui.BackFirSelectByDressUp", "wait 2", "call Lv3Ui.OnClickFinish", "wait 2");
+        Assert.False(FinishShown(run));
+        run.Do("call Lv3Ui.BackFirSelectByDressUp", "wait 2");
+        Assert.True(FinishShown(run));
+        var heard = run.Listen("LV_FINISH");
+        run.Do("call Lv3Ui.OnClickFinish", "wait 2", "call RoleJfController.OnClickClose", "wait 1");
         Assert.Equal("4", run.Pref("OpenLv"));
         Assert.NotNull(run.Pref("StyleExe"));
+        Assert.Equal(new[] { "LV_FINISH" }, heard);
 
         run.Static("UnityEngine.StandIn", "LoadSceneNow", "Map");
         run.Do("wait 1");
