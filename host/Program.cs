@@ -249,7 +249,10 @@ public static class Program
         SpriteRenderer sr = t.GetComponents<SpriteRenderer>().FirstOrDefault();
         Image img = t.GetComponents<Image>().FirstOrDefault();
         Sprite s = sr != null ? sr.sprite : img != null ? img.sprite : null;
-        StandIn.Log(new string(' ', depth * 2) + t.name + (t.gameObject.activeSelf ? "" : " (inactive)") + (s != null ? " [" + s.name + "]" : ""));
+        // A skeleton's part shows the texture of its image or mesh attachment.
+        Texture part = t.GetComponents<Bones2D.SpriteFrame>().Select(f => f.texture).Concat(t.GetComponents<Bones2D.SpriteMesh>().Select(m => m.texture)).FirstOrDefault(x => x != null);
+        string shown = s != null ? s.name : part != null ? part.name : null;
+        StandIn.Log(new string(' ', depth * 2) + t.name + (t.gameObject.activeSelf ? "" : " (inactive)") + (shown != null ? " [" + shown + "]" : ""));
         foreach (Transform c in t) Tree(c, depth + 1);
     }
 }
