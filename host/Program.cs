@@ -148,6 +148,12 @@ public static class Program
         StandIn.RegisterSceneObject("Lv6", "ui/shoelaceIcons/Item_4", true);
         StandIn.RegisterSceneObject("Lv6", "ui/shoesIcons/Item_5", true);
         StandIn.RegisterSceneObject("Lv6", "ui/wheelsIcons/Item_6", true);
+        // Dress-up: each list holds the items Item_1..Item_12 (the _13 art is the default that a reset
+        // puts back); the five category ticks and the finish button start hidden.
+        foreach (string list in new[] { "clothIcons", "dressIcons", "shoesIcons", "earingIcons", "headIcons" })
+            for (int i = 1; i <= 12; i++) StandIn.RegisterSceneObject("Lv3", "ui/" + list + "/Item_" + i, true);
+        foreach (string tick in new[] { "clothDoneObj", "dressDoneObj", "shoesDoneObj", "earingDoneObj", "headDoneObj", "buttonFinish" })
+            StandIn.RegisterSceneObject("Lv3", "ui/" + tick, false);
     }
 
     static void Run(string line)
@@ -286,7 +292,10 @@ public static class Program
         SpriteRenderer sr = t.GetComponents<SpriteRenderer>().FirstOrDefault();
         Image img = t.GetComponents<Image>().FirstOrDefault();
         Sprite s = sr != null ? sr.sprite : img != null ? img.sprite : null;
-        StandIn.Log(new string(' ', depth * 2) + t.name + (t.gameObject.activeSelf ? "" : " (inactive)") + (s != null ? " [" + s.name + "]" : ""));
+        // A skeleton's part shows the texture of its image or mesh attachment.
+        Texture part = t.GetComponents<Bones2D.SpriteFrame>().Select(f => f.texture).Concat(t.GetComponents<Bones2D.SpriteMesh>().Select(m => m.texture)).FirstOrDefault(x => x != null);
+        string shown = s != null ? s.name : part != null ? part.name : null;
+        StandIn.Log(new string(' ', depth * 2) + t.name + (t.gameObject.activeSelf ? "" : " (inactive)") + (shown != null ? " [" + shown + "]" : ""));
         foreach (Transform c in t) Tree(c, depth + 1);
     }
 }
