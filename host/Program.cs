@@ -64,6 +64,15 @@ public static class Program
         // The competition's armature (gymCompetetionArm) is Lv7Obj's own, the one its tap reads.
         StandIn.RegisterSceneFact("Map", "Lv7Obj", "gymCompetetionArm");
         StandIn.RegisterSceneFact("Map", "Lv7Obj", "lvArmList[6]");
+        // Lv5's targets are the Ui's target fields; the scene saved their buttons disabled (a target is
+        // armed by enabling its button).
+        StandIn.RegisterSceneObject("Lv5", "ui/AnchorCenter/TraningGame/BlueObj", "blueBtn");
+        StandIn.RegisterSceneObject("Lv5", "ui/AnchorCenter/TraningGame/RedObj/RedBtn", "redBtn");
+        StandIn.RegisterSceneObject("Lv5", "ui/AnchorCenter/TraningGame/RedObj/RedBtn/btn1", "red1Btn");
+        StandIn.RegisterSceneObject("Lv5", "ui/AnchorCenter/TraningGame/RedObj/RedBtn/btn2", "red2Btn");
+        StandIn.RegisterSceneDisabled("Lv5", "ui/AnchorCenter/TraningGame/BlueObj/btn", typeof(Button));
+        StandIn.RegisterSceneDisabled("Lv5", "ui/AnchorCenter/TraningGame/RedObj/RedBtn/btn1", typeof(Button));
+        StandIn.RegisterSceneDisabled("Lv5", "ui/AnchorCenter/TraningGame/RedObj/RedBtn/btn2", typeof(Button));
     }
 
     static void Run(string line)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -62,14 +63,38 @@ public class CommonUIManager : MonoBehaviour
         // TODO
     }
 
+    /// <summary>
+    /// Shows the window and scales it in from zero, then cb.
+    /// </summary>
     public void TipWindowOpen(GameObject window, Action cb)
     {
-        // TODO
+        AudioManager.Instance.PlaySoundEffect("UI/pop_up_open", 1f, 0.0f, true);
+        window.SetActive(true);
+        window.transform.DOKill(false);
+        window.transform.localScale = Vector3.zero;
+        window.transform.DOScale(Vector3.one, 0.7f).SetEase(Ease.OutBack).OnComplete(() =>
+        {
+            if (cb != null)
+            {
+                cb();
+            }
+        });
     }
 
+    /// <summary>
+    /// Scales the window out to zero and hides it, then cb.
+    /// </summary>
     public void TipWindowClose(GameObject window, Action cb)
     {
-        // TODO
+        window.transform.DOKill(false);
+        window.transform.DOScale(Vector3.zero, 0.5f).SetEase(Ease.InBack).OnComplete(() =>
+        {
+            window.SetActive(false);
+            if (cb != null)
+            {
+                cb();
+            }
+        });
     }
 
     protected Transform CloneShowDialog(string name, Vector2 pos = default(Vector2))

@@ -19,6 +19,7 @@ namespace UnityEngine
         static readonly List<KeyValuePair<Object, float>> s_destroyQueue = new List<KeyValuePair<Object, float>>();
         static readonly Dictionary<string, Type> s_scenes = new Dictionary<string, Type>();
         static readonly List<string[]> s_sceneFacts = new List<string[]>();
+        static readonly List<KeyValuePair<string, Action<Transform>>> s_sceneSetups = new List<KeyValuePair<string, Action<Transform>>>();
         static readonly Dictionary<string, Type> s_prefabs = new Dictionary<string, Type>();
         static readonly HashSet<string> s_logOnce = new HashSet<string>();
         static string s_pendingScene;
@@ -72,6 +73,27 @@ namespace UnityEngine
         /// hierarchy names <paramref name="child"/>.</summary>
         public static void RegisterSceneFact(string scene, string path, string child) { s_sceneFacts.Add(new[] { scene, path, child }); }
 
+        /// <summary>A fact of a scene that no blank-scene rule gives: the object that the root's hierarchy
+        /// names <paramref name="child"/> is the object at <paramref name="path"/> (its place and name).</summary>
+        public static void RegisterSceneObject(string scene, string path, string child)
+        {
+            int cut = path.LastIndexOf('/');
+            s_sceneSetups.Add(new KeyValuePair<string, Action<Transform>>(scene, root =>
+            {
+                Transform t = root.SelfAndDescendants().First(x => x.name == child);
+                t.SetParent(root.Find(path.Substring(0, cut)), false);
+                t.name = path.Substring(cut + 1);
+            }));
+        }
+
+        /// <summary>A fact of a scene that no blank-scene rule gives: the scene saved the component of that
+        /// type on the object at <paramref name="path"/> disabled.</summary>
+        public static void RegisterSceneDisabled(string scene, string path, Type component)
+        {
+            s_sceneSetups.Add(new KeyValuePair<string, Action<Transform>>(scene, root =>
+                ((Behaviour)root.Find(path).GetComponent(component)).enabled = false));
+        }
+
         /// <summary>A prefab that Resources.Load gives holding a component of the given type.</summary>
         public static void RegisterPrefab(string name, Type componentType) { s_prefabs[name] = componentType; }
 
@@ -107,6 +129,7 @@ namespace UnityEngine
                     child.localPosition = Vector3.zero;
                 }
             }
+            foreach (var setup in s_sceneSetups.Where(f => f.Key == name)) setup.Value(sceneRoot.transform);
         }
 
         // ---- hierarchy ----
