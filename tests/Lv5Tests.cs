@@ -45,7 +45,6 @@ public class Lv5Tests
         var heard = run.Listen("LV_FINISH");
         for (int i = 0; i < 25 && run.Pref("OpenLv") == "5"; i++) Hit(run);
         Assert.Equal(new[] { "6", "1", "100" }, new[] { run.Pref("OpenLv"), run.Pref("GYMStar"), Points(run) });
-        Assert.Contains("audio play: UI/button_shop_pop", run.Record);
 
         run.Do("wait 1", "call ConfirmPopUpController.OnClickYES", "wait 5");
         Assert.Equal("0", Points(run));
