@@ -56,6 +56,7 @@ public class Lv5Tests
         run.Do("wait 1", "call ConfirmPopUpController.OnClickNO", "wait 3", "call RoleJfController.OnClickClose", "wait 1");
         Assert.NotNull(run.Pref("FitnessExe"));
         Assert.Equal(new[] { "LV_FINISH" }, heard);
+        Assert.Contains("audio play: Tools/particle", run.After("wait 1"));
     }
 
     [Fact]
