@@ -154,6 +154,15 @@ public static class Program
             for (int i = 1; i <= 12; i++) StandIn.RegisterSceneObject("Lv3", "ui/" + list + "/Item_" + i, true);
         foreach (string tick in new[] { "clothDoneObj", "dressDoneObj", "shoesDoneObj", "earingDoneObj", "headDoneObj", "buttonFinish" })
             StandIn.RegisterSceneObject("Lv3", "ui/" + tick, false);
+        // Lv5's target fields are the targets that Lv5Ui finds by path; the scene saved their buttons
+        // disabled (a target is armed by enabling its button).
+        StandIn.RegisterSceneLink("Lv5", "ui/AnchorCenter/TraningGame/BlueObj", "ui/blueBtn");
+        StandIn.RegisterSceneLink("Lv5", "ui/AnchorCenter/TraningGame/RedObj/RedBtn", "ui/redBtn");
+        StandIn.RegisterSceneLink("Lv5", "ui/AnchorCenter/TraningGame/RedObj/RedBtn/btn1", "ui/red1Btn");
+        StandIn.RegisterSceneLink("Lv5", "ui/AnchorCenter/TraningGame/RedObj/RedBtn/btn2", "ui/red2Btn");
+        StandIn.RegisterSceneDisabled("Lv5", "ui/AnchorCenter/TraningGame/BlueObj/btn", typeof(Button));
+        StandIn.RegisterSceneDisabled("Lv5", "ui/AnchorCenter/TraningGame/RedObj/RedBtn/btn1", typeof(Button));
+        StandIn.RegisterSceneDisabled("Lv5", "ui/AnchorCenter/TraningGame/RedObj/RedBtn/btn2", typeof(Button));
     }
 
     static void Run(string line)

@@ -85,6 +85,10 @@ namespace UnityEngine
         /// type.</summary>
         public static void RegisterSceneComponent(string scene, string path, Type type) { s_sceneFacts.Add(new[] { scene, path, type.AssemblyQualifiedName, "component" }); }
 
+        /// <summary>A fact of a scene: the component of that type on the object at <paramref name="path"/>
+        /// is saved disabled.</summary>
+        public static void RegisterSceneDisabled(string scene, string path, Type type) { s_sceneFacts.Add(new[] { scene, path, type.AssemblyQualifiedName, "disabled" }); }
+
         /// <summary>A prefab that Resources.Load gives holding a component of the given type.</summary>
         public static void RegisterPrefab(string name, Type componentType) { s_prefabs[name] = componentType; }
 
@@ -117,6 +121,7 @@ namespace UnityEngine
                 {
                     if (fact[3] == "link") Link(sceneRoot.transform.Find(fact[2]).gameObject, holder);
                     else if (fact[3] == "component") holder.gameObject.AddComponent(Type.GetType(fact[2]));
+                    else if (fact[3] == "disabled") ((Behaviour)holder.GetComponent(Type.GetType(fact[2]))).enabled = false;
                     else holder.gameObject.SetActive(fact[2] == "shown");
                     continue;
                 }
