@@ -113,7 +113,11 @@ public class AudioManager : MonoBehaviour
     /// </summary>
     public void PlayBgMusic(AudioClip clip, bool loop = true)
     {
-        // TODO
+        m_bgSource.Stop();
+        SetVolume(m_bgSource, 1f);
+        m_bgSource.clip = clip;
+        m_bgSource.loop = loop;
+        m_bgSource.Play();
     }
 
     public void PlayBgMusic(string path, bool loop = true, bool flag = false)
