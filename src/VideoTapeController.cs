@@ -122,10 +122,12 @@ public class VideoTapeController : MonoBehaviour
         {
             File.Delete(file);
         }
-        for (int i = 0; i < m_count; i++)
+        // The recording may have written its last frame after the popup opened.
+        int count = PlayerPrefs.GetInt("SaveSprCount", 0);
+        for (int i = 0; i < count; i++)
         {
             File.Copy(m_path + i + ".png", slot + i + ".png");
-            GameManager.Instance.saveValue = (float)i / m_count;
+            GameManager.Instance.saveValue = (float)i / count;
             bar.CreateBar();
             if (i % 10 == 9)
             {

@@ -14,6 +14,8 @@ public sealed class GameRun
 {
     public readonly string Folder = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
     Assembly m_host, m_game, m_standIns;
+    // Held, so that the context is not collected and unloaded while the game still loads from it.
+    AssemblyLoadContext m_context;
     List<string> m_record;
 
     sealed class Context : AssemblyLoadContext
@@ -36,6 +38,7 @@ public sealed class GameRun
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Folder, "Data"));
         Environment.SetEnvironmentVariable("GAME_RANDOM_SEED", "7");
         var context = new Context();
+        m_context = context;
         m_host = context.LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, "Host.dll"));
         m_game = context.LoadFromAssemblyName(new AssemblyName("Game"));
         m_standIns = context.LoadFromAssemblyName(new AssemblyName("StandIns"));
