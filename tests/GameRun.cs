@@ -14,7 +14,8 @@ public sealed class GameRun
 {
     public readonly string Folder = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
     Assembly m_host, m_game, m_standIns;
-    // Held, so that the context is not collected and unloaded while the game still loads from it.
+    // Held so that the context is not collected, which would unload it while the game still loads
+    // assemblies (the image packages) into it.
     AssemblyLoadContext m_context;
     List<string> m_record;
 
