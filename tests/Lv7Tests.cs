@@ -57,6 +57,13 @@ public class Lv7Tests
         run.Do("swipe -300 0", "wait 1", "swipe -300 0", "wait 1");
         Assert.Equal(3, MyPage(run));
         Assert.Empty(run.After("swipe -300 0"));
+
+        run.Do("swipe 300 0", "wait 1", "call Lv7View.GoToShowScene", "wait 9", "tree view");
+        Assert.Equal(new[] { "audio play: BGM/2 (loop)", "audio play: LVAll/airplan", "audio play: VO/3 - guide/(competition)Ready to show our moves" },
+            run.After("wait 9").Where(l => l.Contains("BGM/2 (") || l.Contains("airplan") || l.Contains("VO/")));
+        Assert.Contains("  jzTrans [CTW0022/Lv7/jz/3.png]", run.After("tree view"));
+        Assert.Contains("      bgSpr2 [CTW0022/Lv7/bigben/bg.png]", run.After("tree view"));
+        Assert.Equal("(1.0, 1.0, 1.0)", GameRun.Get(GameRun.Get(run.Find("htpObj"), "transform"), "localScale").ToString());
     }
 
     [Fact]
