@@ -5,8 +5,8 @@ using Xunit;
 
 public class Lv7Tests
 {
-    /// <summary>Home on the given saved state, then the competition loaded as the comic or the map
-    /// loads it.</summary>
+    /// <summary>Home on the given saved state (it makes the video folders), then the competition
+    /// straight from the scene table.</summary>
     static GameRun Lv7(params (string key, object value)[] saved)
     {
         GameRun run = new GameRun().Saved(saved.Prepend(("story", 1)).ToArray()).Start("wait 1");
@@ -107,6 +107,7 @@ public class Lv7Tests
         Assert.InRange(int.Parse(run.Pref("RoleFans")), 31000, 31999);
         Assert.Equal(run.Pref("RoleFans"), run.Pref("GYMRank"));
 
+        Assert.Equal(512, (int)GameRun.Get(GameRun.Get(Sprite(run, "Canvas/VideoTape(Clone)/videoImg"), "texture"), "width"));
         run.Do("call VideoTapeController.OnClickSave", "wait 2", "call VideoTapeController.OnClickClose", "wait 1", "tree Canvas");
         Assert.Equal(count, Directory.GetFiles(Path.Combine(run.Folder, "persistent", "MoveSave1")).Length);
         Assert.Equal(new[] { "LAST_LV_FINISH" }, heard);
