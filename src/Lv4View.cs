@@ -551,12 +551,14 @@ public class Lv4View : CommonViewManager
                }
                else
                {
-                   // Otherwise the next strip to tap is the one at the index of the last curler
-                   // still on the head. Strips are uncovered in reverse of the order they were
-                   // curled.
+                   // Otherwise the strips that still hold a curler can be tapped again, in any
+                   // order; the ones already uncovered are hidden.
                    if (saveTrans.childCount - 1 >= 0)
                    {
-                       hairBc2dList[saveTrans.childCount - 1].enabled = true;
+                       foreach (Collider2D c2d in hairBc2dList)
+                       {
+                           c2d.enabled = true;
+                       }
                    }
                }
            });
