@@ -64,6 +64,13 @@ public static class Program
         // The competition's armature (gymCompetetionArm) is Lv7Obj's own, the one its tap reads.
         StandIn.RegisterSceneFact("Map", "Lv7Obj", "gymCompetetionArm");
         StandIn.RegisterSceneFact("Map", "Lv7Obj", "lvArmList[6]");
+        // Lv1's tool ticks are shown as each tool is done.
+        StandIn.RegisterInactiveFact("Lv1", "view/PzObj/pz1Tool/MildyWashTool/RightSpr");
+        StandIn.RegisterInactiveFact("Lv1", "view/PzObj/pz1Tool/SprinklerTool/RightSpr");
+        StandIn.RegisterInactiveFact("Lv1", "view/PzObj/pz1Tool/SteamMachineTool/RightSpr");
+        StandIn.RegisterInactiveFact("Lv1", "view/PzObj/pz2Tool/TweezersTool/RightSpr");
+        StandIn.RegisterInactiveFact("Lv1", "view/PzObj/pz2Tool/ApnTool/RightSpr");
+        StandIn.RegisterInactiveFact("Lv1", "view/PzObj/pz2Tool/CreamTool/RightSpr");
         // The salon's inspector lists and fields are the trays' tools, ticks and strands that Lv4View
         // and Lv4Ui also find by path; the shampoo lathers; the ticks start hidden; one item of each
         // style list.
@@ -93,18 +100,18 @@ public static class Program
         StandIn.RegisterSceneLink("Lv4", "view/WoodTool/ToolObj/HighlightsTool/RightSpr", "ui/HighLightsDoneObj");
         StandIn.RegisterSceneLink("Lv4", "view/WoodTool/ToolObj/HairDyeTool/RightSpr", "ui/HairDyeDoneObj");
         StandIn.RegisterSceneComponent("Lv4", "view/PzObj/pz1Tool/ShampooTool/ShampooSpr", Game.GetType("SpriteAddBubbleTool"));
-        StandIn.RegisterSceneObject("Lv4", "view/PzObj/pz1Tool/ShampooTool/RightSpr", false);
-        StandIn.RegisterSceneObject("Lv4", "view/PzObj/pz1Tool/SprinklerTool/RightSpr", false);
-        StandIn.RegisterSceneObject("Lv4", "view/PzObj/pz2Tool/BlowerTool/RightSpr", false);
-        StandIn.RegisterSceneObject("Lv4", "view/PzObj/pz2Tool/CombTool/RightSpr", false);
-        StandIn.RegisterSceneObject("Lv4", "view/PzObj/pz3Tool/HaircurlerTool/RightSpr", false);
-        StandIn.RegisterSceneObject("Lv4", "view/PzObj/pz3Tool/RebondingTool/RightSpr", false);
-        StandIn.RegisterSceneObject("Lv4", "view/WoodTool/ToolObj/HairstyleTool/RightSpr", false);
-        StandIn.RegisterSceneObject("Lv4", "view/WoodTool/ToolObj/HighlightsTool/RightSpr", false);
-        StandIn.RegisterSceneObject("Lv4", "view/WoodTool/ToolObj/HairDyeTool/RightSpr", false);
-        StandIn.RegisterSceneObject("Lv4", "ui/hicons/Item_3", true);
-        StandIn.RegisterSceneObject("Lv4", "ui/hcicons/Item_2", true);
-        StandIn.RegisterSceneObject("Lv4", "ui/ticons/Item_4", true);
+        StandIn.RegisterInactiveFact("Lv4", "view/PzObj/pz1Tool/ShampooTool/RightSpr");
+        StandIn.RegisterInactiveFact("Lv4", "view/PzObj/pz1Tool/SprinklerTool/RightSpr");
+        StandIn.RegisterInactiveFact("Lv4", "view/PzObj/pz2Tool/BlowerTool/RightSpr");
+        StandIn.RegisterInactiveFact("Lv4", "view/PzObj/pz2Tool/CombTool/RightSpr");
+        StandIn.RegisterInactiveFact("Lv4", "view/PzObj/pz3Tool/HaircurlerTool/RightSpr");
+        StandIn.RegisterInactiveFact("Lv4", "view/PzObj/pz3Tool/RebondingTool/RightSpr");
+        StandIn.RegisterInactiveFact("Lv4", "view/WoodTool/ToolObj/HairstyleTool/RightSpr");
+        StandIn.RegisterInactiveFact("Lv4", "view/WoodTool/ToolObj/HighlightsTool/RightSpr");
+        StandIn.RegisterInactiveFact("Lv4", "view/WoodTool/ToolObj/HairDyeTool/RightSpr");
+        StandIn.RegisterSceneObject("Lv4", "ui/hicons/Item_3");
+        StandIn.RegisterSceneObject("Lv4", "ui/hcicons/Item_2");
+        StandIn.RegisterSceneObject("Lv4", "ui/ticons/Item_4");
     }
 
     static void Run(string line)
@@ -171,17 +178,17 @@ public static class Program
         float seconds = w.Length > 3 && char.IsDigit(last[0]) ? Number(last) : 0.5f;
         Vector2 start = Screen(go.transform.position);
         Vector2 offset = tip != null ? Screen(tip.position) - start : Vector2.zero;
-        Vector2 end = Screen(target.transform.position) - offset;
         Input.SetPointer(start, true);
         EventRunner.Drag(go, start, Vector2.zero, 0);
         StandIn.Step();
         Vector2 at = start;
-        for (int i = 1; i <= 10; i++) at = Move(go, at, start + (end - start) * (i / 10f));
+        // The end follows the target, which may be moving.
+        for (int i = 1; i <= 10; i++) at = Move(go, at, start + (Screen(target.transform.position) - offset - start) * (i / 10f));
         int frames = (int)(seconds / StandIn.FrameTime);
         for (int i = 0; i < frames; i++)
         {
             double a = i * Math.PI / 4;
-            at = Move(go, at, end + new Vector2((float)Math.Cos(a), (float)Math.Sin(a)) * 8f);
+            at = Move(go, at, Screen(target.transform.position) - offset + new Vector2((float)Math.Cos(a), (float)Math.Sin(a)) * 8f);
         }
         Input.SetPointer(at, false);
         EventRunner.Drag(go, at, Vector2.zero, 2);

@@ -77,13 +77,16 @@ namespace UnityEngine
         /// <paramref name="path"/>, the one the code finds there.</summary>
         public static void RegisterSceneLink(string scene, string path, string field) { s_sceneFacts.Add(new[] { scene, path, field, "link" }); }
 
-        /// <summary>A fact of a scene: it holds an object at <paramref name="path"/>, shown or hidden at
-        /// the start.</summary>
-        public static void RegisterSceneObject(string scene, string path, bool active) { s_sceneFacts.Add(new[] { scene, path, active ? "shown" : "hidden", "object" }); }
+        /// <summary>A fact of a scene: it holds an object at <paramref name="path"/>.</summary>
+        public static void RegisterSceneObject(string scene, string path) { s_sceneFacts.Add(new[] { scene, path, "", "object" }); }
 
         /// <summary>A fact of a scene: the object at <paramref name="path"/> holds a component of that
         /// type.</summary>
         public static void RegisterSceneComponent(string scene, string path, Type type) { s_sceneFacts.Add(new[] { scene, path, type.AssemblyQualifiedName, "component" }); }
+
+        /// <summary>A fact of a scene that no blank-scene rule gives: in scene <paramref name="scene"/>, the
+        /// object at <paramref name="path"/> (made under the scene root) starts inactive.</summary>
+        public static void RegisterInactiveFact(string scene, string path) { s_sceneFacts.Add(new[] { scene, path, null }); }
 
         /// <summary>A prefab that Resources.Load gives holding a component of the given type.</summary>
         public static void RegisterPrefab(string name, Type componentType) { s_prefabs[name] = componentType; }
@@ -117,7 +120,11 @@ namespace UnityEngine
                 {
                     if (fact[3] == "link") Link(sceneRoot.transform.Find(fact[2]).gameObject, holder);
                     else if (fact[3] == "component") holder.gameObject.AddComponent(Type.GetType(fact[2]));
-                    else holder.gameObject.SetActive(fact[2] == "shown");
+                    continue;
+                }
+                if (fact[2] == null)
+                {
+                    holder.gameObject.SetActive(false);
                     continue;
                 }
                 Transform child = sceneRoot.transform.SelfAndDescendants().FirstOrDefault(t => t.name == fact[2]);
