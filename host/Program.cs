@@ -72,8 +72,8 @@ public static class Program
         StandIn.RegisterInactiveFact("Lv1", "view/PzObj/pz2Tool/ApnTool/RightSpr");
         StandIn.RegisterInactiveFact("Lv1", "view/PzObj/pz2Tool/CreamTool/RightSpr");
         // The salon's inspector lists and fields are the trays' tools, ticks and strands that Lv4View
-        // and Lv4Ui also find by path; the shampoo lathers; the ticks start hidden; one item of each
-        // style list.
+        // and Lv4Ui also find by path; the shampoo lathers; the ticks and the finish button start
+        // hidden; one item of each style list.
         StandIn.RegisterSceneLink("Lv4", "view/PzObj", "view/pzTrans");
         StandIn.RegisterSceneLink("Lv4", "view/WoodTool/ToolObj", "view/toolsTrans");
         StandIn.RegisterSceneLink("Lv4", "view/PzObj/pz1Tool/ShampooTool/ShampooSpr", "view/useToolsTransList[0]");
@@ -109,6 +109,7 @@ public static class Program
         StandIn.RegisterInactiveFact("Lv4", "view/WoodTool/ToolObj/HairstyleTool/RightSpr");
         StandIn.RegisterInactiveFact("Lv4", "view/WoodTool/ToolObj/HighlightsTool/RightSpr");
         StandIn.RegisterInactiveFact("Lv4", "view/WoodTool/ToolObj/HairDyeTool/RightSpr");
+        StandIn.RegisterInactiveFact("Lv4", "ui/buttonFinish");
         StandIn.RegisterSceneObject("Lv4", "ui/hicons/Item_3");
         StandIn.RegisterSceneObject("Lv4", "ui/hcicons/Item_2");
         StandIn.RegisterSceneObject("Lv4", "ui/ticons/Item_4");
