@@ -65,12 +65,12 @@ public static class Program
         StandIn.RegisterSceneFact("Map", "Lv7Obj", "gymCompetetionArm");
         StandIn.RegisterSceneFact("Map", "Lv7Obj", "lvArmList[6]");
         // Lv1's tool ticks are shown as each tool is done.
-        StandIn.RegisterInactiveFact("Lv1", "view/PzObj/pz1Tool/MildyWashTool/RightSpr");
-        StandIn.RegisterInactiveFact("Lv1", "view/PzObj/pz1Tool/SprinklerTool/RightSpr");
-        StandIn.RegisterInactiveFact("Lv1", "view/PzObj/pz1Tool/SteamMachineTool/RightSpr");
-        StandIn.RegisterInactiveFact("Lv1", "view/PzObj/pz2Tool/TweezersTool/RightSpr");
-        StandIn.RegisterInactiveFact("Lv1", "view/PzObj/pz2Tool/ApnTool/RightSpr");
-        StandIn.RegisterInactiveFact("Lv1", "view/PzObj/pz2Tool/CreamTool/RightSpr");
+        StandIn.RegisterSceneObject("Lv1", "view/PzObj/pz1Tool/MildyWashTool/RightSpr", false);
+        StandIn.RegisterSceneObject("Lv1", "view/PzObj/pz1Tool/SprinklerTool/RightSpr", false);
+        StandIn.RegisterSceneObject("Lv1", "view/PzObj/pz1Tool/SteamMachineTool/RightSpr", false);
+        StandIn.RegisterSceneObject("Lv1", "view/PzObj/pz2Tool/TweezersTool/RightSpr", false);
+        StandIn.RegisterSceneObject("Lv1", "view/PzObj/pz2Tool/ApnTool/RightSpr", false);
+        StandIn.RegisterSceneObject("Lv1", "view/PzObj/pz2Tool/CreamTool/RightSpr", false);
         // The salon's inspector lists and fields are the trays' tools, ticks and strands that Lv4View
         // and Lv4Ui also find by path; the shampoo lathers; the ticks and the finish button start
         // hidden; one item of each style list.
@@ -100,19 +100,19 @@ public static class Program
         StandIn.RegisterSceneLink("Lv4", "view/WoodTool/ToolObj/HighlightsTool/RightSpr", "ui/HighLightsDoneObj");
         StandIn.RegisterSceneLink("Lv4", "view/WoodTool/ToolObj/HairDyeTool/RightSpr", "ui/HairDyeDoneObj");
         StandIn.RegisterSceneComponent("Lv4", "view/PzObj/pz1Tool/ShampooTool/ShampooSpr", Game.GetType("SpriteAddBubbleTool"));
-        StandIn.RegisterInactiveFact("Lv4", "view/PzObj/pz1Tool/ShampooTool/RightSpr");
-        StandIn.RegisterInactiveFact("Lv4", "view/PzObj/pz1Tool/SprinklerTool/RightSpr");
-        StandIn.RegisterInactiveFact("Lv4", "view/PzObj/pz2Tool/BlowerTool/RightSpr");
-        StandIn.RegisterInactiveFact("Lv4", "view/PzObj/pz2Tool/CombTool/RightSpr");
-        StandIn.RegisterInactiveFact("Lv4", "view/PzObj/pz3Tool/HaircurlerTool/RightSpr");
-        StandIn.RegisterInactiveFact("Lv4", "view/PzObj/pz3Tool/RebondingTool/RightSpr");
-        StandIn.RegisterInactiveFact("Lv4", "view/WoodTool/ToolObj/HairstyleTool/RightSpr");
-        StandIn.RegisterInactiveFact("Lv4", "view/WoodTool/ToolObj/HighlightsTool/RightSpr");
-        StandIn.RegisterInactiveFact("Lv4", "view/WoodTool/ToolObj/HairDyeTool/RightSpr");
-        StandIn.RegisterInactiveFact("Lv4", "ui/buttonFinish");
-        StandIn.RegisterSceneObject("Lv4", "ui/hicons/Item_3");
-        StandIn.RegisterSceneObject("Lv4", "ui/hcicons/Item_2");
-        StandIn.RegisterSceneObject("Lv4", "ui/ticons/Item_4");
+        StandIn.RegisterSceneObject("Lv4", "view/PzObj/pz1Tool/ShampooTool/RightSpr", false);
+        StandIn.RegisterSceneObject("Lv4", "view/PzObj/pz1Tool/SprinklerTool/RightSpr", false);
+        StandIn.RegisterSceneObject("Lv4", "view/PzObj/pz2Tool/BlowerTool/RightSpr", false);
+        StandIn.RegisterSceneObject("Lv4", "view/PzObj/pz2Tool/CombTool/RightSpr", false);
+        StandIn.RegisterSceneObject("Lv4", "view/PzObj/pz3Tool/HaircurlerTool/RightSpr", false);
+        StandIn.RegisterSceneObject("Lv4", "view/PzObj/pz3Tool/RebondingTool/RightSpr", false);
+        StandIn.RegisterSceneObject("Lv4", "view/WoodTool/ToolObj/HairstyleTool/RightSpr", false);
+        StandIn.RegisterSceneObject("Lv4", "view/WoodTool/ToolObj/HighlightsTool/RightSpr", false);
+        StandIn.RegisterSceneObject("Lv4", "view/WoodTool/ToolObj/HairDyeTool/RightSpr", false);
+        StandIn.RegisterSceneObject("Lv4", "ui/buttonFinish", false);
+        StandIn.RegisterSceneObject("Lv4", "ui/hicons/Item_3", true);
+        StandIn.RegisterSceneObject("Lv4", "ui/hcicons/Item_2", true);
+        StandIn.RegisterSceneObject("Lv4", "ui/ticons/Item_4", true);
     }
 
     static void Run(string line)
