@@ -72,8 +72,8 @@ public static class Program
         StandIn.RegisterSceneObject("Lv1", "view/PzObj/pz2Tool/ApnTool/RightSpr", false);
         StandIn.RegisterSceneObject("Lv1", "view/PzObj/pz2Tool/CreamTool/RightSpr", false);
         // The salon's inspector lists and fields are the trays' tools, ticks and strands that Lv4View
-        // and Lv4Ui also find by path; the shampoo lathers; the ticks and the finish button start
-        // hidden; one item of each style list.
+        // and Lv4Ui also find by path; the shampoo lathers; the curlers after the first are saved
+        // unpickable; the ticks and the finish button start hidden; one item of each style list.
         StandIn.RegisterSceneLink("Lv4", "view/PzObj", "view/pzTrans");
         StandIn.RegisterSceneLink("Lv4", "view/WoodTool/ToolObj", "view/toolsTrans");
         StandIn.RegisterSceneLink("Lv4", "view/PzObj/pz1Tool/ShampooTool/ShampooSpr", "view/useToolsTransList[0]");
@@ -109,6 +109,9 @@ public static class Program
         StandIn.RegisterSceneObject("Lv4", "view/WoodTool/ToolObj/HairstyleTool/RightSpr", false);
         StandIn.RegisterSceneObject("Lv4", "view/WoodTool/ToolObj/HighlightsTool/RightSpr", false);
         StandIn.RegisterSceneObject("Lv4", "view/WoodTool/ToolObj/HairDyeTool/RightSpr", false);
+        StandIn.RegisterSceneDisabled("Lv4", "view/PzObj/pz3Tool/HaircurlerTool/Haircurler2Spr", typeof(BoxCollider2D));
+        StandIn.RegisterSceneDisabled("Lv4", "view/PzObj/pz3Tool/HaircurlerTool/Haircurler3Spr", typeof(BoxCollider2D));
+        StandIn.RegisterSceneDisabled("Lv4", "view/PzObj/pz3Tool/HaircurlerTool/Haircurler4Spr", typeof(BoxCollider2D));
         StandIn.RegisterSceneObject("Lv4", "ui/buttonFinish", false);
         StandIn.RegisterSceneObject("Lv4", "ui/hicons/Item_3", true);
         StandIn.RegisterSceneObject("Lv4", "ui/hcicons/Item_2", true);
@@ -119,6 +122,15 @@ public static class Program
             for (int i = 1; i <= 12; i++) StandIn.RegisterSceneObject("Lv3", "ui/" + list + "/Item_" + i, true);
         foreach (string tick in new[] { "clothDoneObj", "dressDoneObj", "shoesDoneObj", "earingDoneObj", "headDoneObj", "buttonFinish" })
             StandIn.RegisterSceneObject("Lv3", "ui/" + tick, false);
+        // Lv5's target fields are the targets that Lv5Ui finds by path; the scene saved their buttons
+        // disabled (a target is armed by enabling its button).
+        StandIn.RegisterSceneLink("Lv5", "ui/AnchorCenter/TraningGame/BlueObj", "ui/blueBtn");
+        StandIn.RegisterSceneLink("Lv5", "ui/AnchorCenter/TraningGame/RedObj/RedBtn", "ui/redBtn");
+        StandIn.RegisterSceneLink("Lv5", "ui/AnchorCenter/TraningGame/RedObj/RedBtn/btn1", "ui/red1Btn");
+        StandIn.RegisterSceneLink("Lv5", "ui/AnchorCenter/TraningGame/RedObj/RedBtn/btn2", "ui/red2Btn");
+        StandIn.RegisterSceneDisabled("Lv5", "ui/AnchorCenter/TraningGame/BlueObj/btn", typeof(Button));
+        StandIn.RegisterSceneDisabled("Lv5", "ui/AnchorCenter/TraningGame/RedObj/RedBtn/btn1", typeof(Button));
+        StandIn.RegisterSceneDisabled("Lv5", "ui/AnchorCenter/TraningGame/RedObj/RedBtn/btn2", typeof(Button));
     }
 
     static void Run(string line)
