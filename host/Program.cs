@@ -72,8 +72,8 @@ public static class Program
         StandIn.RegisterSceneObject("Lv1", "view/PzObj/pz2Tool/ApnTool/RightSpr", false);
         StandIn.RegisterSceneObject("Lv1", "view/PzObj/pz2Tool/CreamTool/RightSpr", false);
         // The salon's inspector lists and fields are the trays' tools, ticks and strands that Lv4View
-        // and Lv4Ui also find by path; the shampoo lathers; the ticks start hidden; one item of each
-        // style list.
+        // and Lv4Ui also find by path; the shampoo lathers; the curlers after the first are saved
+        // unpickable; the ticks and the finish button start hidden; one item of each style list.
         StandIn.RegisterSceneLink("Lv4", "view/PzObj", "view/pzTrans");
         StandIn.RegisterSceneLink("Lv4", "view/WoodTool/ToolObj", "view/toolsTrans");
         StandIn.RegisterSceneLink("Lv4", "view/PzObj/pz1Tool/ShampooTool/ShampooSpr", "view/useToolsTransList[0]");
@@ -109,6 +109,10 @@ public static class Program
         StandIn.RegisterSceneObject("Lv4", "view/WoodTool/ToolObj/HairstyleTool/RightSpr", false);
         StandIn.RegisterSceneObject("Lv4", "view/WoodTool/ToolObj/HighlightsTool/RightSpr", false);
         StandIn.RegisterSceneObject("Lv4", "view/WoodTool/ToolObj/HairDyeTool/RightSpr", false);
+        StandIn.RegisterSceneDisabled("Lv4", "view/PzObj/pz3Tool/HaircurlerTool/Haircurler2Spr", typeof(BoxCollider2D));
+        StandIn.RegisterSceneDisabled("Lv4", "view/PzObj/pz3Tool/HaircurlerTool/Haircurler3Spr", typeof(BoxCollider2D));
+        StandIn.RegisterSceneDisabled("Lv4", "view/PzObj/pz3Tool/HaircurlerTool/Haircurler4Spr", typeof(BoxCollider2D));
+        StandIn.RegisterSceneObject("Lv4", "ui/buttonFinish", false);
         StandIn.RegisterSceneObject("Lv4", "ui/hicons/Item_3", true);
         StandIn.RegisterSceneObject("Lv4", "ui/hcicons/Item_2", true);
         StandIn.RegisterSceneObject("Lv4", "ui/ticons/Item_4", true);
@@ -137,17 +141,6 @@ public static class Program
         StandIn.RegisterSceneObject("Lv2", "ui/lashDoneObj", false);
         StandIn.RegisterSceneObject("Lv2", "ui/blusherDoneObj", false);
         StandIn.RegisterSceneObject("Lv2", "ui/lipstickDoneObj", false);
-        // Lv6: the finish button is the top-right Done, hidden until the five parts are ticked; no part
-        // starts ticked; one item of each part's list.
-        StandIn.RegisterSceneLink("Lv6", "ui/AnchorTopRight/DoneObj/Done", "ui/buttonFinish");
-        StandIn.RegisterSceneObject("Lv6", "ui/AnchorTopRight/DoneObj/Done", false);
-        foreach (string part in new[] { "chartlit", "decoration", "shoelace", "shoes", "wheels" })
-            StandIn.RegisterSceneObject("Lv6", "ui/" + part + "DoneObj", false);
-        StandIn.RegisterSceneObject("Lv6", "ui/chartlitIcons/Item_2", true);
-        StandIn.RegisterSceneObject("Lv6", "ui/decorationIcons/Item_3", true);
-        StandIn.RegisterSceneObject("Lv6", "ui/shoelaceIcons/Item_4", true);
-        StandIn.RegisterSceneObject("Lv6", "ui/shoesIcons/Item_5", true);
-        StandIn.RegisterSceneObject("Lv6", "ui/wheelsIcons/Item_6", true);
         // Dress-up: each list holds the items Item_1..Item_12 (the _13 art is the default that a reset
         // puts back); the five category ticks and the finish button start hidden.
         foreach (string list in new[] { "clothIcons", "dressIcons", "shoesIcons", "earingIcons", "headIcons" })
@@ -163,6 +156,17 @@ public static class Program
         StandIn.RegisterSceneDisabled("Lv5", "ui/AnchorCenter/TraningGame/BlueObj/btn", typeof(Button));
         StandIn.RegisterSceneDisabled("Lv5", "ui/AnchorCenter/TraningGame/RedObj/RedBtn/btn1", typeof(Button));
         StandIn.RegisterSceneDisabled("Lv5", "ui/AnchorCenter/TraningGame/RedObj/RedBtn/btn2", typeof(Button));
+        // Lv6: the finish button is the top-right Done, hidden until the five parts are ticked; no part
+        // starts ticked; one item of each part's list.
+        StandIn.RegisterSceneLink("Lv6", "ui/AnchorTopRight/DoneObj/Done", "ui/buttonFinish");
+        StandIn.RegisterSceneObject("Lv6", "ui/AnchorTopRight/DoneObj/Done", false);
+        foreach (string part in new[] { "chartlit", "decoration", "shoelace", "shoes", "wheels" })
+            StandIn.RegisterSceneObject("Lv6", "ui/" + part + "DoneObj", false);
+        StandIn.RegisterSceneObject("Lv6", "ui/chartlitIcons/Item_2", true);
+        StandIn.RegisterSceneObject("Lv6", "ui/decorationIcons/Item_3", true);
+        StandIn.RegisterSceneObject("Lv6", "ui/shoelaceIcons/Item_4", true);
+        StandIn.RegisterSceneObject("Lv6", "ui/shoesIcons/Item_5", true);
+        StandIn.RegisterSceneObject("Lv6", "ui/wheelsIcons/Item_6", true);
     }
 
     static void Run(string line)
