@@ -669,7 +669,6 @@ public class Lv1View : CommonViewManager
 
                 targetTrans.localEulerAngles = Vector3.zero;
                 targetTrans.DOKill();
-                targetTrans.DOLocalMove(Vector3.zero, 1f);
                 targetTrans.Find("ps").GetComponent<ParticleSystem>().Stop();
                 SpriteRenderer _sr = targetTrans.GetComponent<SpriteRenderer>();
                 if (_sr != null)
