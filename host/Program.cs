@@ -55,6 +55,9 @@ public static class Program
         StandIn.RegisterScene("Map", Game.GetType("MapController"));
         for (int i = 1; i <= 7; i++) StandIn.RegisterScene("Lv" + i, Game.GetType("Lv" + i + "Controller"));
         StandIn.RegisterPrefab("IapPopUp", Game.GetType("IapPopUp"));
+        StandIn.RegisterPrefab("TakePhoto", Game.GetType("TakePhoto"));
+        // Each level's UI holds the camera and map buttons, which its CommUIButtonController serves.
+        for (int i = 1; i <= 7; i++) StandIn.RegisterSceneFact("Lv" + i, "ui", Game.GetType("CommUIButtonController"));
         StandIn.RegisterSceneFact("Map", "Lv1Obj", "lvArmList[0]");
         StandIn.RegisterSceneFact("Map", "Lv2Obj", "lvArmList[1]");
         StandIn.RegisterSceneFact("Map", "Lv3Obj", "lvArmList[2]");

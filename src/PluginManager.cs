@@ -4,7 +4,7 @@ using Plugins;
 using cross_platform_api_ext;
 
 /// <summary>
-/// The game's side of the native services: ads, billing, the alert dialog and the rating page.
+/// The game's side of the native services: ads, billing, sharing, the alert dialog and the rating page.
 /// It forwards requests to them and turns their callbacks into the game's events. Plain C#
 /// singleton, like GameManager.
 /// </summary>
@@ -70,6 +70,9 @@ public class PluginManager
         m_billing.RequestEnded += () => { if (OnEndIapEvent != null) OnEndIapEvent(); };
         m_billing.Purchased += iapId => { if (OnPurchaseSuccessEvent != null) OnPurchaseSuccessEvent(iapId); };
         m_billing.Restored += iapIds => { if (OnRestoreQuerySuccessEvent != null) OnRestoreQuerySuccessEvent(iapIds); };
+
+        sharePlugin.ImageSaved += saved => { Action handler = saved ? OnImageSaveSuccessed : OnImageSaveFailed; if (handler != null) handler(); };
+        sharePlugin.Shared += shared => { Action handler = shared ? OnShareDidSuccessed : OnShareDidFailed; if (handler != null) handler(); };
     }
 
     /// <summary>
@@ -121,8 +124,11 @@ public class PluginManager
         get { return GameManager.Instance.sharePlugin; }
     }
 
+    /// <summary>
+    /// Asks for access to the photo album; the answer goes to OnPermissionAction.
+    /// </summary>
     public void RequestPermission()
     {
-        // TODO
+        sharePlugin.RequestPermission((value, msg) => { if (OnPermissionAction != null) OnPermissionAction(value, msg); });
     }
 }

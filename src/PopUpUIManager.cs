@@ -1,8 +1,13 @@
 using System;
+using DG.Tweening;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
+/// <summary>
+/// Base of the full-screen popups that bring their own Canvas (TakePhoto). Buttons are wired while
+/// the popup is enabled.
+/// </summary>
 public class PopUpUIManager : MonoBehaviour
 {
     protected Transform _transform;
@@ -10,10 +15,16 @@ public class PopUpUIManager : MonoBehaviour
     protected Button CloseBtn;
     protected Image Mask;
     protected Transform PopUp;
+    private Action m_closeCallBack;
 
+    /// <summary>
+    /// Instantiates the Resources prefab at the root, not under the tagged Canvas, whose children
+    /// the photo hides. cb runs once the popup has closed.
+    /// </summary>
     public static void Show(string prefabName, Action cb = null)
     {
-        // TODO
+        PopUpUIManager popUp = Instantiate(Resources.Load<PopUpUIManager>(prefabName));
+        popUp.m_closeCallBack = cb;
     }
 
     protected virtual void Awake()
@@ -32,9 +43,27 @@ public class PopUpUIManager : MonoBehaviour
     {
     }
 
+    void OnEnable()
+    {
+        addListener();
+    }
+
+    void OnDisable()
+    {
+        removeListener();
+    }
+
     protected void Close()
     {
-        // TODO
+        AudioManager.Instance.PlaySoundEffect("UI/button_pop up close");
+        PopUp.DOScale(Vector3.zero, 0.3f).SetEase(Ease.InBack).OnComplete(() =>
+        {
+            Destroy(_gameObject);
+            if (m_closeCallBack != null)
+            {
+                m_closeCallBack();
+            }
+        });
     }
 
     protected void AddButtonClick(Button btn, UnityAction call)

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Persistent unlock state, kept in PlayerPrefs: the purchased products, the map scenes unlocked
@@ -18,6 +19,8 @@ public class UnlockManager
     private const string KEY_ALL_LEVEL = "CandyLv";
     private const string KEY_RATE_USED = "RateUsed";
     private const string KEY_SCENE_PREFIX = "UnlockScene_";
+    private const string KEY_ICON_PREFIX = "UnlockIcon_";
+    private const string KEY_ICON_LV_PREFIX = "UnlockIconLv_";
 
     private static UnlockManager m_instance;
     public static UnlockManager instance
@@ -86,20 +89,28 @@ public class UnlockManager
         Save(KEY_SCENE_PREFIX + sceneId);
     }
 
+    /// <summary>
+    /// A tool icon is open once unlocked by itself (by its id), when the level it is in ("lv2" for
+    /// scene Lv2) had its icons unlocked, or when all content or the full version were bought.
+    /// </summary>
     public bool GetSideIconUnlockStatus(ToolIconButton icon)
     {
-        // TODO
-        return false;
+        string lv = SceneManager.GetActiveScene().name.ToLower();
+        return PlayerPrefs.GetInt(KEY_ICON_PREFIX + icon.id, 0) == 1 || PlayerPrefs.GetInt(KEY_ICON_LV_PREFIX + lv, 0) == 1
+            || GetUnlockAllContent() || GetUnlockFullVersion();
     }
 
     public void SaveSideIconUnlock(ToolIconButton icon)
     {
-        // TODO
+        Save(KEY_ICON_PREFIX + icon.id);
     }
 
+    /// <summary>
+    /// Unlocks every tool icon of a level ("lv2".."lv6") once its scene lock is passed.
+    /// </summary>
     public void SaveSideIconUnlockByLv(string lv)
     {
-        // TODO
+        Save(KEY_ICON_LV_PREFIX + lv);
     }
 
     private void Save(string key)

@@ -19,6 +19,7 @@ namespace UnityEngine
         static readonly List<KeyValuePair<Object, float>> s_destroyQueue = new List<KeyValuePair<Object, float>>();
         static readonly Dictionary<string, Type> s_scenes = new Dictionary<string, Type>();
         static readonly List<string[]> s_sceneFacts = new List<string[]>();
+        static readonly List<KeyValuePair<string[], Type>> s_sceneComponents = new List<KeyValuePair<string[], Type>>();
         static readonly Dictionary<string, Type> s_prefabs = new Dictionary<string, Type>();
         static readonly HashSet<string> s_logOnce = new HashSet<string>();
         static string s_pendingScene;
@@ -72,6 +73,13 @@ namespace UnityEngine
         /// hierarchy names <paramref name="child"/>.</summary>
         public static void RegisterSceneFact(string scene, string path, string child) { s_sceneFacts.Add(new[] { scene, path, child }); }
 
+        /// <summary>A fact of a scene that no blank-scene rule gives: in scene <paramref name="scene"/>, the
+        /// object at <paramref name="path"/> (made under the scene root) holds a component of the given type.</summary>
+        public static void RegisterSceneFact(string scene, string path, Type component)
+        {
+            s_sceneComponents.Add(new KeyValuePair<string[], Type>(new[] { scene, path }, component));
+        }
+
         /// <summary>A prefab that Resources.Load gives holding a component of the given type.</summary>
         public static void RegisterPrefab(string name, Type componentType) { s_prefabs[name] = componentType; }
 
@@ -107,6 +115,8 @@ namespace UnityEngine
                     child.localPosition = Vector3.zero;
                 }
             }
+            foreach (var fact in s_sceneComponents.Where(f => f.Key[0] == name))
+                sceneRoot.transform.Find(fact.Key[1]).gameObject.AddComponent(fact.Value);
         }
 
         // ---- hierarchy ----
