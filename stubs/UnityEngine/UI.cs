@@ -93,7 +93,8 @@ namespace UnityEngine.UI
         public virtual Color color { get; set; } = Color.white;
         public virtual Material material { get; set; }
         public virtual bool raycastTarget { get; set; } = true;
-        public RectTransform rectTransform { get { return transform as RectTransform; } }
+        /// <summary>A Graphic's object always has a RectTransform, as in Unity (made when first asked for).</summary>
+        public RectTransform rectTransform { get { return (RectTransform)gameObject.AddComponent(typeof(RectTransform)); } }
     }
 
     public abstract class MaskableGraphic : Graphic { }

@@ -1,0 +1,148 @@
+using System;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+public class CommonLevelTests
+{
+    /// <summary>A start in the given level, loaded from the scene table on the given saved state.</summary>
+    static GameRun Level(string scene, params (string, object)[] saved)
+    {
+        GameRun run = new GameRun().Saved(saved).Start();
+        run.Static("UnityEngine.StandIn", "LoadSceneNow", scene);
+        return run.Do("wait 3");
+    }
+
+    static object Billing(GameRun run) { return run.Engine("Plugins.BillingPlugin").GetField("Instance").GetValue(null); }
+
+    static bool CanDrag(GameRun run) { return (bool)GameRun.Get(run.Static("GameManager", "get_Instance"), "canDrag"); }
+
+    /// <summary>How many active objects have that name (GameRun.Find would make a missing one).</summary>
+    static int Count(GameRun run, string name)
+    {
+        var all = (System.Collections.IEnumerable)run.Static("UnityEngine.StandIn", "AllObjects");
+        return all.Cast<object>().Count(g => (bool)GameRun.Get(g, "activeInHierarchy") && (string)GameRun.Get(g, "name") == name);
+    }
+
+    static void Set(object target, string field, object value) { target.GetType().GetField(field).SetValue(target, value); }
+
+    /// <summary>Adds a component of the game or the engine, by type name, to a live object.</summary>
+    static object Add(GameRun run, object go, string type)
+    {
+        return go.GetType().GetMethod("AddComponent", new[] { typeof(Type) }).Invoke(go, new object[] { run.Engine(type) });
+    }
+
+    static object Transform(object o) { return GameRun.Get(o, "transform"); }
+
+    [Fact]
+    public void LeavingALevelAsksFirstAndYesGoesToTheMap()
+    {
+        GameRun run = Level("Lv1", ("story", 1));
+        var heard = run.Listen("EVENT_POPUP", "EVENT_OPENYES", "CAMERA_START", "MAP_WINDOW_OPEN", "EVENT_CLOSEYES", "MAP_WINDOW_CLOSE");
+        run.Do("call CommUIButtonController.OnClickMapButton", "wait 2");
+        Assert.Equal(new[] { "EVENT_OPENYES", "EVENT_POPUP", "CAMERA_START", "EVENT_POPUP", "MAP_WINDOW_OPEN" }, heard);
+        object popUp = run.Component("BackMapAlertPop(Clone)", "BackMapAlertPopController");
+        Assert.True((bool)GameRun.Get(GameRun.Get(popUp, "Word1"), "activeSelf"));
+        Assert.False((bool)GameRun.Get(GameRun.Get(popUp, "Word2"), "activeSelf"));
+        Assert.False(CanDrag(run));
+
+        run.Do("call BackMapAlertPopController.OnClickNO", "wait 1");
+        Assert.Equal(new[] { "EVENT_CLOSEYES", "MAP_WINDOW_CLOSE" }, heard.Skip(5));
+        Assert.True(CanDrag(run));
+        Assert.Equal(0, Count(run, "BackMapAlertPop(Clone)"));
+        Assert.Null(run.Pref("candyAd"));
+
+        run.Do("call CommUIButtonController.OnClickMapButton", "wait 2", "call BackMapAlertPopController.OnClickYES", "wait 1");
+        Assert.Equal("1", run.Pref("candyAd"));
+        run.Do("wait 3");
+        Assert.Contains("scene loaded: Map", run.Record);
+        Assert.Contains("log: module entered: dailycare1.0_map", run.Record);
+    }
+
+    [Fact]
+    public void APhotoIsSavedToAFileAndHandedToSaveAndShare()
+    {
+        GameRun run = Level("Lv1");
+        run.Do("call CommUIButtonController.OnClickCameraButton", "wait 3");
+        byte[] photo = File.ReadAllBytes(Path.Combine(run.Folder, "persistent", "screenshot.png"));
+        Assert.Equal(new byte[] { 0xFF, 0xD8 }, photo.Take(2));
+        Assert.Equal(1, Count(run, "TakePhoto(Clone)"));
+
+        run.Do("click Save", "click Share", "click Contact");
+        Assert.Equal(new[] { "share: album permission granted",
+            "share: save to album \"Gymnastic Superstar Girl\", " + photo.Length + " bytes: no album, not saved" }, run.After("click Save"));
+        string path = Path.Combine(run.Folder, "persistent", "screenshot.png");
+        Assert.Equal("share: to facebook, \"To be the gymnastic superstar right now\", " + path + ": not available, not shared",
+            run.After("click Share").Single());
+        Assert.EndsWith(path + ": not available, not shared", run.After("click Contact").Single());
+
+        run.Do("click Close", "wait 1");
+        Assert.Equal(0, Count(run, "TakePhoto(Clone)"));
+    }
+
+    [Fact]
+    public void ALockedSceneWaitsForAPurchaseNotForAMissingVideo()
+    {
+        GameRun run = Level("Lv2");
+        Assert.Equal(1, Count(run, "SceneLocked(Clone)"));
+        Assert.Equal(1, Count(run, "MiniIapPopup(Clone)"));
+        run.Do("call IapPopUp.OnClickVideo", "wait 2");
+        Assert.Equal(1, Count(run, "SceneLocked(Clone)"));
+        Assert.Null(run.Pref("UnlockScene_lv2"));
+        Assert.Null(run.Pref("UnlockIconLv_lv2"));
+
+        GameRunExtensions.Call(Billing(run), "MarkOwned", "all_level");
+        run.Do("wait 2");
+        Assert.Contains("audio play: UI/congratulations", run.Record);
+        Assert.Equal(0, Count(run, "SceneLocked(Clone)"));
+        Assert.Equal("1", run.Pref("UnlockIconLv_lv2"));
+        Assert.Equal(0, Count(run, "hideObj1"));
+    }
+
+    [Fact]
+    public void ALockedIconOpensItsOfferAndOnlyContentBoughtUnlocksIt()
+    {
+        GameRun run = Level("Lv1");
+        foreach (string lockType in new[] { "Video", "Iap", "FullScreen" })
+        {
+            object go = Activator.CreateInstance(run.Engine("UnityEngine.GameObject"), lockType + "Icon");
+            object parent = Transform(run.Find("hicons"));
+            parent.GetType().GetMethod("SetParent", new[] { parent.GetType() }).Invoke(Transform(go), new[] { parent });
+            Add(run, go, "UnityEngine.UI.Toggle");
+            object icon = Add(run, go, "ToolIconButton");
+            Set(icon, "id", lockType + "Icon");
+            Set(icon, "lockType", Enum.Parse(run.Engine("ToolIconButton+LockType"), lockType));
+            Set(icon, "isGoodMusic", true);
+        }
+        run.Do("wait 1", "click VideoIcon", "wait 2", "call IapPopUp.OnClickVideo", "wait 2");
+        Assert.Equal(3, Count(run, "lockImg"));
+        Assert.False((bool)GameRun.Get(run.Component("VideoIcon", "UnityEngine.UI.Toggle"), "isOn"));
+        run.Do("call IapPopUp.OnClickClose", "wait 2", "click FullScreenIcon", "wait 2", "click IapIcon", "wait 2");
+        Assert.Equal(3, Count(run, "lockImg"));
+        Assert.Equal(1, Count(run, "IapPopUp(Clone)"));
+        Assert.Null(run.Pref("UnlockIcon_VideoIcon"));
+
+        GameRunExtensions.Call(Billing(run), "MarkOwned", "all_content");
+        run.Do("wait 1", "click VideoIcon");
+        Assert.Equal(0, Count(run, "lockImg"));
+        Assert.Equal("audio play: Tools/item_selection_1", run.After("click VideoIcon").First());
+        Assert.True((bool)GameRun.Get(run.Component("VideoIcon", "UnityEngine.UI.Toggle"), "isOn"));
+        Assert.Equal("1", run.Pref("UnlockIcon_VideoIcon"));
+    }
+
+    [Fact]
+    public void AFinishedLevelGivesItsSkillExperienceAndLevelsUpAt100()
+    {
+        GameRun run = Level("Lv1", ("FloorLv", 3), ("FloorExe", 95));
+        var heard = run.Listen("LV_FINISH");
+        run.Do("call Lv1Ui.OnClickFinish", "wait 3");
+        Assert.Contains("audio play: UI/clock", run.Record);
+        Assert.Equal("4", run.Pref("FloorLv"));
+        Assert.InRange(int.Parse(run.Pref("FloorExe")), 5, 44);
+        Assert.Null(run.Pref("StyleLv"));
+        Assert.Empty(heard);
+        run.Do("call RoleJfController.OnClickClose", "wait 1");
+        Assert.Equal(new[] { "LV_FINISH" }, heard);
+        Assert.Equal(0, Count(run, "RoleJf(Clone)"));
+    }
+}
