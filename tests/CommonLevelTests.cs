@@ -145,4 +145,96 @@ public class CommonLevelTests
         Assert.Equal(new[] { "LV_FINISH" }, heard);
         Assert.Equal(0, Count(run, "RoleJf(Clone)"));
     }
+
+    [Fact]
+    public void AConfirmPopupReportsYesOrNoToItsCaller()
+    {
+        GameRun run = Level("Lv1");
+        var answers = new System.Collections.Generic.List<bool>();
+        var heard = run.Listen("EVENT_POPUP");
+        foreach (string click in new[] { "OnClickYES", "OnClickNO" })
+        {
+            object popUp = run.Static("ConfirmPopUpController", "CreateAlert");
+            GameRunExtensions.Call(popUp, "Show", "Another round?", (Action<bool>)answers.Add);
+            run.Do("wait 1", "call ConfirmPopUpController." + click, "wait 1");
+        }
+        Assert.Equal(new[] { true, false }, answers);
+        Assert.Equal(2, heard.Count);
+        Assert.Equal(0, Count(run, "ConfirmPopUp(Clone)"));
+    }
+
+    [Fact]
+    public void ListArrowsScrollTheSecondPanelOneStepWithinItsEnds()
+    {
+        GameRun run = Level("Lv2", ("CandyLv", 1));
+        object list = NewWith(run, "UnityEngine.UI.ScrollRect");
+        foreach (string arrow in new[] { "UpArrow", "DownArrow" })
+        {
+            object button = Add(run, run.Find(arrow), "ScrollButtonController");
+            Set(button, "scrollRect", list);
+            Set(button, "direction", Enum.Parse(run.Engine("ScrollButtonController+Direction"), arrow == "UpArrow" ? "UpBtn" : "DownBtn"));
+            Set(button, "disY", 0.25f);
+        }
+        run.Do("wait 0.1", "click UpArrow", "wait 0.5");
+        Assert.Equal("audio play: UI/button_common", run.After("click UpArrow").Single());
+        Assert.Equal(0f, (float)GameRun.Get(list, "verticalNormalizedPosition"));
+        run.Do("click DownArrow", "wait 0.5", "click DownArrow", "wait 0.5", "click UpArrow", "wait 0.5");
+        Assert.Equal(0.25f, (float)GameRun.Get(list, "verticalNormalizedPosition"), 3);
+    }
+
+    /// <summary>A component that scene objects carry and no code adds, on a new object of its own.</summary>
+    static object NewWith(GameRun run, string component)
+    {
+        object go = Activator.CreateInstance(run.Engine("UnityEngine.GameObject"), component);
+        return Add(run, go, component);
+    }
+
+    static object Vector(GameRun run, float x, float y) { return Activator.CreateInstance(run.Engine("UnityEngine.Vector3"), x, y); }
+
+    [Fact]
+    public void ADraggedToolIsHeldOnItsTrack()
+    {
+        GameRun run = Level("Lv1");
+        object drag = NewWith(run, "SpriteDrag");
+        object line = Add(run, GameRun.Get(drag, "gameObject"), "SpriteDragLine");
+        object target = Transform(drag);
+        Set(drag, "dragTarget", target);
+        object start = Transform(NewWith(run, "UnityEngine.BoxCollider2D")), end = Transform(NewWith(run, "UnityEngine.BoxCollider2D"));
+        GameRunExtensions.Call(start, "set_position", Vector(run, 0, 0));
+        GameRunExtensions.Call(end, "set_position", Vector(run, 2, 4));
+        Set(line, "dragStartPos", start);
+        Set(line, "dragEndPos", end);
+        run.Do("wait 0.1");
+        var dragged = (Delegate)drag.GetType().GetField("OnDragAction", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(drag);
+        foreach (var (x, y, expected) in new[] { (3f, 1f, "(0.5, 1.0, 0.0)"), (5f, 9f, "(2.0, 4.0, 0.0)") })
+        {
+            GameRunExtensions.Call(target, "set_position", Vector(run, x, y));
+            dragged.DynamicInvoke(drag);
+            Assert.Equal(expected, GameRun.Get(target, "position").ToString());
+        }
+    }
+
+    [Fact]
+    public void AnAnimationPlaysTheClipWhoseIndexItLandsOn()
+    {
+        GameRun run = Level("Lv1");
+        object audios = NewWith(run, "AnimationAudios");
+        Type clipType = run.Engine("UnityEngine.AudioClip");
+        Array clips = Array.CreateInstance(clipType, 2);
+        for (int i = 0; i < 2; i++)
+        {
+            object clip = Activator.CreateInstance(clipType, true);
+            clipType.GetProperty("name").SetValue(clip, "clip" + i);
+            clips.SetValue(clip, i);
+        }
+        Set(audios, "clips", clips);
+        run.Do("wait 0.1");
+        foreach (float index in new[] { 1f, 0.5f, 0f, -1f })
+        {
+            Set(audios, "playIndex", index);
+            run.Do("wait 0.2");
+        }
+        Assert.Equal(new[] { "audio play: clip1", "audio play: clip0", "audio stop: clip0" },
+            run.Record.Where(l => l.StartsWith("audio") && l.Contains("clip")));
+    }
 }
