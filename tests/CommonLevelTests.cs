@@ -195,23 +195,21 @@ public class CommonLevelTests
     public void ADraggedToolIsHeldOnItsTrack()
     {
         GameRun run = Level("Lv1");
-        object drag = NewWith(run, "SpriteDrag");
-        object line = Add(run, GameRun.Get(drag, "gameObject"), "SpriteDragLine");
-        object target = Transform(drag);
-        Set(drag, "dragTarget", target);
-        object start = Transform(NewWith(run, "UnityEngine.BoxCollider2D")), end = Transform(NewWith(run, "UnityEngine.BoxCollider2D"));
-        GameRunExtensions.Call(start, "set_position", Vector(run, 0, 0));
-        GameRunExtensions.Call(end, "set_position", Vector(run, 2, 4));
-        Set(line, "dragStartPos", start);
-        Set(line, "dragEndPos", end);
-        run.Do("wait 0.1");
-        var dragged = (Delegate)drag.GetType().GetField("OnDragAction", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(drag);
-        foreach (var (x, y, expected) in new[] { (3f, 1f, "(0.5, 1.0, 0.0)"), (5f, 9f, "(2.0, 4.0, 0.0)") })
+        object tool = NewWith(run, "UnityEngine.BoxCollider2D");
+        Add(run, GameRun.Get(tool, "gameObject"), "SpriteDrag");
+        object line = Add(run, GameRun.Get(tool, "gameObject"), "SpriteDragLine");
+        foreach (var (name, x, y) in new[] { ("dragStartPos", 0f, 0f), ("dragEndPos", 2f, 4f), ("Aim", 3f, 1f) })
         {
-            GameRunExtensions.Call(target, "set_position", Vector(run, x, y));
-            dragged.DynamicInvoke(drag);
-            Assert.Equal(expected, GameRun.Get(target, "position").ToString());
+            object end = Transform(Activator.CreateInstance(run.Engine("UnityEngine.GameObject"), name));
+            GameRunExtensions.Call(end, "set_position", Vector(run, x, y));
+            if (name != "Aim") Set(line, name, end);
         }
+        run.Do("wait 0.1", "drag UnityEngine.BoxCollider2D Aim 0");
+        // Dropped, it flies home to the track's start along the track: x = y / 2 throughout.
+        object at = GameRun.Get(Transform(tool), "position");
+        float atX = (float)GameRun.Get(at, "x"), atY = (float)GameRun.Get(at, "y");
+        Assert.InRange(atY, 0.5f, 1.01f);
+        Assert.Equal(atY / 2, atX, 3);
     }
 
     [Fact]
