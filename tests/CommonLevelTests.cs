@@ -143,6 +143,7 @@ public class CommonLevelTests
         Assert.Empty(heard);
         run.Do("call RoleJfController.OnClickClose", "wait 1");
         Assert.Equal(new[] { "LV_FINISH" }, heard);
+        Assert.Contains("audio play: Tools/particle", run.After("wait 1"));
         Assert.Equal(0, Count(run, "RoleJf(Clone)"));
     }
 
