@@ -37,7 +37,7 @@ public class CommonLevelTests
     [Fact]
     public void LeavingALevelAsksFirstAndYesGoesToTheMap()
     {
-        GameRun run = Level("Lv1", ("story", 1));
+        GameRun run = Level("Lv1");
         var heard = run.Listen("EVENT_POPUP", "EVENT_OPENYES", "CAMERA_START", "MAP_WINDOW_OPEN", "EVENT_CLOSEYES", "MAP_WINDOW_CLOSE");
         run.Do("call CommUIButtonController.OnClickMapButton", "wait 2");
         Assert.Equal(new[] { "EVENT_OPENYES", "EVENT_POPUP", "CAMERA_START", "EVENT_POPUP", "MAP_WINDOW_OPEN" }, heard);
@@ -97,6 +97,7 @@ public class CommonLevelTests
         Assert.Equal(0, Count(run, "SceneLocked(Clone)"));
         Assert.Equal("1", run.Pref("UnlockIconLv_lv2"));
         Assert.Equal(0, Count(run, "hideObj1"));
+        Assert.Contains(run.After("wait 2"), l => l.StartsWith("audio play: VO/3 - guide/"));
     }
 
     [Fact]
