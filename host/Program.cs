@@ -58,6 +58,8 @@ public static class Program
         StandIn.RegisterPrefab("TakePhoto", Game.GetType("TakePhoto"));
         // Each level's UI holds the camera and map buttons, which its CommUIButtonController serves.
         for (int i = 1; i <= 7; i++) StandIn.RegisterSceneComponent("Lv" + i, "ui", Game.GetType("CommUIButtonController"));
+        // The finish button waits hidden until the level shows it (Lv3, Lv4 and Lv6 say so below).
+        foreach (string lv in new[] { "Lv1", "Lv2", "Lv5", "Lv7" }) StandIn.RegisterSceneObject(lv, "ui/buttonFinish", false);
         StandIn.RegisterSceneFact("Map", "Lv1Obj", "lvArmList[0]");
         StandIn.RegisterSceneFact("Map", "Lv2Obj", "lvArmList[1]");
         StandIn.RegisterSceneFact("Map", "Lv3Obj", "lvArmList[2]");
