@@ -58,8 +58,12 @@ public static class Program
         StandIn.RegisterPrefab("TakePhoto", Game.GetType("TakePhoto"));
         // Each level's UI holds the camera and map buttons, which its CommUIButtonController serves.
         for (int i = 1; i <= 7; i++) StandIn.RegisterSceneComponent("Lv" + i, "ui", Game.GetType("CommUIButtonController"));
-        // The finish button waits hidden until the level shows it (Lv3, Lv4 and Lv6 say so below).
-        foreach (string lv in new[] { "Lv1", "Lv2", "Lv5", "Lv7" }) StandIn.RegisterSceneObject(lv, "ui/buttonFinish", false);
+        // Each level's finish button is the top-right Done, hidden until the level shows it.
+        for (int i = 1; i <= 7; i++)
+        {
+            StandIn.RegisterSceneLink("Lv" + i, "ui/AnchorTopRight/DoneObj/Done", "ui/buttonFinish");
+            StandIn.RegisterSceneObject("Lv" + i, "ui/AnchorTopRight/DoneObj/Done", false);
+        }
         StandIn.RegisterSceneFact("Map", "Lv1Obj", "lvArmList[0]");
         StandIn.RegisterSceneFact("Map", "Lv2Obj", "lvArmList[1]");
         StandIn.RegisterSceneFact("Map", "Lv3Obj", "lvArmList[2]");
@@ -117,7 +121,6 @@ public static class Program
         StandIn.RegisterSceneDisabled("Lv4", "view/PzObj/pz3Tool/HaircurlerTool/Haircurler2Spr", typeof(BoxCollider2D));
         StandIn.RegisterSceneDisabled("Lv4", "view/PzObj/pz3Tool/HaircurlerTool/Haircurler3Spr", typeof(BoxCollider2D));
         StandIn.RegisterSceneDisabled("Lv4", "view/PzObj/pz3Tool/HaircurlerTool/Haircurler4Spr", typeof(BoxCollider2D));
-        StandIn.RegisterSceneObject("Lv4", "ui/buttonFinish", false);
         StandIn.RegisterSceneObject("Lv4", "ui/hicons/Item_3", true);
         StandIn.RegisterSceneObject("Lv4", "ui/hcicons/Item_2", true);
         StandIn.RegisterSceneObject("Lv4", "ui/ticons/Item_4", true);
@@ -147,10 +150,10 @@ public static class Program
         StandIn.RegisterSceneObject("Lv2", "ui/blusherDoneObj", false);
         StandIn.RegisterSceneObject("Lv2", "ui/lipstickDoneObj", false);
         // Dress-up: each list holds the items Item_1..Item_12 (the _13 art is the default that a reset
-        // puts back); the five category ticks and the finish button start hidden.
+        // puts back); the five category ticks start hidden.
         foreach (string list in new[] { "clothIcons", "dressIcons", "shoesIcons", "earingIcons", "headIcons" })
             for (int i = 1; i <= 12; i++) StandIn.RegisterSceneObject("Lv3", "ui/" + list + "/Item_" + i, true);
-        foreach (string tick in new[] { "clothDoneObj", "dressDoneObj", "shoesDoneObj", "earingDoneObj", "headDoneObj", "buttonFinish" })
+        foreach (string tick in new[] { "clothDoneObj", "dressDoneObj", "shoesDoneObj", "earingDoneObj", "headDoneObj" })
             StandIn.RegisterSceneObject("Lv3", "ui/" + tick, false);
         // Lv5's target fields are the targets that Lv5Ui finds by path; the scene saved their buttons
         // disabled (a target is armed by enabling its button).
@@ -161,10 +164,7 @@ public static class Program
         StandIn.RegisterSceneDisabled("Lv5", "ui/AnchorCenter/TraningGame/BlueObj/btn", typeof(Button));
         StandIn.RegisterSceneDisabled("Lv5", "ui/AnchorCenter/TraningGame/RedObj/RedBtn/btn1", typeof(Button));
         StandIn.RegisterSceneDisabled("Lv5", "ui/AnchorCenter/TraningGame/RedObj/RedBtn/btn2", typeof(Button));
-        // Lv6: the finish button is the top-right Done, hidden until the five parts are ticked; no part
-        // starts ticked; one item of each part's list.
-        StandIn.RegisterSceneLink("Lv6", "ui/AnchorTopRight/DoneObj/Done", "ui/buttonFinish");
-        StandIn.RegisterSceneObject("Lv6", "ui/AnchorTopRight/DoneObj/Done", false);
+        // Lv6: no part starts ticked; one item of each part's list.
         foreach (string part in new[] { "chartlit", "decoration", "shoelace", "shoes", "wheels" })
             StandIn.RegisterSceneObject("Lv6", "ui/" + part + "DoneObj", false);
         StandIn.RegisterSceneObject("Lv6", "ui/chartlitIcons/Item_2", true);

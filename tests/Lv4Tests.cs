@@ -45,7 +45,7 @@ public class Lv4Tests
             "tap HairDyeSpr", "wait 2", "call Lv4View.OnHairDyeClick Item_4", "call Lv4Ui.BackFirSelectByHairUp", "wait 3");
         Assert.Equal(17f, Float(GameRun.Get(View(run), "hairOtherMt"), "_Hue"));
         Assert.Equal(215f, Float(GameRun.Get(View(run), "hairColorMt"), "_Hue"));
-        Assert.True((bool)GameRun.Get(run.Find("buttonFinish"), "activeSelf"));
+        Assert.True((bool)GameRun.Get(run.Find("Done"), "activeSelf"));
         run.Do("call Lv4Ui.OnClickFinish", "wait 3", "call RoleJfController.OnClickClose", "wait 2");
         Assert.Equal("5", run.Pref("OpenLv"));
         Assert.NotNull(run.Pref("StyleExe"));
