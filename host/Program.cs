@@ -82,7 +82,7 @@ public static class Program
         StandIn.RegisterSceneObject("Lv1", "view/PzObj/pz2Tool/CreamTool/RightSpr", false);
         // The salon's inspector lists and fields are the trays' tools, ticks and strands that Lv4View
         // and Lv4Ui also find by path; the shampoo lathers; the curlers after the first are saved
-        // unpickable; the ticks and the finish button start hidden; one item of each style list.
+        // unpickable; the ticks start hidden; one item of each style list.
         StandIn.RegisterSceneLink("Lv4", "view/PzObj", "view/pzTrans");
         StandIn.RegisterSceneLink("Lv4", "view/WoodTool/ToolObj", "view/toolsTrans");
         StandIn.RegisterSceneLink("Lv4", "view/PzObj/pz1Tool/ShampooTool/ShampooSpr", "view/useToolsTransList[0]");
