@@ -164,6 +164,8 @@ public static class Program
         StandIn.RegisterSceneDisabled("Lv5", "ui/AnchorCenter/TraningGame/BlueObj/btn", typeof(Button));
         StandIn.RegisterSceneDisabled("Lv5", "ui/AnchorCenter/TraningGame/RedObj/RedBtn/btn1", typeof(Button));
         StandIn.RegisterSceneDisabled("Lv5", "ui/AnchorCenter/TraningGame/RedObj/RedBtn/btn2", typeof(Button));
+        // The competition's editor has an icon for each of its twelve moves.
+        StandIn.RegisterSceneListSize("Lv7", "ui", "skillIconsList", 12);
         // Lv6: no part starts ticked; one item of each part's list.
         foreach (string part in new[] { "chartlit", "decoration", "shoelace", "shoes", "wheels" })
             StandIn.RegisterSceneObject("Lv6", "ui/" + part + "DoneObj", false);

@@ -89,6 +89,10 @@ namespace UnityEngine
         /// is saved disabled.</summary>
         public static void RegisterSceneDisabled(string scene, string path, Type type) { s_sceneFacts.Add(new[] { scene, path, type.AssemblyQualifiedName, "disabled" }); }
 
+        /// <summary>A fact of a scene: the serialized list <paramref name="field"/> of the object at
+        /// <paramref name="path"/> holds <paramref name="count"/> blank entries, not rule 4's ten.</summary>
+        public static void RegisterSceneListSize(string scene, string path, string field, int count) { s_sceneFacts.Add(new[] { scene, path, field, "size", count.ToString() }); }
+
         /// <summary>A prefab that Resources.Load gives holding a component of the given type.</summary>
         public static void RegisterPrefab(string name, Type componentType) { s_prefabs[name] = componentType; }
 
@@ -121,6 +125,7 @@ namespace UnityEngine
                 {
                     if (fact[3] == "link") Link(sceneRoot.transform.Find(fact[2]).gameObject, holder);
                     else if (fact[3] == "component") holder.gameObject.AddComponent(Type.GetType(fact[2]));
+                    else if (fact[3] == "size") GrowList(holder.gameObject, fact[2], int.Parse(fact[4]));
                     else if (fact[3] == "disabled") ((Behaviour)holder.GetComponent(Type.GetType(fact[2]))).enabled = false;
                     else holder.gameObject.SetActive(fact[2] == "shown");
                     continue;
@@ -150,6 +155,18 @@ namespace UnityEngine
                     else if (Refers(v, from)) f.SetValue(c, LinkTarget(v, to));
                 }
             DestroyNow(from);
+        }
+
+        static void GrowList(GameObject go, string field, int count)
+        {
+            foreach (Component c in go.m_components.ToList())
+            {
+                FieldInfo f = GameFields(c.GetType()).FirstOrDefault(x => x.Name == field);
+                if (f == null) continue;
+                IList list = (IList)f.GetValue(c);
+                for (int i = list.Count; i < count; i++)
+                    list.Add(BlankFor(f.FieldType.GetGenericArguments()[0], field + "[" + i + "]", go, 1));
+            }
         }
 
         static bool Refers(object v, GameObject go)
