@@ -70,9 +70,9 @@ public class Lv7Tests
     public void TheEditorFillsSixSlotsAndThenPlaysThePreview()
     {
         GameRun run = Lv7(("SJ", 0));
-        run.Do("call Lv7View.OnGuidClick", "wait 4.5", "call Lv7View.EditorAnimation Animator_3", "wait 2");
-        Assert.Equal("action3", Moves(run)[0]);
-        Assert.Same(((System.Collections.IList)GameRun.Get(run.Component("ui", "Lv7Ui"), "skillIconsList"))[2], Sprite(run, "skillIcon1"));
+        run.Do("call Lv7View.OnGuidClick", "wait 4.5", "call Lv7View.EditorAnimation Animator_12", "wait 2");
+        Assert.Equal("action12", Moves(run)[0]);
+        Assert.Same(((System.Collections.IList)GameRun.Get(run.Component("ui", "Lv7Ui"), "skillIconsList"))[11], Sprite(run, "skillIcon1"));
         run.Do("call Lv7View.SubEditorANimation AnimatorIcon_0");
         Assert.Equal("xxx", Moves(run)[0]);
         Assert.Same(GameRun.Get(run.Component("view", "Lv7View"), "oldSr"), Sprite(run, "AnimatorIcon_0"));
