@@ -168,7 +168,7 @@ public class CommonLevelTests
     [Fact]
     public void ListArrowsScrollTheSecondPanelOneStepWithinItsEnds()
     {
-        GameRun run = Level("Lv2", ("CandyLv", 1));
+        GameRun run = Level("Lv1");
         object list = NewWith(run, "UnityEngine.UI.ScrollRect");
         foreach (string arrow in new[] { "UpArrow", "DownArrow" })
         {
