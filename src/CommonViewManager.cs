@@ -213,14 +213,17 @@ public class CommonViewManager : MonoBehaviour
     protected void UnLockTools(List<Transform> tools)
     {
         foreach (Transform tool in tools)
-        {
-            SpriteDrag drag = tool.GetComponent<SpriteDrag>();
-            if (drag != null)
-                drag.enabled = true;
-            BoxCollider2D bc2d = tool.GetComponent<BoxCollider2D>();
-            if (bc2d != null)
-                bc2d.enabled = true;
-        }
+            SetDraggable(tool, true);
+    }
+
+    private static void SetDraggable(Transform tool, bool on)
+    {
+        SpriteDrag drag = tool.GetComponent<SpriteDrag>();
+        if (drag != null)
+            drag.enabled = on;
+        BoxCollider2D bc2d = tool.GetComponent<BoxCollider2D>();
+        if (bc2d != null)
+            bc2d.enabled = on;
     }
 
     /// <summary>
@@ -228,12 +231,7 @@ public class CommonViewManager : MonoBehaviour
     /// </summary>
     protected void LockToolsOnlyOne(Transform tool)
     {
-        SpriteDrag drag = tool.GetComponent<SpriteDrag>();
-        if (drag != null)
-            drag.enabled = false;
-        BoxCollider2D bc2d = tool.GetComponent<BoxCollider2D>();
-        if (bc2d != null)
-            bc2d.enabled = false;
+        SetDraggable(tool, false);
         foreach (SpriteRenderer sr in tool.parent.GetComponentsInChildren<SpriteRenderer>())
             sr.color = new Color(LOCK_GREY, LOCK_GREY, LOCK_GREY, sr.color.a);
     }
