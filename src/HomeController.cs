@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Root of the HomePage scene: Init preloads the view and the UI, and the view's intro starts once
-/// the loading screen is gone.
+/// Root of the HomePage scene: Init preloads the view and the UI, and the home music and the view's
+/// intro start once the loading screen is gone.
 /// </summary>
 public class HomeController : GamePageManager
 {
@@ -24,6 +24,8 @@ public class HomeController : GamePageManager
 
 	protected override void OnLoadingRemoved()
 	{
+		AudioManager.Instance.StopAll();
+		AudioManager.Instance.PlayBgMusic("BGM/1 - home, story");
 		view.StartUp();
 	}
 }

@@ -63,4 +63,15 @@ public class HomeTests
         Assert.DoesNotContain("audio play: UI/button_play", run.Record);
         Assert.Single(run.Record, l => l.StartsWith("scene"));
     }
+
+    [Fact]
+    public void TheHomeMusicPlaysAtTheStartAndAfterALevelLeftForHome()
+    {
+        GameRun run = GameRun.New();
+        Assert.Contains("audio play: BGM/1 - home, story (loop)", run.Record);
+        run.Static("UnityEngine.StandIn", "LoadSceneNow", "Lv1");
+        run.Do("wait 3", "call CommUIButtonController.OnClickHomeButton", "wait 2", "call BackMapAlertPopController.OnClickYES", "wait 4");
+        Assert.Equal(new[] { "scene loaded: HomePage", "audio stop: BGM/3 - spa,makeup,hair", "audio play: BGM/1 - home, story (loop)" },
+            run.After("wait 4").Where(l => l.StartsWith("scene") || l.Contains("BGM/")));
+    }
 }
