@@ -81,8 +81,9 @@ public static class Program
         StandIn.RegisterSceneObject("Lv1", "view/PzObj/pz2Tool/ApnTool/RightSpr", false);
         StandIn.RegisterSceneObject("Lv1", "view/PzObj/pz2Tool/CreamTool/RightSpr", false);
         // The salon's inspector lists and fields are the trays' tools, ticks and strands that Lv4View
-        // and Lv4Ui also find by path; the shampoo lathers; the curlers after the first are saved
-        // unpickable; the ticks start hidden; one item of each style list.
+        // and Lv4Ui also find by path; the four strands; the shampoo lathers; the curlers after the
+        // first are saved unpickable; the ticks start hidden; each style list holds Item_1..Item_8
+        // (the _9 art is the reset's).
         StandIn.RegisterSceneLink("Lv4", "view/PzObj", "view/pzTrans");
         StandIn.RegisterSceneLink("Lv4", "view/WoodTool/ToolObj", "view/toolsTrans");
         StandIn.RegisterSceneLink("Lv4", "view/PzObj/pz1Tool/ShampooTool/ShampooSpr", "view/useToolsTransList[0]");
@@ -121,9 +122,9 @@ public static class Program
         StandIn.RegisterSceneDisabled("Lv4", "view/PzObj/pz3Tool/HaircurlerTool/Haircurler2Spr", typeof(BoxCollider2D));
         StandIn.RegisterSceneDisabled("Lv4", "view/PzObj/pz3Tool/HaircurlerTool/Haircurler3Spr", typeof(BoxCollider2D));
         StandIn.RegisterSceneDisabled("Lv4", "view/PzObj/pz3Tool/HaircurlerTool/Haircurler4Spr", typeof(BoxCollider2D));
-        StandIn.RegisterSceneObject("Lv4", "ui/hicons/Item_3", true);
-        StandIn.RegisterSceneObject("Lv4", "ui/hcicons/Item_2", true);
-        StandIn.RegisterSceneObject("Lv4", "ui/ticons/Item_4", true);
+        StandIn.RegisterSceneListSize("Lv4", "view", "hairBc2dList", 4);
+        foreach (string list in new[] { "hicons", "hcicons", "ticons" })
+            for (int i = 1; i <= 8; i++) StandIn.RegisterSceneObject("Lv4", "ui/" + list + "/Item_" + i, true);
         // Lv2: each makeup tool paints the painter of its face part (the lipstick both lips); the
         // eye-shadow object is that part's painter; the girl's animator is on her armature, bigAni.
         // The tools wait off screen until a shade is picked, and no category starts ticked.
@@ -164,16 +165,26 @@ public static class Program
         StandIn.RegisterSceneDisabled("Lv5", "ui/AnchorCenter/TraningGame/BlueObj/btn", typeof(Button));
         StandIn.RegisterSceneDisabled("Lv5", "ui/AnchorCenter/TraningGame/RedObj/RedBtn/btn1", typeof(Button));
         StandIn.RegisterSceneDisabled("Lv5", "ui/AnchorCenter/TraningGame/RedObj/RedBtn/btn2", typeof(Button));
+        // Its windows and the red target's light are the ones that Lv5Ui dresses.
+        StandIn.RegisterSceneLink("Lv5", "ui/AnchorCenter/DifficultObj", "ui/difficultObj");
+        StandIn.RegisterSceneLink("Lv5", "ui/AnchorCenter/TraingTipObj", "ui/tipObj");
+        StandIn.RegisterSceneLink("Lv5", "ui/AnchorCenter/TimeObj", "ui/timeTrans");
+        StandIn.RegisterSceneLink("Lv5", "ui/AnchorCenter/TraningGame/RedObj/RedBtn/Light", "ui/lightImg");
         // The competition's editor has an icon for each of its twelve moves.
         StandIn.RegisterSceneListSize("Lv7", "ui", "skillIconsList", 12);
-        // Lv6: no part starts ticked; one item of each part's list.
+        // The view turns the book that the UI opens; the editor's slots and play button are the
+        // ones Lv7Ui dresses.
+        StandIn.RegisterSceneLink("Lv7", "ui/bookObj", "view/af");
+        for (int i = 1; i <= 6; i++)
+            StandIn.RegisterSceneLink("Lv7", "ui/AnchorTop/AnimatorPlayPre/AnimatorPPBg/AnimatorIcon_" + (i - 1), "ui/skillIcon" + i);
+        StandIn.RegisterSceneLink("Lv7", "ui/AnchorTop/AnimatorPlayPre/PlayBtn", "ui/EditorPlayBtn");
+        // Lv6: no part starts ticked; each part's list holds Item_1..Item_12 (the _13 art is the
+        // default that a reset puts back).
         foreach (string part in new[] { "chartlit", "decoration", "shoelace", "shoes", "wheels" })
+        {
             StandIn.RegisterSceneObject("Lv6", "ui/" + part + "DoneObj", false);
-        StandIn.RegisterSceneObject("Lv6", "ui/chartlitIcons/Item_2", true);
-        StandIn.RegisterSceneObject("Lv6", "ui/decorationIcons/Item_3", true);
-        StandIn.RegisterSceneObject("Lv6", "ui/shoelaceIcons/Item_4", true);
-        StandIn.RegisterSceneObject("Lv6", "ui/shoesIcons/Item_5", true);
-        StandIn.RegisterSceneObject("Lv6", "ui/wheelsIcons/Item_6", true);
+            for (int i = 1; i <= 12; i++) StandIn.RegisterSceneObject("Lv6", "ui/" + part + "Icons/Item_" + i, true);
+        }
     }
 
     static void Run(string line)

@@ -40,11 +40,11 @@ public class Lv4Tests
         Assert.False((bool)GameRun.Get(GameRun.Get(View(run), "ob1"), "activeSelf"));
         Assert.Contains("audio play: Tools/hair6", run.After("wait 8"));
 
-        run.Do("tap HairstyleSpr", "wait 2", "call Lv4View.OnHeadStyleClick Item_3", "call Lv4Ui.BackFirSelectByHairUp", "wait 3",
-            "tap HighlightsSpr", "wait 2", "call Lv4View.OnHighLightsClick Item_2", "call Lv4Ui.BackFirSelectByHairUp", "wait 3",
-            "tap HairDyeSpr", "wait 2", "call Lv4View.OnHairDyeClick Item_4", "call Lv4Ui.BackFirSelectByHairUp", "wait 3");
-        Assert.Equal(17f, Float(GameRun.Get(View(run), "hairOtherMt"), "_Hue"));
-        Assert.Equal(215f, Float(GameRun.Get(View(run), "hairColorMt"), "_Hue"));
+        run.Do("tap HairstyleSpr", "wait 2", "call Lv4View.OnHeadStyleClick Item_7", "call Lv4Ui.BackFirSelectByHairUp", "wait 3",
+            "tap HighlightsSpr", "wait 2", "call Lv4View.OnHighLightsClick Item_1", "call Lv4Ui.BackFirSelectByHairUp", "wait 3",
+            "tap HairDyeSpr", "wait 2", "call Lv4View.OnHairDyeClick Item_6", "call Lv4Ui.BackFirSelectByHairUp", "wait 3");
+        Assert.Equal(292f, Float(GameRun.Get(View(run), "hairOtherMt"), "_Hue"));
+        Assert.Equal(138f, Float(GameRun.Get(View(run), "hairColorMt"), "_Hue"));
         Assert.True((bool)GameRun.Get(run.Find("Done"), "activeSelf"));
         run.Do("call Lv4Ui.OnClickFinish", "wait 3", "call RoleJfController.OnClickClose", "wait 2");
         Assert.Equal("5", run.Pref("OpenLv"));
@@ -54,7 +54,7 @@ public class Lv4Tests
         run.Static("UnityEngine.StandIn", "LoadSceneNow", "Map");
         run.Do("wait 1");
         object map = GameRun.Get(run.Engine("MapController").GetField("Instance").GetValue(null), "view");
-        Assert.Equal(215f, Float(GameRun.Get(map, "hairColorMt"), "_Hue"));
-        Assert.Equal("CTW0022/Lv4/hairstyle/front/hairstyle_front_3.png", GameRun.Get(GameRun.Get(GameRun.Get(map, "frontHc"), "sprite"), "name"));
+        Assert.Equal(138f, Float(GameRun.Get(map, "hairColorMt"), "_Hue"));
+        Assert.Equal("CTW0022/Lv4/hairstyle/front/hairstyle_front_7.png", GameRun.Get(GameRun.Get(GameRun.Get(map, "frontHc"), "sprite"), "name"));
     }
 }

@@ -42,6 +42,8 @@ public class Lv5Tests
         GameRun run = Training();
         Assert.Contains("audio play: VO/3 - guide/(training)We can't forget we have to train. It's super important for us", run.Record);
         Assert.Equal(new[] { "audio play: Time/3", "audio play: Time/2", "audio play: Time/1", "audio play: Time/GO" }, run.After("wait 5"));
+        Assert.Equal(new[] { "  DifficultObj (inactive)", "  TraingTipObj (inactive)" },
+            run.Do("tree AnchorCenter").After("tree AnchorCenter").Where(l => l.EndsWith("Obj (inactive)")));
         var heard = run.Listen("LV_FINISH");
         for (int i = 0; i < 25 && run.Pref("OpenLv") == "5"; i++) Hit(run);
         Assert.Equal(new[] { "6", "1", "100" }, new[] { run.Pref("OpenLv"), run.Pref("GYMStar"), Points(run) });

@@ -32,8 +32,8 @@ public class Lv6Tests
         {
             Assert.False(FinishShown(run));
             if (i > 0) run.Do("call Lv6Ui.On" + parts[i] + "Select", "wait 1.5");
-            run.Do("call Lv6View.On" + parts[i] + "Click Item_" + (i + 2), "call Lv6Ui.BackFirSelectByLv6", "wait 2");
-            Assert.Equal("CTW0022/Lv6/" + parts[i].ToLower() + "/" + parts[i].ToLower() + "_" + (i + 2) + ".png",
+            run.Do("call Lv6View.On" + parts[i] + "Click Item_" + (i + 8), "call Lv6Ui.BackFirSelectByLv6", "wait 2");
+            Assert.Equal("CTW0022/Lv6/" + parts[i].ToLower() + "/" + parts[i].ToLower() + "_" + (i + 8) + ".png",
                 Sprite(run, "Part" + (i + 1) + "Sr", "UnityEngine.SpriteRenderer"));
         }
         Assert.Equal(5, run.Record.Count(l => l == "audio play: Tools/gou"));

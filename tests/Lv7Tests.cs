@@ -52,8 +52,10 @@ public class Lv7Tests
         Assert.Equal("0", run.Pref("HSJ"));
         Assert.Equal(3, MyPage(run));
         Assert.Equal(2, run.Record.Count(l => l == "audio play: LVAll/toolspageturn"));
+        Assert.Equal("CTW0022/Lv7/book/3.png", GameRun.Get(Sprite(run, "pageImg"), "name"));
         run.Do("swipe 300 0", "wait 1");
         Assert.Equal(2, MyPage(run));
+        Assert.Equal("CTW0022/Lv7/book/2.png", GameRun.Get(Sprite(run, "pageImg"), "name"));
         run.Do("swipe -300 0", "wait 1", "swipe -300 0", "wait 1");
         Assert.Equal(3, MyPage(run));
         Assert.Empty(run.After("swipe -300 0"));
@@ -72,19 +74,19 @@ public class Lv7Tests
         GameRun run = Lv7(("SJ", 0));
         run.Do("call Lv7View.OnGuidClick", "wait 4.5", "call Lv7View.EditorAnimation Animator_12", "wait 2");
         Assert.Equal("action12", Moves(run)[0]);
-        Assert.Same(((System.Collections.IList)GameRun.Get(run.Component("ui", "Lv7Ui"), "skillIconsList"))[11], Sprite(run, "skillIcon1"));
+        Assert.Same(((System.Collections.IList)GameRun.Get(run.Component("ui", "Lv7Ui"), "skillIconsList"))[11], Sprite(run, "AnimatorIcon_0"));
         run.Do("call Lv7View.SubEditorANimation AnimatorIcon_0");
         Assert.Equal("xxx", Moves(run)[0]);
         Assert.Same(GameRun.Get(run.Component("view", "Lv7View"), "oldSr"), Sprite(run, "AnimatorIcon_0"));
         SixMoves(run);
         run.Do("wait 1.5");
         Assert.Equal(new[] { "action4", "action1", "action4", "action1", "action4", "action1" }, Moves(run).Take(6));
-        Assert.Same(GameRun.Get(run.Component("ui", "Lv7Ui"), "canClickSpr"), Sprite(run, "EditorPlayBtn"));
+        Assert.Same(GameRun.Get(run.Component("ui", "Lv7Ui"), "canClickSpr"), Sprite(run, "Lv7/ui/AnchorTop/AnimatorPlayPre/PlayBtn"));
         run.Do("call Lv7View.PlayPreEditorAnimator", "wait 5");
-        Assert.Same(GameRun.Get(run.Component("ui", "Lv7Ui"), "notCanClickSpr"), Sprite(run, "EditorPlayBtn"));
+        Assert.Same(GameRun.Get(run.Component("ui", "Lv7Ui"), "notCanClickSpr"), Sprite(run, "Lv7/ui/AnchorTop/AnimatorPlayPre/PlayBtn"));
         Assert.Contains("audio play: Add/shiny", run.After("wait 5"));
         run.Do("wait 6");
-        Assert.Same(GameRun.Get(run.Component("ui", "Lv7Ui"), "canClickSpr"), Sprite(run, "EditorPlayBtn"));
+        Assert.Same(GameRun.Get(run.Component("ui", "Lv7Ui"), "canClickSpr"), Sprite(run, "Lv7/ui/AnchorTop/AnimatorPlayPre/PlayBtn"));
     }
 
     [Fact]

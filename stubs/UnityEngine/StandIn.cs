@@ -90,7 +90,8 @@ namespace UnityEngine
         public static void RegisterSceneDisabled(string scene, string path, Type type) { s_sceneFacts.Add(new[] { scene, path, type.AssemblyQualifiedName, "disabled" }); }
 
         /// <summary>A fact of a scene: the serialized list <paramref name="field"/> of the object at
-        /// <paramref name="path"/> holds <paramref name="count"/> blank entries, not rule 4's ten.</summary>
+        /// <paramref name="path"/> holds <paramref name="count"/> entries, not rule 4's ten; the blank
+        /// entries past that size are dropped.</summary>
         public static void RegisterSceneListSize(string scene, string path, string field, int count) { s_sceneFacts.Add(new[] { scene, path, field, "size", count.ToString() }); }
 
         /// <summary>A prefab that Resources.Load gives holding a component of the given type.</summary>
@@ -164,6 +165,11 @@ namespace UnityEngine
                 FieldInfo f = GameFields(c.GetType()).FirstOrDefault(x => x.Name == field);
                 if (f == null) continue;
                 IList list = (IList)f.GetValue(c);
+                while (list.Count > count)
+                {
+                    if (list[count] is Component k) DestroyNow(k.m_gameObject);
+                    list.RemoveAt(count);
+                }
                 for (int i = list.Count; i < count; i++)
                     list.Add(BlankFor(f.FieldType.GetGenericArguments()[0], field + "[" + i + "]", go, 1));
             }
@@ -177,6 +183,7 @@ namespace UnityEngine
         static object LinkTarget(object v, Transform to)
         {
             if (v is GameObject) return to.gameObject;
+            if (v is RectTransform) return to.gameObject.GetComponent<RectTransform>();
             if (v is Transform) return to;
             return to.gameObject.GetComponent(v.GetType());
         }
