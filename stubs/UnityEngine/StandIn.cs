@@ -183,8 +183,6 @@ namespace UnityEngine
         static object LinkTarget(object v, Transform to)
         {
             if (v is GameObject) return to.gameObject;
-            if (v is RectTransform) return to.gameObject.GetComponent<RectTransform>();
-            if (v is Transform) return to;
             return to.gameObject.GetComponent(v.GetType());
         }
 
