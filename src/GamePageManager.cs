@@ -128,7 +128,8 @@ public abstract class GamePageManager : BasePageManager
         if (type == AdType.CandyAd || type == AdType.LockAd)
         {
             NewBlockLayer.Remove();
-            Loading.current.Remove();
+            // A lock ad can close after the loading screen is gone.
+            if (Loading.current) Loading.current.Remove();
             RemoveNativeBlack();
         }
     }

@@ -30,4 +30,19 @@ public class LevelStartTests
         Assert.Contains(run.After("wait 3"), l => l.StartsWith(intro));
         Assert.DoesNotContain(run.Record, l => l.StartsWith("exception") || l.StartsWith("error"));
     }
+
+    /// <summary>An ad that closes once the level is running (no loading screen left) is only
+    /// taken off, as the ad service reports its close.</summary>
+    [Fact]
+    public void AnAdClosingAfterTheLoadingScreenIsGoneThrowsNothing()
+    {
+        GameRun run = GameRun.New();
+        run.Static("UnityEngine.StandIn", "LoadSceneNow", "Lv1");
+        run.Do("wait 3");
+        object ads = GameRun.Get(run.Static("PluginManager", "get_Instance"), "adsPlugin");
+        var willClose = (System.Delegate)GameRun.Get(ads, "AdWillClose");
+        willClose.DynamicInvoke(System.Convert.ToInt32(System.Enum.Parse(run.Engine("AdType"), "LockAd")));
+        run.Do("wait 1");
+        Assert.DoesNotContain(run.Record, l => l.StartsWith("exception"));
+    }
 }
