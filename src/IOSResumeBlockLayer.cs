@@ -36,6 +36,8 @@ public class IOSResumeBlockLayer : MonoBehaviour {
         if (!m_instance) {
             Instantiate (Resources.Load<IOSResumeBlockLayer> ("CTW0022/IOSResumeBlockLayer"));
         }
+        // A removal still waiting out its delay would destroy the layer being shown again.
+        m_instance.StopAllCoroutines ();
 
         if (isFade) {
             // Killing without completing drops a pending fade-out, so its OnComplete never
@@ -52,6 +54,8 @@ public class IOSResumeBlockLayer : MonoBehaviour {
             });
         } else {
             // Without a fade, only the mask is made opaque; the image keeps its current colour.
+            // A pending fade-out of the mask is dropped, so it cannot destroy the layer.
+            m_instance.mask.DOKill (false);
             m_instance.mask.color = Color.white;
             if (callBack != null) {
                 callBack ();

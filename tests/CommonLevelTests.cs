@@ -184,6 +184,28 @@ public class CommonLevelTests
         Assert.Equal(0.25f, (float)GameRun.Get(list, "verticalNormalizedPosition"), 3);
     }
 
+    static void ResumeMask(GameRun run, string method, params object[] args)
+    {
+        run.Engine("IOSResumeBlockLayer").GetMethod(method).Invoke(null, args);
+    }
+
+    [Fact]
+    public void TheResumeMaskShownAgainOutlivesAnEarlierRemove()
+    {
+        GameRun run = Level("Lv1");
+        ResumeMask(run, "Show", false, null);
+        ResumeMask(run, "Remove", 0f, true, null);
+        run.Do("wait 0.2");
+        ResumeMask(run, "Show", false, null);
+        run.Do("wait 1");
+        Assert.Equal(1, Count(run, "IOSResumeBlockLayer(Clone)"));
+        ResumeMask(run, "Remove", 1f, false, null);
+        run.Do("wait 0.3");
+        ResumeMask(run, "Show", false, null);
+        run.Do("wait 1.5");
+        Assert.Equal(1, Count(run, "IOSResumeBlockLayer(Clone)"));
+    }
+
     /// <summary>A component that scene objects carry and no code adds, on a new object of its own.</summary>
     static object NewWith(GameRun run, string component)
     {
