@@ -504,7 +504,9 @@ public class IapPopUp : MonoBehaviour
         {
             // Restore the volume read in Start before the pop-up goes away.
             AudioManager.Instance.volume = m_Vol;
+            Messenger.DispatchEvent("MAP_WINDOW_CLOSE");
             Destroy(this.gameObject);
+            GameManager.Instance.canDrag = true;
             if (callBack != null)
             {
                 callBack();
@@ -612,12 +614,14 @@ public class IapPopUp : MonoBehaviour
 
     void OnDestroy()
     {
-        // Sprites built with Sprite.Create are not released with the object, so every loaded
-        // sprite is destroyed here. Sprites added to the list after this point are not covered.
+        // Sprites built with Sprite.Create and their loaded textures are not released with the
+        // object, so every loaded sprite and its texture is destroyed here. Sprites added to the
+        // list after this point are not covered.
         foreach (var sr in srList)
         {
             if (sr != null)
             {
+                DestroyImmediate(sr.texture);
                 DestroyImmediate(sr);
             }
         }

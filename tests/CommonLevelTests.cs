@@ -101,6 +101,23 @@ public class CommonLevelTests
     }
 
     [Fact]
+    public void AWatchedVideoLiftsTheSceneLockAndLetsToolsBeDraggedAgain()
+    {
+        GameRun run = Level("Lv2");
+        var heard = run.Listen("MAP_WINDOW_CLOSE");
+        Assert.False(CanDrag(run));
+        // The ad service's reward for a watched video, as it calls the pop-up back.
+        object mini = run.Component("MiniIapPopup(Clone)", "IapPopUp");
+        mini.GetType().GetMethod("OnAdsRewardHandler", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .Invoke(mini, new object[] { "video", 1, false });
+        run.Do("wait 2");
+        Assert.Equal("1", run.Pref("UnlockScene_lv2"));
+        Assert.Equal(0, Count(run, "SceneLocked(Clone)"));
+        Assert.Equal(new[] { "MAP_WINDOW_CLOSE" }, heard);
+        Assert.True(CanDrag(run));
+    }
+
+    [Fact]
     public void ALockedIconOpensItsOfferAndOnlyContentBoughtUnlocksIt()
     {
         GameRun run = Level("Lv1");
