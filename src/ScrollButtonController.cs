@@ -29,7 +29,8 @@ public class ScrollButtonController : MonoBehaviour
         // The click sound plays even when no ScrollRect is assigned or it is disabled.
         if (scrollRect&&scrollRect.enabled)
         {
-            if(direction==Direction.UpBtn)
+            // 1 is the top of a vertical view, so Down lowers the position and Up raises it.
+            if(direction==Direction.DownBtn)
             {
                 // Moves only while the position is above 0. Example: 0.8 - 0.25 gives 0.55.
                 if (scrollRect.verticalNormalizedPosition > 0f)
@@ -37,7 +38,7 @@ public class ScrollButtonController : MonoBehaviour
                     scrollRect.DOVerticalNormalizedPos(scrollRect.verticalNormalizedPosition - disY, 0.4f);
                 }
             }
-            else if(direction==Direction.DownBtn)
+            else if(direction==Direction.UpBtn)
             {
                 if (scrollRect.verticalNormalizedPosition < 1f)
                 {

@@ -194,10 +194,10 @@ public class CommonLevelTests
             Set(button, "direction", Enum.Parse(run.Engine("ScrollButtonController+Direction"), arrow == "UpArrow" ? "UpBtn" : "DownBtn"));
             Set(button, "disY", 0.25f);
         }
-        run.Do("wait 0.1", "click UpArrow", "wait 0.5");
-        Assert.Equal("audio play: UI/button_common", run.After("click UpArrow").Single());
+        run.Do("wait 0.1", "click DownArrow", "wait 0.5");
+        Assert.Equal("audio play: UI/button_common", run.After("click DownArrow").Single());
         Assert.Equal(0f, (float)GameRun.Get(list, "verticalNormalizedPosition"));
-        run.Do("click DownArrow", "wait 0.5", "click DownArrow", "wait 0.5", "click UpArrow", "wait 0.5");
+        run.Do("click UpArrow", "wait 0.5", "click UpArrow", "wait 0.5", "click DownArrow", "wait 0.5");
         Assert.Equal(0.25f, (float)GameRun.Get(list, "verticalNormalizedPosition"), 3);
     }
 
