@@ -35,6 +35,16 @@ public class HomeTests
     }
 
     [Fact]
+    public void QuittingSavesTheMinuteOfTheQuit()
+    {
+        GameRun run = GameRun.New("wait 1");
+        long before = DateTime.Now.Ticks / TimeSpan.TicksPerMinute;
+        run.Quit();
+        long after = DateTime.Now.Ticks / TimeSpan.TicksPerMinute;
+        Assert.InRange(long.Parse(run.Pref("emotionTime")), before, after);
+    }
+
+    [Fact]
     public void PrivacyOpensThePolicyPage()
     {
         GameRun run = GameRun.New("wait 1", "call HomeUI.ShowPrivacy");
