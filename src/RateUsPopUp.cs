@@ -42,7 +42,8 @@ public class RateUsPopUp : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Sprites made by Sprite.Create belong to this popup, so they are destroyed along with it.
+	/// Sprites made by Sprite.Create and their loaded textures belong to this popup, so they are
+	/// destroyed along with it.
 	/// </summary>
 	void OnDestroy()
 	{
@@ -50,6 +51,7 @@ public class RateUsPopUp : MonoBehaviour
 		{
 			if (sr != null)
 			{
+				DestroyImmediate(sr.texture);
 				DestroyImmediate(sr);
 			}
 		}
@@ -132,19 +134,20 @@ public class RateUsPopUp : MonoBehaviour
 	void Awake()
 	{
 		PreLoad();
+		this.mask.color = new Color(0f, 0f, 0f, 0f);
+		this.container.localScale = Vector3.zero;
 	}
 
 	IEnumerator Start()
 	{
-		// Keeps the popup hidden until every Image has its sprite.
+		// Keeps the popup hidden (Awake zeroed the mask and the container) until every Image has
+		// its sprite.
 		yield return new WaitUntil(() =>
 		{
 			bool isCompelete = true;
 			return JudgeLoadIsCompelete() == isCompelete;
 		});
         Messenger.DispatchEvent("EVENT_POPUP");
-        this.mask.color = new Color(0f, 0f, 0f, 0f);
-        this.container.localScale = Vector3.zero;
         this.mask.DOFade(0.5f, 0.25f);
         // Grows to 95% of full size over 1s after a 0.1s delay. OutBack overshoots briefly before
         // settling.
