@@ -25,6 +25,11 @@ public class AnimationAudios : MonoBehaviour {
 		if (m_currIndex == -1) {
 			m_audioSource.Stop ();
 		} else {
+			// A whole index at the start plays its clip, as Update does when the index changes.
+			if (m_currIndex < clips.Length) {
+				m_audioSource.clip = clips [m_currIndex];
+				m_audioSource.Play ();
+			}
             if (onChanage != null) {
                 onChanage(m_currIndex);
             }
@@ -41,6 +46,8 @@ public class AnimationAudios : MonoBehaviour {
 		if (newIndex == playIndex && m_currIndex != newIndex) {
 			if (newIndex == -1) {
 				m_audioSource.Stop ();
+				// A stop while paused must not be undone by ResumeAudio.
+				m_cacheIsPlay = false;
 			} else {
 				if (newIndex < clips.Length) {
 					m_audioSource.clip = clips [newIndex];
