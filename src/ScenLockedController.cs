@@ -81,4 +81,10 @@ public class ScenLockedController : MonoBehaviour
             Instance = null;
         });
 	}
+
+	void OnDestroy ()
+	{
+		// A lock destroyed with its scene, before Remove, drops its unlock listener too.
+		Messenger.RemoveListener("EVENT_UNLOCK_LEVEL",Remove);
+	}
 }
