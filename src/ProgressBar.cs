@@ -74,7 +74,8 @@ public class ProgressBar : MonoBehaviour
     {
         if (m_isPlayBar)
         {
-            m_curTime += Time.deltaTime;
+            // The last step stops at the target time, so the bar ends on the target value.
+            m_curTime = Mathf.Min(m_curTime + Time.deltaTime, m_targetTime);
             // Writes the field directly; Update then passes it to the bar.
             m_progress = (m_curTime / 1) * m_oneTime + m_curValue;
             if (m_curTime >= m_targetTime)
