@@ -127,7 +127,8 @@ public class SaveVideoController : MonoBehaviour {
         m_cb = endCb;
         txt.text = str;
         container.localScale = Vector3.zero;
-        // cb runs when the pop-in finishes. endCb runs after the close.
+        // cb runs when the pop-in finishes, unless the close cuts it short. endCb runs after the
+        // close.
         StartCoroutine(ShowByWait(str,cb,endCb));
     }
     void OnDestroy()
@@ -136,6 +137,7 @@ public class SaveVideoController : MonoBehaviour {
         {
             if (item != null)
             {
+                DestroyImmediate(item.texture);
                 DestroyImmediate(item);
             }
         }
@@ -171,6 +173,8 @@ public class SaveVideoController : MonoBehaviour {
         {
             enabled = false;
             AudioManager.Instance.PlaySoundEffect("UI/button_shop_close", 1);
+            // A pop-in still running is stopped, so its end cannot enable the popup again.
+            container.DOKill();
             container.DOScale(0, 0.5f).SetEase(Ease.InBack);
             // Destroy takes effect at the end of the frame, so m_cb still runs after it in this
             // callback.

@@ -115,4 +115,21 @@ public class Lv7Tests
         Assert.Equal(new[] { "LAST_LV_FINISH" }, heard);
         Assert.DoesNotContain(run.After("tree Canvas"), l => l.Contains("VideoTape"));
     }
+
+    [Fact]
+    public void TheSaveProgressPopupFilledDuringItsPopInClosesOnce()
+    {
+        GameRun run = Lv7(("SJ", 1));
+        object manager = run.Static("GameManager", "get_Instance");
+        manager.GetType().GetField("saveValue").SetValue(manager, 1f);
+        object bar = run.Static("SaveVideoController", "CreateAlert");
+        GameRunExtensions.Call(bar, "Show", "Saving...", null, null);
+        // The pop-in ends about 0.8 s after Show; the close started at 0.5 s runs to 1.1 s.
+        run.Do("wait 0.5");
+        GameRunExtensions.Call(bar, "CreateBar");
+        run.Do("wait 0.45");
+        GameRunExtensions.Call(bar, "CreateBar");
+        run.Do("wait 1");
+        Assert.Single(run.Record, l => l == "audio play: UI/button_shop_close");
+    }
 }
