@@ -41,8 +41,8 @@ public class BackMapAlertPopController : MonoBehaviour
 
     private void PreLoad()
     {
-        // Holds every sprite this popup creates, so OnDestroy can free them. The GameObject does
-        // not own sprites made by Sprite.Create.
+        // Holds every sprite this popup creates, so OnDestroy can free them and their textures. The
+        // GameObject does not own sprites made by Sprite.Create.
         srList = new List<Sprite>();
         srList.Clear();
         BindController();
@@ -224,6 +224,7 @@ public class BackMapAlertPopController : MonoBehaviour
         {
             if(item!=null)
             {
+                DestroyImmediate(item.texture);
                 DestroyImmediate(item);
             }
         }

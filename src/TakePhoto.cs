@@ -48,6 +48,8 @@ public class TakePhoto : PopUpUIManager
     private Image _androidTwitterImg;
     private Image _androidSaveImg;
     private Image _logoImg;
+    // Every sprite loaded here, so OnDestroy can free them with their textures.
+    private List<Sprite> _sprList = new List<Sprite>();
 
     public string bgPath;
     public string bgRectPath;
@@ -108,6 +110,7 @@ public class TakePhoto : PopUpUIManager
         {
             if (sr != null)
             {
+                _sprList.Add(sr);
                 obj.GetComponent<Image>().sprite = sr;
                 obj.GetComponent<Image>().SetNativeSize();
             }
@@ -477,13 +480,13 @@ public class TakePhoto : PopUpUIManager
             {
                 // Drops the trailing "Assets" (6 characters) from dataPath, writing next to the
                 // project folder.
-                var path = Application.dataPath.Substring(0, Application.dataPath.Length - 6) + "/screenshot.png";
+                var path = Application.dataPath.Substring(0, Application.dataPath.Length - 6) + "/screenshot.jpg";
                 File.WriteAllBytes(path, _photoBytes);
                 return path;
             }
             else
             {
-                var path = Application.persistentDataPath + "/screenshot.png";
+                var path = Application.persistentDataPath + "/screenshot.jpg";
                 File.WriteAllBytes(path, _photoBytes);
                 return path;
             }
@@ -493,12 +496,17 @@ public class TakePhoto : PopUpUIManager
     }
 
     /// <summary>
-    /// The captured texture is created at runtime and is not freed with the object, so it is
-    /// destroyed here.
+    /// The captured texture and the loaded sprites and textures are created at runtime and are not
+    /// freed with the object, so they are destroyed here.
     /// </summary>
     private void OnDestroy()
     {
         Destroy(_photo.texture);
+        foreach (Sprite sr in _sprList)
+        {
+            Destroy(sr.texture);
+            Destroy(sr);
+        }
         _photoBytes = null;
     }
 }

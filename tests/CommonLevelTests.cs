@@ -45,8 +45,10 @@ public class CommonLevelTests
         Assert.True((bool)GameRun.Get(GameRun.Get(popUp, "Word1"), "activeSelf"));
         Assert.False((bool)GameRun.Get(GameRun.Get(popUp, "Word2"), "activeSelf"));
         Assert.False(CanDrag(run));
+        object texture = GameRun.Get(GameRun.Get(GameRun.Get(popUp, "bgImg"), "sprite"), "texture");
 
         run.Do("call BackMapAlertPopController.OnClickNO", "wait 1");
+        Assert.True((bool)GameRun.Get(texture, "m_destroyed"));
         Assert.Equal(new[] { "EVENT_CLOSEYES", "MAP_WINDOW_CLOSE" }, heard.Skip(5));
         Assert.True(CanDrag(run));
         Assert.Equal(0, Count(run, "BackMapAlertPop(Clone)"));
@@ -64,20 +66,22 @@ public class CommonLevelTests
     {
         GameRun run = Level("Lv1");
         run.Do("call CommUIButtonController.OnClickCameraButton", "wait 3");
-        byte[] photo = File.ReadAllBytes(Path.Combine(run.Folder, "persistent", "screenshot.png"));
+        byte[] photo = File.ReadAllBytes(Path.Combine(run.Folder, "persistent", "screenshot.jpg"));
         Assert.Equal(new byte[] { 0xFF, 0xD8 }, photo.Take(2));
         Assert.Equal(1, Count(run, "TakePhoto(Clone)"));
 
         run.Do("click Save", "click Share", "click Contact");
         Assert.Equal(new[] { "share: album permission granted",
             "share: save to album \"Gymnastic Superstar Girl\", " + photo.Length + " bytes: no album, not saved" }, run.After("click Save"));
-        string path = Path.Combine(run.Folder, "persistent", "screenshot.png");
+        string path = Path.Combine(run.Folder, "persistent", "screenshot.jpg");
         Assert.Equal("share: to facebook, \"To be the gymnastic superstar right now\", " + path + ": not available, not shared",
             run.After("click Share").Single());
         Assert.EndsWith(path + ": not available, not shared", run.After("click Contact").Single());
 
+        object texture = GameRun.Get(GameRun.Get(run.Component("TakePhoto(Clone)/PopUp/Background", "UnityEngine.UI.Image"), "sprite"), "texture");
         run.Do("click Close", "wait 1");
         Assert.Equal(0, Count(run, "TakePhoto(Clone)"));
+        Assert.True((bool)GameRun.Get(texture, "m_destroyed"));
     }
 
     [Fact]
