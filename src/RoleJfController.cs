@@ -89,7 +89,7 @@ public class RoleJfController : MonoBehaviour
             // before the popup appears.
             if (sr != null)
             {
-                // Kept so OnDestroy can destroy every sprite created at runtime.
+                // Kept so OnDestroy can destroy every sprite created at runtime, and its texture.
                 srList.Add(sr);
                 obj.GetComponent<Image>().sprite = sr;
                 obj.GetComponent<Image>().SetNativeSize();
@@ -233,6 +233,7 @@ public class RoleJfController : MonoBehaviour
         {
             if (item != null)
             {
+                DestroyImmediate(item.texture);
                 DestroyImmediate(item);
             }
         }
