@@ -97,6 +97,10 @@ public class Lv6Ui : CommonUIManager
 	private Lv6FinishType m_lv6FinishType = Lv6FinishType.None;
 	private int _vClick = 1;
 	/// <summary>
+	/// Sprites loaded here, so each is destroyed with its texture when replaced or with the screen.
+	/// </summary>
+	private System.Collections.Generic.List<Sprite> m_srList = new System.Collections.Generic.List<Sprite>();
+	/// <summary>
 	/// Assigns every sprite for this screen. The award panel also gets its first pair of pictures
 	/// here.
 	/// </summary>
@@ -177,8 +181,14 @@ public class Lv6Ui : CommonUIManager
 
 	void OnDestroy()
 	{
-		// Assets held by ResManager are released when this screen is destroyed.
+		// Assets held by ResManager, and the sprites loaded here, are released when this screen is
+		// destroyed.
 		ResManager.Instance.DisposeAll(false);
+		foreach (Sprite sr in m_srList)
+		{
+			Destroy(sr.texture);
+			Destroy(sr);
+		}
 	}
 
 	public override void BindController()
@@ -241,7 +251,16 @@ public class Lv6Ui : CommonUIManager
 		// A failed load leaves the previous sprite on the Image.
 		LoadOrReplaceSpr(path, (sr) => {
 			if (sr != null)
+			{
+				Sprite old = obj.GetComponent<Image>().sprite;
+				if (m_srList.Remove(old))
+				{
+					Destroy(old.texture);
+					Destroy(old);
+				}
+				m_srList.Add(sr);
 				obj.GetComponent<Image>().sprite = sr;
+			}
 		});
 	}
 	/// <summary>
@@ -254,6 +273,7 @@ public class Lv6Ui : CommonUIManager
 		LoadOrReplaceSpr(path, (sr) => {
 			if (sr != null)
 			{
+				m_srList.Add(sr);
 				obj.GetComponent<SpriteRenderer>().sprite = sr;
 				// The callback runs only on success. If loading fails, anything waiting on it,
 				// such as the result scale-in, never starts.
