@@ -421,7 +421,7 @@ public class Lv7View : CommonViewManager
         string actionName = "action" + fgName;
         girlArm.GetComponent<Animator>().Play(actionName);
             // The loop sound is stopped and started again, so each pick restarts it. It is then
-            // stopped once the move's length has passed.
+            // stopped once the move's length has passed, unless a later pick has restarted it.
             if (!string.IsNullOrEmpty(m_Id2))
             {
                 AudioManager.Instance.StopMusicByGUID(m_Id2);
@@ -432,9 +432,10 @@ public class Lv7View : CommonViewManager
                 m_Id2 = AudioManager.Instance.PlayMusic("LVAll/roller animation", 1f, true, audioSoource: false);
             }
 
+        string loopId = m_Id2;
         AfterTime(ActionNameToTime(actionName), () =>
         {
-            if (!string.IsNullOrEmpty(m_Id2))
+            if (!string.IsNullOrEmpty(m_Id2) && m_Id2 == loopId)
             {
                 AudioManager.Instance.StopMusicByGUID(m_Id2);
                 m_Id2 = string.Empty;
@@ -568,10 +569,11 @@ public class Lv7View : CommonViewManager
                         AudioManager.Instance.PlaySoundEffect("Add/shiny");
                     }
                 }
-                // The breath entry is last, so reaching it means the preview has ended. Clearing
-                // skillParList here means later shows play no skill particles.
+                // The breath entry is last, so reaching it means the preview has ended and its loop
+                // sound stops. Clearing skillParList here means later shows play no skill particles.
                 if (actionName.Equals("022_girl_breath"))
                 {
+                    StopLh();
                     skillParList.Clear();
                     Lv7Controller.Instance.ui.EditorCanPlay();
                 }
