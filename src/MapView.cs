@@ -96,11 +96,13 @@ public class MapView : CommonViewManager
 
         if (m_tempRoleSpr != null)
         {
+            DestroyImmediate(m_tempRoleSpr.texture);
             DestroyImmediate(m_tempRoleSpr);
         }
 
         if (m_roleSpr != null)
         {
+            DestroyImmediate(m_roleSpr.texture);
             DestroyImmediate(m_roleSpr);
         }
 
@@ -475,9 +477,6 @@ public class MapView : CommonViewManager
 
     public void OnRankingClick()
     {
-        // Opening the ranking by hand sets "candyStart". Because NewOJ checks that flag, the intro
-        // dialogue is then skipped.
-        PlayerPrefs.SetInt("candyStart", 1);
         AudioManager.Instance.PlaySoundEffect("UI/button_common", 1, 0, true);
 
         // The instance pre-created in SetRankingInfo is reused when it exists. Otherwise a new
@@ -521,6 +520,7 @@ public class MapView : CommonViewManager
         // clear pixels and fully opaque pixels are left as they are, which produces a
         // silhouette-style version of the role image.
         texture2D1.ReadPixels(new Rect(0, 0, m_Rt.width, m_Rt.height), 0, 0);
+        RenderTexture.active = null;
         Color[] allColor = texture2D1.GetPixels();
         for (int i = 0; i < allColor.Length; i++)
         {
@@ -530,6 +530,7 @@ public class MapView : CommonViewManager
             }
         }
         texture2D1.SetPixels(allColor);
+        texture2D1.Apply();
 
         Vector3 pos = Camera.main.WorldToScreenPoint(rolePos.position);
 
@@ -870,6 +871,7 @@ public class MapView : CommonViewManager
             MapController.Instance.ui.SetRoleImg(m_roleSpr, m_tempRoleSpr);
 
             RenderTexture.ReleaseTemporary(m_Rt);
+            m_Rt = null;
         });
     }
 
@@ -1137,10 +1139,8 @@ public class MapView : CommonViewManager
         Messenger.AddListener("EVENT_OPENYES", DoNotClick);
         Messenger.AddListener("EVENT_CLOSEYES", DoClick);
 
-        // These handlers are lambdas. RemoveListener in OnDisable receives new lambda instances,
-        // so it cannot be relied on to remove the ones added here.
-        Messenger.AddListener("MAP_WINDOW_OPEN", () => { m_canClickByWindow = false; });
-        Messenger.AddListener("MAP_WINDOW_CLOSE", () => { m_canClickByWindow = true; });
+        Messenger.AddListener("MAP_WINDOW_OPEN", OnWindowOpen);
+        Messenger.AddListener("MAP_WINDOW_CLOSE", OnWindowClose);
         Messenger.AddListener("MAP_RANKING_AFTER", NewOJ);
 
         Messenger.AddListener("EVENT_UNLOCK_CANDYLV", CheakLvState);
@@ -1173,13 +1173,23 @@ public class MapView : CommonViewManager
         m_isClick = false;
     }
 
+    private void OnWindowOpen()
+    {
+        m_canClickByWindow = false;
+    }
+
+    private void OnWindowClose()
+    {
+        m_canClickByWindow = true;
+    }
+
     private void OnDisable()
     {
         Messenger.RemoveListener("EVENT_OPENYES", DoNotClick);
         Messenger.RemoveListener("EVENT_CLOSEYES", DoClick);
 
-        Messenger.RemoveListener("MAP_WINDOW_OPEN", () => { m_canClickByWindow = false; });
-        Messenger.RemoveListener("MAP_WINDOW_CLOSE", () => { m_canClickByWindow = true; });
+        Messenger.RemoveListener("MAP_WINDOW_OPEN", OnWindowOpen);
+        Messenger.RemoveListener("MAP_WINDOW_CLOSE", OnWindowClose);
         Messenger.RemoveListener("MAP_RANKING_AFTER", NewOJ);
         Messenger.RemoveListener("EVENT_UNLOCK_CANDYLV", CheakLvState);
     }

@@ -138,10 +138,10 @@ public class MapTests
         var heard = run.Listen("MAP_WINDOW_OPEN", "MAP_WINDOW_CLOSE", "MAP_RANKING_AFTER");
         run.Do("call MapView.OnRankingClick", "wait 1", "tap Lv1Obj");
         Assert.Equal(new[] { "audio play: UI/button_common", "audio play: UI/pop_up_open" }, run.After("call MapView.OnRankingClick"));
-        Assert.Equal("1", run.Pref("candyStart"));
         Assert.Empty(run.After("tap Lv1Obj"));
         run.Do("call RankingController.OnClickClose", "wait 1", "tap Lv1Obj", "wait 2");
         Assert.Equal(new[] { "MAP_WINDOW_OPEN", "MAP_WINDOW_CLOSE", "MAP_RANKING_AFTER" }, heard);
+        Assert.Equal("1", run.Pref("candyStart"));
         Assert.Contains("scene loaded: Lv1", run.After("wait 2"));
     }
 
@@ -154,7 +154,9 @@ public class MapTests
         Assert.Equal("26731", Text(run, "Canvas/Ranking(Clone)/fansTxt"));
         run.Do("tap Lv1Obj");
         Assert.Empty(run.After("tap Lv1Obj"));
-        run.Do("call RankingController.OnClickClose", "wait 1", "tap Lv1Obj", "wait 2");
+        run.Do("call RankingController.OnClickClose", "wait 3", "wait 11", "tap Lv1Obj", "wait 2");
+        Assert.Contains("audio play: VO/2 - conversation/rank/1 -(A) We're getting more and more popular!", run.After("wait 3"));
+        Assert.Equal("1", run.Pref("candyStart"));
         Assert.Contains("scene loaded: Lv1", run.After("wait 2"));
     }
 
