@@ -24,6 +24,7 @@ public class NameController : MonoBehaviour
     public string noPath;
 
     public event Action<bool> OnCallBack;
+    private bool m_result = false;
 
     List<Sprite> srList;
 
@@ -42,10 +43,11 @@ public class NameController : MonoBehaviour
 
     private void OnDestroy()
     {
-        // These sprites were made with Sprite.Create and belong to this popup, so they are
-        // destroyed with it.
+        // These sprites and their loaded textures belong to this popup, so they are destroyed
+        // with it.
         foreach (Sprite sr in srList)
         {
+            if (sr != null) DestroyImmediate(sr.texture);
             if (sr != null) DestroyImmediate(sr);
         }
     }
@@ -177,6 +179,8 @@ public class NameController : MonoBehaviour
         container.DOScale(0, 0.5f).SetEase(Ease.InBack);
         maskImg.DOFade(0, 0.3f).SetDelay(0.3f).OnComplete(() =>
         {
+            if (OnCallBack != null) OnCallBack(m_result);
+            OnCallBack = null;
             Destroy(gameObject);
             GameManager.Instance.canDrag = true;
         });
@@ -207,6 +211,7 @@ public class NameController : MonoBehaviour
         PlayerPrefs.Save();
         Messenger.DispatchEvent("UPDATE_NAME");
 
+        m_result = true;
         OnClickClose();
     }
 }

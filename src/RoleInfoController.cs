@@ -85,6 +85,7 @@ public class RoleInfoController : MonoBehaviour
         {
             if (sr != null)
             {
+                DestroyImmediate(sr.texture);
                 DestroyImmediate(sr);
             }
         }
@@ -264,6 +265,11 @@ public class RoleInfoController : MonoBehaviour
             this.maskImg.DOFade(0f, 0.3f).SetDelay(0.3f).OnComplete(delegate ()
             {
                 Messenger.DispatchEvent("MAP_WINDOW_CLOSE");
+                if (OnCallBack != null)
+                {
+                    OnCallBack(true);
+                }
+                OnCallBack = null;
                 Destroy(gameObject);
                 GameManager.Instance.canDrag = true;
 

@@ -167,8 +167,8 @@ public class VideoShowController : MonoBehaviour
                 enabled = true;
                 GameManager.Instance.canDrag = false;
             });
-        // Callers' handlers are added only after loading finishes; this class never invokes
-        // OnCallBack itself.
+        // Callers' handlers are added only after loading finishes; they run once when the panel
+        // closes.
         OnCallBack += callBack;
     }
 
@@ -190,6 +190,11 @@ public class VideoShowController : MonoBehaviour
         () =>
             {
                 Messenger.DispatchEvent("MAP_WINDOW_CLOSE");
+                if (OnCallBack != null)
+                {
+                    OnCallBack(true);
+                }
+                OnCallBack = null;
                 // Dragging is turned back on only here; if the object is destroyed another way,
                 // canDrag stays false.
                 Destroy(gameObject); GameManager.Instance.canDrag = true;
@@ -199,12 +204,13 @@ public class VideoShowController : MonoBehaviour
 
     private void OnDestroy()
     {
-        // Sprites made with Sprite.Create are not released with the object, so each one is
-        // destroyed explicitly.
+        // Sprites made with Sprite.Create and their loaded textures are not released with the
+        // object, so each one is destroyed explicitly.
         foreach (Sprite item in srList)
         {
             if (item != null)
             {
+                DestroyImmediate(item.texture);
                 DestroyImmediate(item);
             }
         }

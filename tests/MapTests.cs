@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
@@ -191,6 +193,34 @@ public class MapTests
         Assert.Contains("missing art: " + run.Folder + "/StreamingAssets/CTW0022/flags/fr.png", run.Record);
         Assert.Contains("    countryImg [fr.png]", run.After("tree Canvas"));
         Assert.DoesNotContain(run.After("tree Canvas"), l => l.Contains("Country(Clone)") || l.Contains("NameModify"));
+    }
+
+    static object Texture(GameRun run, string image)
+    {
+        return GameRun.Get(GameRun.Get(run.Component(image, "UnityEngine.UI.Image"), "sprite"), "texture");
+    }
+
+    [Fact]
+    public void ThePopupsAnswerTheirCallerOnceAndFreeTheirArtWhenTheyClose()
+    {
+        GameRun run = Map(("WriteLv1", 1));
+        var heard = new List<string>();
+        GameRunExtensions.Call(run.Static("RoleInfoController", "CreateAlert"), "Show", null, null, (Action<bool>)(b => heard.Add("profile " + b)));
+        run.Do("wait 1");
+        foreach (string close in new[] { "OnClickClose", "OnYesClick" })
+        {
+            GameRunExtensions.Call(run.Static("NameController", "CreateAlert"), "Show", (Action<bool>)(b => heard.Add("name " + b)));
+            run.Do("wait 1", "call NameController." + close, "wait 1");
+        }
+        object profileArt = Texture(run, "Canvas/RoleInfo(Clone)/BgObj/BgSr");
+        run.Do("call RoleInfoController.OnClickClose", "wait 1");
+        GameRunExtensions.Call(run.Static("VideoShowController", "CreateAlert"), "Show", (Action<bool>)(b => heard.Add("videos " + b)));
+        run.Do("wait 1");
+        object videoArt = Texture(run, "Canvas/VideoShow(Clone)/BgObj/bgSr");
+        run.Do("call VideoShowController.OnClickClose", "wait 1");
+        Assert.Equal(new[] { "name False", "name True", "profile True", "videos True" }, heard);
+        Assert.False((bool)run.Static("UnityEngine.Object", "op_Implicit", profileArt));
+        Assert.False((bool)run.Static("UnityEngine.Object", "op_Implicit", videoArt));
     }
 
     [Fact]
