@@ -929,6 +929,10 @@ public class Lv5Ui : CommonUIManager
         m_btnState = TrainingBtnState.None;
         blueBtn.gameObject.SetActive(false);
         redBtn.gameObject.SetActive(false);
+        // A red half still live when the bar fills is disarmed, so the next round's red spawn
+        // re-arms the pair.
+        red1Btn.GetComponent<Button>().enabled = false;
+        red2Btn.GetComponent<Button>().enabled = false;
         CloseRedLight();
         m_playAnimator = false;
         girlAnimator.Play("022_girl_breath");

@@ -21,12 +21,13 @@ public class Lv5Tests
         for (int i = 0; i < 100 && !new[] { "OutWait", "None" }.Contains(GameRun.Get(Ui(run), "m_btnState").ToString()); i++) run.Do("wait 0.1");
     }
 
-    /// <summary>Hits the next target: the blue one, or both halves of the red pair. Gives the calls made.</summary>
-    static string[] Hit(GameRun run)
+    /// <summary>Hits the next target: the blue one, or both halves of the red pair (only the first,
+    /// letting the other run out, when <paramref name="half"/>). Gives the calls made.</summary>
+    static string[] Hit(GameRun run, bool half = false)
     {
         Target(run);
         bool red = (bool)GameRun.Get(GameRun.Get(GameRun.Get(Ui(run), "redBtn"), "gameObject"), "activeSelf");
-        string[] calls = red ? new[] { "call Lv5Ui.OnRedBtnClick btn1", "call Lv5Ui.OnRedBtnClick btn2" } : new[] { "call Lv5Ui.OnBlueBtnClick" };
+        string[] calls = red ? new[] { "call Lv5Ui.OnRedBtnClick btn1", half ? "wait 3" : "call Lv5Ui.OnRedBtnClick btn2" } : new[] { "call Lv5Ui.OnBlueBtnClick" };
         run.Do(calls);
         return calls;
     }
@@ -59,6 +60,17 @@ public class Lv5Tests
         Assert.NotNull(run.Pref("FitnessExe"));
         Assert.Equal(new[] { "LV_FINISH" }, heard);
         Assert.Contains("audio play: Tools/particle", run.After("wait 1"));
+    }
+
+    [Fact]
+    public void ARoundFilledByOneRedHalfLeavesTheNextRoundPlayable()
+    {
+        GameRun run = Training();
+        for (int i = 0; i < 40 && run.Pref("OpenLv") == "5"; i++) Hit(run, true);
+        Assert.Equal("100", Points(run));
+        run.Do("wait 1", "call ConfirmPopUpController.OnClickYES", "wait 5");
+        for (int i = 0; i < 25 && Points(run) != "100"; i++) Hit(run);
+        Assert.Equal("100", Points(run));
     }
 
     [Fact]
