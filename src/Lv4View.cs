@@ -1584,9 +1584,9 @@ public class Lv4View : CommonViewManager
         MainRole.Instance.headColorPath2 = "CTW0022/Lv4/haircolor/head2/haircolor_head2_9.png";
         MainRole.Instance.headColorPath3 = "CTW0022/Lv4/haircolor/head3/haircolor_head3_9.png";
 
-        LoadOrReplaceTex("CTW0022/Lv4/haircolor/front/haircolor_front_9.png", frontHc, t =>
+        LoadOrReplaceTex("CTW0022/Lv4/haircolor/front/haircolor_front_9.png", hc1, t =>
         {
-            Lv4Controller.Instance.ui.SetSmallHICSprite(frontHc.sprite);
+            Lv4Controller.Instance.ui.SetSmallHICSprite(hc1.sprite);
         });
 
         LoadOrReplaceTex("CTW0022/Lv4/hairstyle/front/hairstyle_front_9.png", frontHc, t =>
@@ -1629,10 +1629,9 @@ public class Lv4View : CommonViewManager
              targetTrans.GetComponent<BoxCollider2D>().enabled = true;
              toolsTrans.Find("HairstyleTool/RightSpr").gameObject.SetActive(true);
              AudioManager.Instance.PlaySoundEffect("Tools/gou");
-             // HairDye is passed as both steps, so HairDye is unlocked in the done branch but
-             // relocked straight away: everything up to highlights becomes usable and the dye tool
-             // stays locked until highlights complete.
-             UnlockStep(toolsTrans, "HairstyleTool/RightSpr", useToolsTransList[7].GetComponent<SpriteRenderer>(), HairStep.HairDye, HairStep.HairDye);
+             // Highlights are revealed and everything up to them becomes usable; the dye tool stays
+             // locked until highlights complete.
+             UnlockStep(toolsTrans, "HairstyleTool/RightSpr", useToolsTransList[7].GetComponent<SpriteRenderer>(), HairStep.HighLights, HairStep.HairDye);
          });
     }
 

@@ -40,7 +40,9 @@ public class Lv4Tests
         Assert.False((bool)GameRun.Get(GameRun.Get(View(run), "ob1"), "activeSelf"));
         Assert.Contains("audio play: Tools/hair6", run.After("wait 8"));
 
-        run.Do("tap HairstyleSpr", "wait 2", "call Lv4View.OnHeadStyleClick Item_7", "call Lv4Ui.BackFirSelectByHairUp", "wait 3",
+        run.Do("tap HairstyleSpr", "wait 2", "call Lv4View.OnHeadStyleResetClick");
+        Assert.Equal("CTW0022/Lv4/haircolor/front/haircolor_front_9.png", GameRun.Get(GameRun.Get(GameRun.Get(View(run), "hc1"), "sprite"), "name"));
+        run.Do("call Lv4View.OnHeadStyleClick Item_7", "call Lv4Ui.BackFirSelectByHairUp", "wait 3",
             "tap HighlightsSpr", "wait 2", "call Lv4View.OnHighLightsClick Item_1", "call Lv4Ui.BackFirSelectByHairUp", "wait 3",
             "tap HairDyeSpr", "wait 2", "call Lv4View.OnHairDyeClick Item_6", "call Lv4Ui.BackFirSelectByHairUp", "wait 3");
         Assert.Equal(292f, Float(GameRun.Get(View(run), "hairOtherMt"), "_Hue"));
