@@ -670,15 +670,16 @@ public class Lv2Ui : CommonUIManager
         yield return www;
         if (www.isDone)
         {
-            // The old sprite and its texture are destroyed before the new sprite is made, so each
-            // shade change does not leave the previous icon texture behind.
-            if (icon && icon.sprite && icon.sprite.texture)
+            // The sprite of the previous pick and its texture are destroyed before the new sprite
+            // is made, so each shade change does not leave the previous icon texture behind. The
+            // overrideSprite falls back to the shared base sprite, which stays.
+            if (icon && icon.overrideSprite != icon.sprite && icon.overrideSprite.texture)
             {
-                DestroyImmediate(icon.sprite.texture, false);
+                DestroyImmediate(icon.overrideSprite.texture, false);
             }
-            if (icon && icon.sprite)
+            if (icon && icon.overrideSprite != icon.sprite)
             {
-                DestroyImmediate(icon.sprite, false);
+                DestroyImmediate(icon.overrideSprite, false);
             }
 
             Texture2D tex = www.textureNonReadable;

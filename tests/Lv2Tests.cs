@@ -71,4 +71,18 @@ public class Lv2Tests
         run.Do("wait 1");
         Assert.Same(Kept(run, "browTex"), GameRun.Get(run.Component("Map/view/girlArm/slots/brow/brow", "Bones2D.SpriteMesh"), "texture"));
     }
+
+    [Fact]
+    public void ALipstickPickFreesThePictureOfThePickBefore()
+    {
+        GameRun run = GameRun.New();
+        run.Static("UnityEngine.StandIn", "LoadSceneNow", "Lv2");
+        run.Do("wait 2");
+        GameRunExtensions.Call(run.Engine("Plugins.BillingPlugin").GetField("Instance").GetValue(null), "MarkOwned", "all_level");
+        run.Do("wait 6", "call Lv2Ui.OnLipstickToolSelect", "call Lv2Ui.OnLipstickSelect 1", "wait 1");
+        object icon = run.Component("Lv2/ui/lipstickTool/u", "UnityEngine.UI.Image");
+        object first = GameRun.Get(GameRun.Get(icon, "overrideSprite"), "texture");
+        run.Do("call Lv2Ui.OnLipstickSelect 2", "wait 1");
+        Assert.False((bool)run.Engine("UnityEngine.Object").GetMethod("op_Implicit").Invoke(null, new[] { first }));
+    }
 }
