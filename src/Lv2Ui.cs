@@ -715,8 +715,10 @@ public class Lv2Ui : CommonUIManager
             // is turned back on in OnComplete.
             targetTool.GetComponent<UGUIDrag>().enabled = false;
             AudioManager.Instance.PlaySoundEffect("UI/pop_up_open", 1f, 0f, true);
-            // Kills any slide-out still running on this tool so the slide-in wins.
+            // Kills any slide-out still running on this tool so the slide-in wins. Its completion
+            // then never runs, so the hiding flag is cleared here.
             DOTween.Kill(targetTool.transform as RectTransform);
+            m_isHideTool = false;
             (targetTool.transform as RectTransform).DOAnchorPosX(dx, time).SetEase(Ease.OutBack).OnComplete(() =>
             {
                 targetTool.GetComponent<UGUIDrag>().enabled = true;
@@ -739,10 +741,15 @@ public class Lv2Ui : CommonUIManager
             // Dragging is off during the slide-out. The tool is deactivated and released only when
             // the tween finishes.
             m_CurTool.GetComponent<UGUIDrag>().enabled = false;
+            RectTransform tool = m_CurTool;
             m_CurTool.DOAnchorPosX(120, 0.5f).SetEase(Ease.InBack).OnComplete(() =>
             {
-                m_CurTool.gameObject.SetActive(false);
-                m_CurTool = null;
+                tool.gameObject.SetActive(false);
+                // A tool shown meanwhile stays the current one.
+                if (m_CurTool == tool)
+                {
+                    m_CurTool = null;
+                }
                 m_isHideTool = false;
             });
         }
@@ -1008,7 +1015,7 @@ public class Lv2Ui : CommonUIManager
         if (m_soundCount >= 3)
         {
             int index = Random.Range(1, 4);
-            girlAnimator.Play("022_girl_lv2_breath_" + 2);
+            girlAnimator.Play("022_girl_lv2_breath_" + index);
             m_soundCount = 0;
         }
         m_soundCount++;
