@@ -532,6 +532,8 @@ public class Lv1View : CommonViewManager
                 m_isLeft = true;
                 ui.ShowProgress(false);
                 Transform _t = m_sprinklerTrans;
+                // The latch is back to unflipped, so the sprite is too.
+                _t.localEulerAngles = Vector3.zero;
                 _t.Find("lineObj").gameObject.SetActive(false);
                 _t.Find("ps").GetComponent<ParticleSystem>().Stop();
                 UnlockStep(transform.Find("PzObj/pz1Tool"), "SprinklerTool/RightSpr", m_usetoolList[2].GetComponent<SpriteRenderer>(),Lv1Step.SteamMachine,Lv1Step.Tweezers);
@@ -582,6 +584,9 @@ public class Lv1View : CommonViewManager
             () =>
             {
                 _garbageuTrans.Find("ggBc2d").gameObject.SetActive(false);
+                // A slide-in still running is killed, so its completion does not turn the drop
+                // collider back on.
+                _garbageuTrans.DOKill();
                 _garbageuTrans.DOLocalMove(new Vector3(8, -1, 0), 1f);
                 m_tweezersDownTrans.GetComponent<SpriteRenderer>().sortingOrder = 33;
                 m_tweezersUpTrans.GetComponent<SpriteRenderer>().sortingOrder = 35;
