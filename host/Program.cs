@@ -212,13 +212,13 @@ public static class Program
 
     static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
-    /// <summary>A live object by name, or by a path as GameObject.Find takes; the host makes
-    /// nothing.</summary>
-    static GameObject Find(string name)
+    /// <summary>A live object by name, or by a path as GameObject.Find takes (or, when
+    /// <paramref name="hidden"/> and none is live, a hidden one); the host makes nothing.</summary>
+    static GameObject Find(string name, bool hidden = false)
     {
-        GameObject found = name.Contains("/")
-            ? StandIn.AllObjects().FirstOrDefault(g => g.activeInHierarchy && Path(g.transform).EndsWith(name.TrimStart('/')))
-            : StandIn.AllObjects().FirstOrDefault(g => g.activeInHierarchy && g.name == name);
+        Func<GameObject, bool> named = g => name.Contains("/") ? Path(g.transform).EndsWith(name.TrimStart('/')) : g.name == name;
+        GameObject found = StandIn.AllObjects().FirstOrDefault(g => g.activeInHierarchy && named(g))
+            ?? (hidden ? StandIn.AllObjects().FirstOrDefault(named) : null);
         if (found == null) throw new ArgumentException("no active object named " + name);
         return found;
     }
@@ -245,7 +245,9 @@ public static class Program
     static void Drag(string[] w)
     {
         GameObject go = Find(w[1]);
-        GameObject target = Find(w[2]);
+        // The target may still be hidden when the drag starts, as a drop spot that opens once the
+        // drag has brought it in.
+        GameObject target = Find(w[2], true);
         Transform tip = w.Length > 3 && !char.IsDigit(w[3][0]) ? go.transform.Find(w[3]) : null;
         string last = w[w.Length - 1];
         float seconds = w.Length > 3 && char.IsDigit(last[0]) ? Number(last) : 0.5f;
