@@ -114,27 +114,18 @@ public class IapPopUp : MonoBehaviour
     /// </summary>
     private bool JudgeLoadIsCompelete()
     {
-        var temp1 = btnFullVersion.GetComponent<Image>().sprite != null;
-        if (!temp1) return temp1;
-        temp1 = btnAllLevel.GetComponent<Image>().sprite != null;
-        if (!temp1) return temp1;
-        temp1 = btnAllContent.GetComponent<Image>().sprite != null;
-        if (!temp1) return temp1;
-        temp1 = btnNoAds.GetComponent<Image>().sprite != null;
-        if (!temp1) return temp1;
-        temp1 = btnClose.GetComponent<Image>().sprite != null;
-        if (!temp1) return temp1;
-        temp1 = btnRestore.GetComponent<Image>().sprite != null;
-        if (!temp1) return temp1;
+        if (btnFullVersion.GetComponent<Image>().sprite == null) return false;
+        if (btnAllLevel.GetComponent<Image>().sprite == null) return false;
+        if (btnAllContent.GetComponent<Image>().sprite == null) return false;
+        if (btnNoAds.GetComponent<Image>().sprite == null) return false;
+        if (btnClose.GetComponent<Image>().sprite == null) return false;
+        if (btnRestore.GetComponent<Image>().sprite == null) return false;
         if (btnStore != null && !string.IsNullOrEmpty(storePath))
         {
-            temp1 = btnStore.GetComponent<Image>().sprite != null;
-            if (!temp1) return temp1;
+            if (btnStore.GetComponent<Image>().sprite == null) return false;
         }
-        temp1 = titleImg.sprite != null;
-        if (!temp1) return temp1;
-        temp1 = bgObj.GetComponent<Image>().sprite != null;
-        return temp1;
+        if (titleImg.sprite == null) return false;
+        return bgObj.GetComponent<Image>().sprite != null;
     }
 
 
@@ -215,7 +206,7 @@ public class IapPopUp : MonoBehaviour
         // Nothing else runs until every required sprite is assigned, so if an image path fails to
         // load, the callback leaves that sprite null and the pop-up never opens or wires its
         // purchase listeners.
-        yield return new WaitUntil(() => JudgeLoadIsCompelete() == true);
+        yield return new WaitUntil(() => JudgeLoadIsCompelete());
         gameObject.GetComponent<Canvas>().sortingLayerName = "UI";
         m_Vol = AudioManager.Instance.volume;
         Messenger.DispatchEvent("EVENT_POPUP");

@@ -78,16 +78,11 @@ public class RateUsPopUp : MonoBehaviour
 
 	bool JudgeLoadIsCompelete()
 	{
-		bool isCompelete = rateUsObj.GetComponent<Image>().sprite != null;
-		if (!isCompelete) { return isCompelete; }
-		isCompelete = notNowObj.GetComponent<Image>().sprite != null;
-		if (!isCompelete) { return isCompelete; }
-		isCompelete = closeObj.GetComponent<Image>().sprite != null;
-		if (!isCompelete) { return isCompelete; }
-		isCompelete = wordObj.GetComponent<Image>().sprite != null;
-		if (!isCompelete) { return isCompelete; }
-		isCompelete = bgObj.GetComponent<Image>().sprite != null;
-		return isCompelete;
+		if (rateUsObj.GetComponent<Image>().sprite == null) { return false; }
+		if (notNowObj.GetComponent<Image>().sprite == null) { return false; }
+		if (closeObj.GetComponent<Image>().sprite == null) { return false; }
+		if (wordObj.GetComponent<Image>().sprite == null) { return false; }
+		return bgObj.GetComponent<Image>().sprite != null;
 	}
 
 	/// <summary>
@@ -142,11 +137,7 @@ public class RateUsPopUp : MonoBehaviour
 	{
 		// Keeps the popup hidden (Awake zeroed the mask and the container) until every Image has
 		// its sprite.
-		yield return new WaitUntil(() =>
-		{
-			bool isCompelete = true;
-			return JudgeLoadIsCompelete() == isCompelete;
-		});
+		yield return new WaitUntil(() => JudgeLoadIsCompelete());
         Messenger.DispatchEvent("EVENT_POPUP");
         this.mask.DOFade(0.5f, 0.25f);
         // Grows to 95% of full size over 1s after a 0.1s delay. OutBack overshoots briefly before
@@ -181,7 +172,7 @@ public class RateUsPopUp : MonoBehaviour
                 // Destroy takes effect at the end of the frame, so the rest of this callback still
                 // runs.
                 Destroy(gameObject);
-                RateUsPopUp2 r2 = (RateUsPopUp2)Instantiate(Resources.Load<RateUsPopUp2>("RateUsPopUp2"));
+                RateUsPopUp2 r2 = Instantiate(Resources.Load<RateUsPopUp2>("RateUsPopUp2"));
                 // SetParent keeps the world transform, so scale and position are reset to fit the
                 // canvas.
                 r2.transform.SetParent(GameObject.FindGameObjectWithTag("Canvas").transform);

@@ -73,14 +73,10 @@ public class RateUsPopUp2 : MonoBehaviour
 
 	bool JudgeLoadIsCompelete()
 	{
-		bool isCompelete = rateUsObj.GetComponent<Image>().sprite != null;
-		if (!isCompelete) { return isCompelete; }
-		isCompelete = notNowObj.GetComponent<Image>().sprite != null;
-		if (!isCompelete) { return isCompelete; }
-		isCompelete = wordObj.GetComponent<Image>().sprite != null;
-		if (!isCompelete) { return isCompelete; }
-		isCompelete = bgObj.GetComponent<Image>().sprite != null;
-		return isCompelete;
+		if (rateUsObj.GetComponent<Image>().sprite == null) { return false; }
+		if (notNowObj.GetComponent<Image>().sprite == null) { return false; }
+		if (wordObj.GetComponent<Image>().sprite == null) { return false; }
+		return bgObj.GetComponent<Image>().sprite != null;
 	}
 
 	/// <summary>
@@ -137,10 +133,10 @@ public class RateUsPopUp2 : MonoBehaviour
         Messenger.DispatchEvent("EVENT_POPUP");
         this.mask.color = new Color(0f, 0f, 0f, 0f);
         // Captured before zeroing because the tween needs the prefab's own scale as its end value.
-        Vector3 endPos = this.container.localScale;
+        Vector3 endScale = this.container.localScale;
         this.container.localScale = Vector3.zero;
 		this.mask.DOFade(0.5f, 0.25f);
-        this.container.DOScale(endPos, 1f).SetDelay(0.1f).SetEase(Ease.OutBack);
+        this.container.DOScale(endScale, 1f).SetDelay(0.1f).SetEase(Ease.OutBack);
     }
 
 	public void OnClickRateUs()
