@@ -49,7 +49,7 @@ public class ComicView : CommonUIManager
     /// Audio GUID of the looping car music; empty means nothing is playing, so StartUp starts it at
     /// most once and the 15 s stop runs only once.
     /// </summary>
-    private string m_mId1;
+    private string m_carMusicId;
 
     private static TweenCallback mc;
 
@@ -136,8 +136,8 @@ public class ComicView : CommonUIManager
         caracterTrans.Find("ani2").GetComponent<Animator>().Play("022_starting");
         caracterTrans.Find("o3Obj/ani3").GetComponent<Animator>().Play("022_starting");
         caracterTrans.DOKill();
-        if (string.IsNullOrEmpty(m_mId1))
-            m_mId1 = AudioManager.Instance.PlayMusic("LVAll/car", 1f, true, false, true);
+        if (string.IsNullOrEmpty(m_carMusicId))
+            m_carMusicId = AudioManager.Instance.PlayMusic("LVAll/car", 1f, true, false, true);
         caracterTrans.DOLocalMove(new Vector3(0f, 0.03f, 0f), 0.5f).SetLoops(-1, LoopType.Yoyo);
         // Stops the rocking and the car loop together; the extra sound effect plays only when the
         // music was still running.
@@ -145,10 +145,10 @@ public class ComicView : CommonUIManager
         {
             targetTrans.DOKill();
             caracterTrans.DOKill();
-            if (!string.IsNullOrEmpty(m_mId1))
+            if (!string.IsNullOrEmpty(m_carMusicId))
             {
-                AudioManager.Instance.StopMusicByGUID(m_mId1);
-                m_mId1 = string.Empty;
+                AudioManager.Instance.StopMusicByGUID(m_carMusicId);
+                m_carMusicId = string.Empty;
                 AudioManager.Instance.PlaySoundEffect("LVAll/shark", 1f, 0, true);
             }
         });

@@ -15,7 +15,7 @@ public class HomeView : CommonViewManager
 
 	private bool m_isPlayClick;
 	private bool m_isTitleClick;
-	private string m_mId1;
+	private string m_introMusicId;
 
 	public override void PreLoad()
 	{
@@ -71,9 +71,9 @@ public class HomeView : CommonViewManager
     /// </summary>
     public override void StartUp()
 	{
-	    if (string.IsNullOrEmpty(m_mId1))
+	    if (string.IsNullOrEmpty(m_introMusicId))
 	    {
-	        m_mId1=AudioManager.Instance.PlayMusic("LVAll/roller animation");
+	        m_introMusicId=AudioManager.Instance.PlayMusic("LVAll/roller animation");
 	    }
 
 	    AfterTime(5.5f,
@@ -93,10 +93,10 @@ public class HomeView : CommonViewManager
 			() =>
 			{
 				// play title animation
-			    if (!string.IsNullOrEmpty(m_mId1))
+			    if (!string.IsNullOrEmpty(m_introMusicId))
 			    {
-			        AudioManager.Instance.StopMusicByGUID(m_mId1);
-			        m_mId1 = string.Empty;
+			        AudioManager.Instance.StopMusicByGUID(m_introMusicId);
+			        m_introMusicId = string.Empty;
 			    }
 				// Title clicks are accepted only after the logo has landed, when m_isTitleClick is
 				// set.
@@ -118,9 +118,7 @@ public class HomeView : CommonViewManager
 			return;
 
         Sequence sequence = DOTween.Sequence();
-        Transform btnTrans = null;
-
-        btnTrans = evt.pointerOnObject.transform;
+        Transform btnTrans = evt.pointerOnObject.transform;
         sequence.Append(btnTrans.DOScale(new Vector3(1.05f, 0.95f, 1), 0.15f));
         sequence.Append(btnTrans.DOScale(new Vector3(0.95f, 1.05f, 1), 0.2f));
         sequence.Append(btnTrans.DOScale(Vector3.one, 0.15f));
