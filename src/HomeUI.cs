@@ -67,7 +67,7 @@ public class HomeUI : CommonUIManager
         RectTransform urlRect = m_urlTrans.GetComponent<RectTransform>();
         RectTransform rusRect = m_rusTrans.GetComponent<RectTransform>();
         RectTransform storyRect = m_storyTrans.GetComponent<RectTransform>();
-        Toggle mToggle = m_musicTrans.parent.GetComponent<Toggle>();
+        Toggle toggle = m_musicTrans.parent.GetComponent<Toggle>();
 
         m_shopPos = iapRect.anchoredPosition;
 		m_soundPos = musicRect.anchoredPosition;
@@ -88,8 +88,8 @@ public class HomeUI : CommonUIManager
         var music = PlayerPrefs.GetInt("audio", 1);
 		// isOn is set before the listener is added, so restoring the setting does not play a click
 		// or write prefs.
-		mToggle.isOn = music == 0;
-		mToggle.onValueChanged.AddListener(OnAudioChange);
+		toggle.isOn = music == 0;
+		toggle.onValueChanged.AddListener(OnAudioChange);
 	}
 
 	/// <summary>
@@ -129,13 +129,13 @@ public class HomeUI : CommonUIManager
 	/// <summary>
 	/// Keeps the same inverted mapping as InitBtnPos: toggle on means the value 0 and silence.
 	/// </summary>
-	private void OnAudioChange(bool flag)
+	private void OnAudioChange(bool isOn)
 	{
-		Toggle mToggle = m_musicTrans.parent.GetComponent<Toggle>();
+		Toggle toggle = m_musicTrans.parent.GetComponent<Toggle>();
 		AudioManager.Instance.PlaySoundEffect("UI/button_common");
-		mToggle.isOn = flag;
-		PlayerPrefs.SetInt("audio", flag ? 0 : 1);
-		AudioListener.volume = flag ? 0 : 1;
+		toggle.isOn = isOn;
+		PlayerPrefs.SetInt("audio", isOn ? 0 : 1);
+		AudioListener.volume = isOn ? 0 : 1;
 		PlayerPrefs.Save();
 	}
 
