@@ -11,8 +11,8 @@ public class ProgressBar : MonoBehaviour
     private bool m_isPlayBar;
     private float m_curTime;
     private float m_targetTime;
-    private float m_oneTime;
-    private float m_curValue;
+    private float m_rate;
+    private float m_startValue;
     
     [Range(0, 1)]
     [SerializeField]
@@ -55,17 +55,16 @@ public class ProgressBar : MonoBehaviour
         }
     }
 
-    public void SetProgressValue(float time, float v)
+    public void SetProgressValue(float time, float target)
     {
-        m_curValue = m_progress;
+        m_startValue = m_progress;
         // The bar only moves forward; a target below the current value is ignored.
-        if (m_curValue > v)
+        if (m_startValue > target)
         {
             return;
         }
-        float value = v - m_curValue;
         // Rate per second. Example: from 0.2 to 0.8 over 2 s gives 0.3 per second.
-        m_oneTime = value / time;
+        m_rate = (target - m_startValue) / time;
         m_curTime = 0;
         m_targetTime = time;
         m_isPlayBar = true;
@@ -77,7 +76,7 @@ public class ProgressBar : MonoBehaviour
             // The last step stops at the target time, so the bar ends on the target value.
             m_curTime = Mathf.Min(m_curTime + Time.deltaTime, m_targetTime);
             // Writes the field directly; Update then passes it to the bar.
-            m_progress = (m_curTime / 1) * m_oneTime + m_curValue;
+            m_progress = m_curTime * m_rate + m_startValue;
             if (m_curTime >= m_targetTime)
             {
                 m_isPlayBar = false;
