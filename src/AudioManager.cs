@@ -57,8 +57,7 @@ public class AudioManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Plays a one-shot clip from Resources, after delay seconds of scaled time. The meaning of
-    /// flag is not visible from the callers; it is not used.
+    /// Plays a one-shot clip from Resources, after delay seconds of scaled time. flag is not used.
     /// </summary>
     public void PlaySoundEffect(string path, float volume = 1, float delay = 0, bool flag = false)
     {
@@ -80,8 +79,8 @@ public class AudioManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Starts a sound on a source of its own and returns the GUID that StopMusicByGUID takes. The
-    /// meanings of audioSoource and flag are not visible from the callers; they are not used.
+    /// Starts a sound on a source of its own and returns the GUID that StopMusicByGUID takes.
+    /// audioSoource and flag are not used.
     /// </summary>
     public string PlayMusic(string path, float volume = 1, bool loop = true, bool audioSoource = true, bool flag = false)
     {
@@ -108,8 +107,7 @@ public class AudioManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Replaces the background music. The meaning of flag is not visible from the callers; it is
-    /// not used.
+    /// Replaces the background music. The flag of the path overload is not used.
     /// </summary>
     public void PlayBgMusic(AudioClip clip, bool loop = true)
     {
@@ -131,8 +129,7 @@ public class AudioManager : MonoBehaviour
 
     /// <summary>
     /// Stops the background music, every sound started by PlayMusic, and the sound effects,
-    /// including those still waiting for their delay. The meaning of flag is not visible from the
-    /// callers; it is not used.
+    /// including those still waiting for their delay. flag is not used.
     /// </summary>
     public void StopAll(bool flag = true)
     {

@@ -19,8 +19,7 @@ public class ModuleManager
     }
 
     /// <summary>
-    /// The meaning of flag is not visible from the callers (Comic omits it, the other pages pass
-    /// false); it is not used.
+    /// flag is not used (Comic omits it, the other pages pass false).
     /// </summary>
     public void EnterModule(string name, bool flag = true)
     {

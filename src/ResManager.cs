@@ -91,8 +91,7 @@ public class ResManager
     }
 
     /// <summary>
-    /// Releases every asset held, whatever its use count. The meaning of force is not visible
-    /// from the callers; it is not used.
+    /// Releases every asset held, whatever its use count. force is not used.
     /// </summary>
     public void DisposeAll(bool force = false)
     {
