@@ -11,6 +11,7 @@ using DG.Tweening.Plugins.Options;
 
 namespace DG.Tweening.Plugins.Options
 {
+    public struct FloatOptions { }
     public struct VectorOptions { }
     public struct ColorOptions { }
     public struct QuaternionOptions { }
@@ -30,7 +31,7 @@ namespace DG.Tweening
     public delegate void TweenCallback();
 
     /// <summary>Unset is the default: OutQuad for a tweener (DOTween's default ease), Linear for a sequence.</summary>
-    public enum Ease { Unset, Linear, InBack, OutBack, OutBounce, OutCirc, OutCubic }
+    public enum Ease { Unset, Linear, InBack, OutBack, OutBounce, OutCirc, OutCubic, OutQuad }
 
     public enum LoopType { Restart, Yoyo, Incremental }
 
@@ -93,7 +94,7 @@ namespace DG.Tweening
 
         internal override void Apply(int k, float ct)
         {
-            float e = EaseMath.Evaluate(ease == Ease.Unset ? EaseMath.DefaultTweenerEase : ease, ct);
+            float e = EaseMath.Evaluate(ease == Ease.Unset ? Ease.OutQuad : ease, ct);
             onApply?.Invoke(loopType == LoopType.Incremental ? k + e : e);
         }
     }
@@ -247,7 +248,6 @@ namespace DG.Tweening
 
     internal static class EaseMath
     {
-        internal const Ease DefaultTweenerEase = (Ease)(-1); // OutQuad, DOTween's default ease
         private const float Overshoot = 1.70158f;
 
         internal static float Evaluate(Ease ease, float t)
@@ -324,10 +324,8 @@ namespace DG.Tweening
 
         internal static Tweener Float(object target, float duration, Func<float> get, float endValue,
             Action<float> set, bool snapping) =>
-            Value(new TweenerCore<float, float, FloatOptionsNone>(), target, duration, get, a => endValue, set,
+            Value(new TweenerCore<float, float, FloatOptions>(), target, duration, get, a => endValue, set,
                 (a, b, p) => Snap(Lerp(a, b, p), snapping));
-
-        internal struct FloatOptionsNone { }
 
         /// <summary>Euler angles, linearly. Fast takes the short way per axis; the Add modes add to the start.</summary>
         internal static TweenerCore<Quaternion, Vector3, QuaternionOptions> Rotate(Transform target, Vector3 endValue,
