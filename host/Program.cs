@@ -189,24 +189,24 @@ public static class Program
 
     static void Run(string line)
     {
-        string[] w = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-        switch (w[0])
+        string[] words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+        switch (words[0])
         {
-            case "wait": StandIn.Run(Number(w[1])); break;
-            case "tap": Tap(Find(w[1])); break;
-            case "click": Click(Find(w[1])); break;
-            case "drag": Drag(w); break;
-            case "swipe": Swipe(Number(w[1]), Number(w[2])); break;
-            case "type": Find(w[1]).GetComponent<Text>().text = string.Join(" ", w.Skip(2)); break;
-            case "call": Call(w[1], w.Length > 2 ? string.Join(" ", w.Skip(2)) : null); break;
+            case "wait": StandIn.Run(Number(words[1])); break;
+            case "tap": Tap(Find(words[1])); break;
+            case "click": Click(Find(words[1])); break;
+            case "drag": Drag(words); break;
+            case "swipe": Swipe(Number(words[1]), Number(words[2])); break;
+            case "type": Find(words[1]).GetComponent<Text>().text = string.Join(" ", words.Skip(2)); break;
+            case "call": Call(words[1], words.Length > 2 ? string.Join(" ", words.Skip(2)) : null); break;
             case "prefs":
                 foreach (var p in PlayerPrefs.All()) StandIn.Log("pref " + p.Key + " = " + p.Value);
                 break;
             case "tree":
-                foreach (GameObject root in w.Length > 1 ? new[] { Find(w[1]) } : StandIn.AllObjects().Where(g => g.transform.parent == null).ToArray())
+                foreach (GameObject root in words.Length > 1 ? new[] { Find(words[1]) } : StandIn.AllObjects().Where(g => g.transform.parent == null).ToArray())
                     Tree(root.transform, 0);
                 break;
-            default: StandIn.Log("unknown command: " + w[0]); break;
+            default: StandIn.Log("unknown command: " + words[0]); break;
         }
     }
 
@@ -242,15 +242,15 @@ public static class Program
         StandIn.Step();
     }
 
-    static void Drag(string[] w)
+    static void Drag(string[] words)
     {
-        GameObject go = Find(w[1]);
+        GameObject go = Find(words[1]);
         // The target may still be hidden when the drag starts, as a drop spot that opens once the
         // drag has brought it in.
-        GameObject target = Find(w[2], true);
-        Transform tip = w.Length > 3 && !char.IsDigit(w[3][0]) ? go.transform.Find(w[3]) : null;
-        string last = w[w.Length - 1];
-        float seconds = w.Length > 3 && char.IsDigit(last[0]) ? Number(last) : 0.5f;
+        GameObject target = Find(words[2], true);
+        Transform tip = words.Length > 3 && !char.IsDigit(words[3][0]) ? go.transform.Find(words[3]) : null;
+        string last = words[words.Length - 1];
+        float seconds = words.Length > 3 && char.IsDigit(last[0]) ? Number(last) : 0.5f;
         Vector2 start = Screen(go.transform.position);
         Vector2 offset = tip != null ? Screen(tip.position) - start : Vector2.zero;
         Input.SetPointer(start, true);
