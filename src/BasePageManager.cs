@@ -42,9 +42,9 @@ public class BasePageManager : MonoBehaviour {
     {
         // Each tick is 100 ns, so ×1e-7 gives seconds and /60 gives minutes. For example, 6e17
         // ticks give 1e9 minutes.
-        int ticks = (int)(DateTime.Now.Ticks * 0.0000001 / 60);
+        int minutes = (int)(DateTime.Now.Ticks * 0.0000001 / 60);
 
-        PlayerPrefs.SetInt("emotionTime", ticks);
+        PlayerPrefs.SetInt("emotionTime", minutes);
 
         PlayerPrefs.Save();
     }
