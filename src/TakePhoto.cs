@@ -130,7 +130,7 @@ public class TakePhoto : PopUpUIManager
                 Texture2D texture = www.textureNonReadable;
                 texture.wrapMode = TextureWrapMode.Clamp;
                 Sprite sp = Sprite.Create(texture,
-                    new Rect(0f, 0f, (float) texture.width, (float) texture.height), Vector2.one * 0.5f, 100,
+                    new Rect(0f, 0f, texture.width, texture.height), Vector2.one * 0.5f, 100,
                     0,
                     SpriteMeshType.FullRect);
                 texture.name = url;
@@ -157,42 +157,18 @@ public class TakePhoto : PopUpUIManager
     /// </summary>
     private bool JudgeLoadIsCompelete()
     {
-        bool flag = false;
-        flag = _bgImg.sprite != null;
-        if (!flag)
-            return flag;
-        flag = _bgRectImg.sprite != null;
-        if (!flag)
-            return flag;
-        flag = _closeImg.sprite != null;
-        if (!flag)
-            return flag;
-        flag = _iosContactImg.sprite != null;
-        if (!flag)
-            return flag;
-        flag = _iosFaceBookImg.sprite != null;
-        if (!flag)
-            return flag;
-        flag = _iosSaveImg.sprite != null;
-        if (!flag)
-            return flag;
-        flag = _iosTwitterImg.sprite != null;
-        if (!flag)
-            return flag;
-        flag = _androidContactImg.sprite != null;
-        if (!flag)
-            return flag;
-        flag = _androidFaceBookImg.sprite != null;
-        if (!flag)
-            return flag;
-        flag = _androidSaveImg.sprite != null;
-        if (!flag)
-            return flag;
-        flag = _androidTwitterImg.sprite != null;
-        if (!flag)
-            return flag;
-        flag = _logoImg.sprite != null;
-        return flag;
+        return _bgImg.sprite != null
+            && _bgRectImg.sprite != null
+            && _closeImg.sprite != null
+            && _iosContactImg.sprite != null
+            && _iosFaceBookImg.sprite != null
+            && _iosSaveImg.sprite != null
+            && _iosTwitterImg.sprite != null
+            && _androidContactImg.sprite != null
+            && _androidFaceBookImg.sprite != null
+            && _androidSaveImg.sprite != null
+            && _androidTwitterImg.sprite != null
+            && _logoImg.sprite != null;
     }
     
     public static void Show()
@@ -252,11 +228,7 @@ public class TakePhoto : PopUpUIManager
     /// </summary>
     private IEnumerator TakingPhoto()
     {
-        yield return new WaitUntil((() =>
-        {
-            bool flag = true;
-            return JudgeLoadIsCompelete() == flag;
-        }));
+        yield return new WaitUntil(() => JudgeLoadIsCompelete());
         SoundManager.PlayOneShot("UI/button_camera");
         GameObject toolObj = GameObject.Find("WoodTool");
         if (toolObj != null)
@@ -268,19 +240,19 @@ public class TakePhoto : PopUpUIManager
         _logo.gameObject.SetActive(true);
         // Every Canvas child except PhotoObj and MYOBJ is hidden. Indices of children already
         // hidden are kept so the restore does not show them.
-        var go = GameObject.FindGameObjectWithTag("Canvas");
+        var canvasObj = GameObject.FindGameObjectWithTag("Canvas");
         List<int> defaultHide = new List<int>();
-        int count = go.transform.childCount;
-        Transform trans;
+        int count = canvasObj.transform.childCount;
+        Transform child;
         for (int i = 0; i < count; i++)
         {
-            trans = go.transform.GetChild(i);
+            child = canvasObj.transform.GetChild(i);
 
-            if (!trans.name.Equals("PhotoObj") && !trans.name.Equals("MYOBJ"))
+            if (!child.name.Equals("PhotoObj") && !child.name.Equals("MYOBJ"))
             {
-                if (trans.gameObject.activeSelf)
+                if (child.gameObject.activeSelf)
                 {
-                    trans.gameObject.SetActive(false);
+                    child.gameObject.SetActive(false);
                 }
                 else
                 {
@@ -322,11 +294,11 @@ public class TakePhoto : PopUpUIManager
        for (int i = 0; i < count; i++)
        {
            
-           trans = go.transform.GetChild(i);
+           child = canvasObj.transform.GetChild(i);
 
            if (!defaultHide.Contains(i))
            {
-               trans.gameObject.SetActive(true);
+               child.gameObject.SetActive(true);
            }
        }
        ShowUI();
