@@ -112,28 +112,11 @@ public class BackMapAlertPopController : MonoBehaviour
     /// </summary>
     private bool JudgeLoadIsCompelete()
     {
-        bool result = bgImg.sprite != null;
-        if (result == false)
-        {
-            return result;
-        }
-        result = word1Img.sprite != null;
-        if (result == false)
-        {
-            return result;
-        }
-        result = word2Img.sprite != null;
-        if (result == false)
-        {
-            return result;
-        }
-        result = yesImg.sprite != null;
-        if (result == false)
-        {
-            return result;
-        }
-        result = noImg.sprite != null;
-        return result;
+        return bgImg.sprite != null
+            && word1Img.sprite != null
+            && word2Img.sprite != null
+            && yesImg.sprite != null
+            && noImg.sprite != null;
     }
     /// <summary>
     /// Loading starts as soon as the prefab is instantiated. Mask alpha 0 and container scale 0
@@ -150,7 +133,7 @@ public class BackMapAlertPopController : MonoBehaviour
 
     IEnumerator ShowByDelay(Action<bool> callBack)
     {
-        yield return new WaitUntil(() => JudgeLoadIsCompelete() == true);
+        yield return new WaitUntil(() => JudgeLoadIsCompelete());
         Messenger.DispatchEvent("EVENT_POPUP");
         Messenger.DispatchEvent("MAP_WINDOW_OPEN");
 
