@@ -24,7 +24,7 @@ public class SaveVideoController : MonoBehaviour {
     public string proPath;
     public string proBgPath;
     List<Sprite> srList;
-    Action m_cb;
+    Action m_endCb;
 	// Use this for initialization
     void Awake()
     {
@@ -124,7 +124,7 @@ public class SaveVideoController : MonoBehaviour {
     public void Show(string str, Action cb = null, Action endCb = null)
     {
         // Stored here so OnClickClose can run it after the popup closes.
-        m_cb = endCb;
+        m_endCb = endCb;
         txt.text = str;
         container.localScale = Vector3.zero;
         // cb runs when the pop-in finishes, unless the close cuts it short. endCb runs after the
@@ -147,7 +147,7 @@ public class SaveVideoController : MonoBehaviour {
     /// </summary>
     IEnumerator ShowByWait(string str, Action cb = null, Action endCb = null)
     {
-        yield return new WaitUntil(() => { return JudgeLoadIsCompelete() == true; });
+        yield return new WaitUntil(() => JudgeLoadIsCompelete());
         //等待效果
         maskImg.DOFade(0.5f, 0.25f);
         AudioManager.Instance.PlaySoundEffect("UI/pop_up_open", 1);
@@ -176,16 +176,16 @@ public class SaveVideoController : MonoBehaviour {
             // A pop-in still running is stopped, so its end cannot enable the popup again.
             container.DOKill();
             container.DOScale(0, 0.5f).SetEase(Ease.InBack);
-            // Destroy takes effect at the end of the frame, so m_cb still runs after it in this
+            // Destroy takes effect at the end of the frame, so m_endCb still runs after it in this
             // callback.
             maskImg.DOFade(0f, 0.3f).SetDelay(0.3f).
             OnComplete(() =>
             {
                 //执行成功操作
                 Destroy(gameObject);
-                if (m_cb != null)
+                if (m_endCb != null)
                 {
-                    m_cb();
+                    m_endCb();
                 }
             });
         }
@@ -196,14 +196,14 @@ public class SaveVideoController : MonoBehaviour {
     /// </summary>
     public static SaveVideoController CreateAlert()
     {
-        RectTransform Perfab = Resources.Load<RectTransform>("VideoSave");
-        if (Perfab)
+        RectTransform prefab = Resources.Load<RectTransform>("VideoSave");
+        if (prefab)
         {
-            RectTransform _temp = Instantiate(Perfab);
-            _temp.SetParent(GameObject.FindGameObjectWithTag("Canvas").transform);
-            _temp.localScale = Vector3.one;
-            _temp.localPosition = Vector3.zero;
-            return _temp.GetComponent<SaveVideoController>();
+            RectTransform trans = Instantiate(prefab);
+            trans.SetParent(GameObject.FindGameObjectWithTag("Canvas").transform);
+            trans.localScale = Vector3.one;
+            trans.localPosition = Vector3.zero;
+            return trans.GetComponent<SaveVideoController>();
         }
         else
             return null;
