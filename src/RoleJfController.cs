@@ -21,9 +21,9 @@ public class RoleJfController : MonoBehaviour
     public ProgressBar styleBar;
     public ProgressBar fitnessBar;
     public ProgressBar floorBar;
-    int m_exeAdd1;
-    int m_exeAdd2;
-    int m_exeAdd3;
+    int m_styleExeAdd;
+    int m_fitnessExeAdd;
+    int m_floorExeAdd;
     Image _bgImg;
     Image _closeImg;
     Image _styleImg;
@@ -164,9 +164,9 @@ public class RoleJfController : MonoBehaviour
     public void Show(Action<bool> callBack = null)
     {
         // Shows the saved level and bar fill straight away, before any experience is added.
-        PreAdd(ref m_exeAdd1, "StyleLv", "StyleExe",styleBar,styleTxt);
-        PreAdd(ref m_exeAdd2, "FitnessLv", "FitnessExe", fitnessBar, FitnessTxt);
-        PreAdd(ref m_exeAdd3, "FloorLv", "FloorExe", floorBar, FloorTxt);
+        PreAdd(ref m_styleExeAdd, "StyleLv", "StyleExe",styleBar,styleTxt);
+        PreAdd(ref m_fitnessExeAdd, "FitnessLv", "FitnessExe", fitnessBar, FitnessTxt);
+        PreAdd(ref m_floorExeAdd, "FloorLv", "FloorExe", floorBar, FloorTxt);
         // Starts at zero scale so the pop-in tween can grow it to full size.
         container.localScale = Vector3.zero;
         StartCoroutine(ShowByWait(callBack));
@@ -177,7 +177,7 @@ public class RoleJfController : MonoBehaviour
     IEnumerator ShowByWait(Action<bool> callBack = null)
     {
         // Checked once per frame until all images are loaded.
-        yield return new WaitUntil(() => { return JudgeLoadIsCompelete() == true; });
+        yield return new WaitUntil(() => JudgeLoadIsCompelete());
         //等待效果
         maskImg.DOFade(0.5f, 0.25f);
         AudioManager.Instance.PlaySoundEffect("UI/pop_up_open", 1);
@@ -190,15 +190,15 @@ public class RoleJfController : MonoBehaviour
              //增减熟练度
              if (Lv2Controller.Instance != null || Lv3Controller.Instance != null || Lv4Controller.Instance != null || Lv6Controller.Instance != null)
              {
-                 SetSkillProgress(m_exeAdd1, "StyleLv", "StyleExe", styleBar, styleTxt);
+                 SetSkillProgress(m_styleExeAdd, "StyleLv", "StyleExe", styleBar, styleTxt);
              }
              if (Lv5Controller.Instance != null)
              {
-                 SetSkillProgress(m_exeAdd2, "FitnessLv", "FitnessExe", fitnessBar, FitnessTxt);
+                 SetSkillProgress(m_fitnessExeAdd, "FitnessLv", "FitnessExe", fitnessBar, FitnessTxt);
              }
              if (Lv1Controller.Instance != null)
              {
-                 SetSkillProgress(m_exeAdd3, "FloorLv", "FloorExe", floorBar, FloorTxt);
+                 SetSkillProgress(m_floorExeAdd, "FloorLv", "FloorExe", floorBar, FloorTxt);
              }
          });
         OnCallBack += callBack;
@@ -244,15 +244,15 @@ public class RoleJfController : MonoBehaviour
     /// </summary>
     public static RoleJfController CreateAlert()
     {
-        RectTransform Perfab = Resources.Load<RectTransform>("RoleJf");
-        if (Perfab)
+        RectTransform prefab = Resources.Load<RectTransform>("RoleJf");
+        if (prefab)
         {
-            RectTransform _temp = Instantiate(Perfab);
-            _temp.SetParent(GameObject.FindGameObjectWithTag("Canvas").transform);
+            RectTransform trans = Instantiate(prefab);
+            trans.SetParent(GameObject.FindGameObjectWithTag("Canvas").transform);
             // Reset after parenting so the popup sits centred at unit scale under the canvas.
-            _temp.localScale = Vector3.one;
-            _temp.localPosition = Vector3.zero;
-            return _temp.GetComponent<RoleJfController>();
+            trans.localScale = Vector3.one;
+            trans.localPosition = Vector3.zero;
+            return trans.GetComponent<RoleJfController>();
         }
         else
             return null;
@@ -283,11 +283,11 @@ public class RoleJfController : MonoBehaviour
             {
                 text.text = "Lv." + skillLv;
                 float scaleRate = 1f;
-                Sequence _sequence = DOTween.Sequence();
-                _sequence.Append(text.transform.DOScale(new Vector3(scaleRate + 0.1f, scaleRate - 0.1f, 1), 0.15f));
-                _sequence.Append(text.transform.DOScale(new Vector3(scaleRate - 0.1f, scaleRate + 0.1f, 1), 0.2f));
-                _sequence.Append(text.transform.DOScale(new Vector3(scaleRate, scaleRate, 1), 0.15f));
-                _sequence.Play().OnComplete(()=>
+                Sequence sequence = DOTween.Sequence();
+                sequence.Append(text.transform.DOScale(new Vector3(scaleRate + 0.1f, scaleRate - 0.1f, 1), 0.15f));
+                sequence.Append(text.transform.DOScale(new Vector3(scaleRate - 0.1f, scaleRate + 0.1f, 1), 0.2f));
+                sequence.Append(text.transform.DOScale(new Vector3(scaleRate, scaleRate, 1), 0.15f));
+                sequence.Play().OnComplete(()=>
                 {
                     text.GetComponent<ParticleSystem>().Play();
                     AudioManager.Instance.PlaySoundEffect("Tools/particle", 1);
