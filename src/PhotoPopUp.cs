@@ -52,8 +52,7 @@ public class PhotoPopUp : MonoBehaviour
 
         canvas.SendMessage("OnCameraStart", SendMessageOptions.DontRequireReceiver);
 
-		GameObject logo = null;
-		logo = Instantiate(logoPrefab);
+		GameObject logo = Instantiate(logoPrefab);
 		// The logo is placed in the scene only for the capture and removed right after it.
 		logo.transform.position = new Vector3(3000, 1000, 0);
 		yield return new WaitForEndOfFrame();
@@ -73,15 +72,15 @@ public class PhotoPopUp : MonoBehaviour
 
 		// Full-screen white overlay that fades out as a camera flash; 2048 square covers the
 		// canvas.
-		GameObject go = new GameObject("__temp");
-		Image mask = go.AddComponent<Image>();
-		mask.rectTransform.sizeDelta = new Vector2(2048, 2048);
-		go.transform.SetParent(GameObject.FindGameObjectWithTag("Canvas").transform);
-		go.transform.localScale = Vector3.one;
-		go.transform.localPosition = Vector3.zero;
-		mask.DOFade(0, 0.75f).SetDelay(0.25f).OnComplete(() =>
+		GameObject flash = new GameObject("__temp");
+		Image flashImg = flash.AddComponent<Image>();
+		flashImg.rectTransform.sizeDelta = new Vector2(2048, 2048);
+		flash.transform.SetParent(GameObject.FindGameObjectWithTag("Canvas").transform);
+		flash.transform.localScale = Vector3.one;
+		flash.transform.localPosition = Vector3.zero;
+		flashImg.DOFade(0, 0.75f).SetDelay(0.25f).OnComplete(() =>
 		{
-			Destroy(go);
+			Destroy(flash);
 		});
 
 		yield return new WaitForSeconds(0.1f);
