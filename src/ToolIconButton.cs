@@ -217,17 +217,17 @@ public class ToolIconButton : MonoBehaviour, IPointerClickHandler
 		m_lockImg = null;
 	}
 
-	private void OnToggleChange(bool flag)
+	private void OnToggleChange(bool isOn)
 	{
 		// oneClick fires only when the toggle turns on from off, not on re-selection or turning
 		// off.
 		if (oneClick)
 		{
-			if (flag && m_tg_default != flag)
+			if (isOn && m_tg_default != isOn)
 			{
 				onClickEvent.Invoke();
 			}
-			m_tg_default = flag;
+			m_tg_default = isOn;
 		}
 		else
 		{
