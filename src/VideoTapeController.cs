@@ -35,14 +35,14 @@ public class VideoTapeController : MonoBehaviour
     /// </summary>
     public static VideoTapeController CreateAlert()
     {
-        RectTransform perfab = Resources.Load<RectTransform>("VideoTape");
-        if (perfab)
+        RectTransform prefab = Resources.Load<RectTransform>("VideoTape");
+        if (prefab)
         {
-            RectTransform temp = Instantiate(perfab);
-            temp.SetParent(GameObject.FindGameObjectWithTag("Canvas").transform);
-            temp.localScale = Vector3.one;
-            temp.localPosition = Vector3.zero;
-            return temp.GetComponent<VideoTapeController>();
+            RectTransform trans = Instantiate(prefab);
+            trans.SetParent(GameObject.FindGameObjectWithTag("Canvas").transform);
+            trans.localScale = Vector3.one;
+            trans.localPosition = Vector3.zero;
+            return trans.GetComponent<VideoTapeController>();
         }
         return null;
     }
