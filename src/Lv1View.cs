@@ -58,10 +58,10 @@ public class Lv1View : CommonViewManager
     bool _dd3Trigger;
     bool _dd4Trigger;
 
-    Sprite _cS1;
-    Sprite _cS2;
-    Sprite _cS3;
-    Sprite _cSold;
+    Sprite _cream1Spr;
+    Sprite _cream2Spr;
+    Sprite _creamSpr;
+    Sprite _acneSpr;
 
     Vector3 _cv1, _cv2, _cv3, _cv4;
 
@@ -111,10 +111,10 @@ public class Lv1View : CommonViewManager
         _garbagedTrans.GetComponent<SpriteRenderer>().sprite = ResManager.Instance.GetAsset("CTW0022/Lv1/trashcan2_1.png").sprite;
         _garbageuTrans.GetComponent<SpriteRenderer>().sprite = ResManager.Instance.GetAsset("CTW0022/Lv1/trashcan2_2.png").sprite;
 
-        _cS1 = ResManager.Instance.GetAsset("CTW0022/Lv1/cream_1.png").sprite;
-        _cS2 = ResManager.Instance.GetAsset("CTW0022/Lv1/cream_2.png").sprite;
-        _cS3 = ResManager.Instance.GetAsset("CTW0022/Lv1/cream.png").sprite;
-        _cSold = ResManager.Instance.GetAsset("CTW0022/Lv1/acne_2.png").sprite;
+        _cream1Spr = ResManager.Instance.GetAsset("CTW0022/Lv1/cream_1.png").sprite;
+        _cream2Spr = ResManager.Instance.GetAsset("CTW0022/Lv1/cream_2.png").sprite;
+        _creamSpr = ResManager.Instance.GetAsset("CTW0022/Lv1/cream.png").sprite;
+        _acneSpr = ResManager.Instance.GetAsset("CTW0022/Lv1/acne_2.png").sprite;
 
         PreLoadByMakeUp();
         PreLoadByCloth();
@@ -135,10 +135,10 @@ public class Lv1View : CommonViewManager
         ToolDragListener();
 
         //音效
-        int a = UnityEngine.Random.Range(1, 10);
+        int guideRoll = UnityEngine.Random.Range(1, 10);
         // UnityEngine.Random.Range(1, 10) yields 1 to 9, so the first guide plays 4 times in 9 and
         // the second 5 times in 9.
-        if (a % 2 == 0)
+        if (guideRoll % 2 == 0)
             Lv1Controller.Instance.ui.Lv1Guid1(() => {
                 AudioManager.Instance.PlaySoundEffect("Tools/fly");
                 Lv1Controller.Instance.ui.OverPlayCoatch();
@@ -366,30 +366,30 @@ public class Lv1View : CommonViewManager
     //监听列表
     private void ToolListener()
     {
-        Transform tt = null;
-        // The steps that finish through a single target share this one tt slot by ref.
+        Transform selected = null;
+        // The steps that finish through a single target share this one selected slot by ref.
         ToolAddListener(m_usetoolList[0], (t) =>
         {//洁面
             // Each trigger flag is written by ref, so the drag handlers below can read and clear
             // the same array slot.
-            ToolDoListener(t, triggerBc2dList[0].transform, "MildyWashBc2d", ref m_triggerList[0], ref tt);
+            ToolDoListener(t, triggerBc2dList[0].transform, "MildyWashBc2d", ref m_triggerList[0], ref selected);
         });
 
         ToolAddListener(m_usetoolList[1], (t) =>
         {//花洒
-            ToolDoListener(t, triggerBc2dList[1].transform, "SprinklerBc2d", ref m_triggerList[1], ref tt);
+            ToolDoListener(t, triggerBc2dList[1].transform, "SprinklerBc2d", ref m_triggerList[1], ref selected);
         });
 
         ToolAddListener(m_usetoolList[2], (t) =>
         {//蒸面器
-            ToolDoListener(t, triggerBc2dList[2].transform, "SteamMachineBc2d", ref m_triggerList[2], ref tt);
+            ToolDoListener(t, triggerBc2dList[2].transform, "SteamMachineBc2d", ref m_triggerList[2], ref selected);
         });
 
         ToolAddListener(m_usetoolList[3], (t) =>
         {//镊子
             ToolDoListerByOnly(t, m_browGarbageTrans, "browGarbage1", ref _bgb1Trigger, ref _browGbSelect);
             ToolDoListerByOnly(t, m_browGarbage2Trans, "browGarbage2", ref _bgb2Trigger, ref _browGbSelect);
-            ToolDoListener(t, _garbageuTrans.Find("ggBc2d"), "ggBc2d", ref _garbageBgbTrigger, ref tt);
+            ToolDoListener(t, _garbageuTrans.Find("ggBc2d"), "ggBc2d", ref _garbageBgbTrigger, ref selected);
         });
 
         ToolAddListener(m_usetoolList[4], (t) =>
@@ -419,19 +419,19 @@ public class Lv1View : CommonViewManager
         MildyWashToolListener();
         SprinklerToolListener();
         SteamMachineToolListener();
-        tweezersToolListener();
+        TweezersToolListener();
         ApnToolListener();
         CreamToolListener();
     }
 
-    private bool isj1;
+    private bool _playCreamSound;
     void CreamToolListener()
     {
         LocalByDifOne(m_usetoolList, m_usetoolList[5],
             () => {//进行中
-                if (isj1)
+                if (_playCreamSound)
                 {
-                    isj1 = false;
+                    _playCreamSound = false;
                     AudioManager.Instance.PlaySoundEffect("Lv1/Bubble cream");
                 }
                 m_creamUpTrans.GetComponent<SpriteRenderer>().color = Color.white;
@@ -440,7 +440,7 @@ public class Lv1View : CommonViewManager
                 UnLockTools(m_usetoolList);
                 m_creamUpTrans.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 0f);
             }, () => {//改变
-                DealSpiritbulb();
+                DealCream();
             });
     }
 
@@ -461,19 +461,19 @@ public class Lv1View : CommonViewManager
             });
     }
     /// <summary>
-    /// isj2 gates the steam voice line so it plays only when set.
+    /// _playSteamVoice gates the steam voice line so it plays only when set.
     /// </summary>
-    private bool isj2;
-    private bool _bc;
+    private bool _playSteamVoice;
+    private bool _foamSoundPlayed;
     void SteamMachineToolListener()
     {
         LocalByDifOne(m_usetoolList, m_usetoolList[2],
             () => {//进行中
                 ui.ShowProgress(true);
                 ui.SetProgress(clipValue, string.Empty);
-                if (isj2)
+                if (_playSteamVoice)
                 {
-                    isj2 = false;
+                    _playSteamVoice = false;
                     AudioManager.Instance.PlaySoundEffect("LVAll/2 -Face steaming is so relaxing");
                 }
             },
@@ -493,10 +493,10 @@ public class Lv1View : CommonViewManager
                 ui.ShowProgress(true);
                 ui.SetProgress(clipValue, string.Empty);
                 // The foam sound plays once per level, not once per drag.
-                if (!_bc)
+                if (!_foamSoundPlayed)
                 {
                     AudioManager.Instance.PlaySoundEffect("LVAll/Bubble cream");
-                    _bc = true;
+                    _foamSoundPlayed = true;
                 }
             },
             () =>
@@ -511,56 +511,56 @@ public class Lv1View : CommonViewManager
             () => {//进行中
                 // The water loop's ID is stored so a new drag does not start a second loop. The ID
                 // is cleared whenever the loop stops.
-                if (string.IsNullOrEmpty(m_Id2))
-                    m_Id2 = AudioManager.Instance.PlayMusic("Tools/water");
+                if (string.IsNullOrEmpty(m_waterSoundId))
+                    m_waterSoundId = AudioManager.Instance.PlayMusic("Tools/water");
 
                 m_isLeft = true;
                 ui.ShowProgress(true);
                 ui.SetProgress(clipValue, string.Empty);
-                Transform _t = m_sprinklerTrans;
-                _t.Find("lineObj").gameObject.SetActive(true);
-                _t.Find("ps").GetComponent<ParticleSystem>().Play();
+                Transform sprinkler = m_sprinklerTrans;
+                sprinkler.Find("lineObj").gameObject.SetActive(true);
+                sprinkler.Find("ps").GetComponent<ParticleSystem>().Play();
             },
             () =>
             {
-                if (!string.IsNullOrEmpty(m_Id2))
+                if (!string.IsNullOrEmpty(m_waterSoundId))
                 {
-                    AudioManager.Instance.StopMusicByGUID(m_Id2);
-                    m_Id2 = string.Empty;
+                    AudioManager.Instance.StopMusicByGUID(m_waterSoundId);
+                    m_waterSoundId = string.Empty;
                 }
 
                 m_isLeft = true;
                 ui.ShowProgress(false);
-                Transform _t = m_sprinklerTrans;
+                Transform sprinkler = m_sprinklerTrans;
                 // The latch is back to unflipped, so the sprite is too.
-                _t.localEulerAngles = Vector3.zero;
-                _t.Find("lineObj").gameObject.SetActive(false);
-                _t.Find("ps").GetComponent<ParticleSystem>().Stop();
+                sprinkler.localEulerAngles = Vector3.zero;
+                sprinkler.Find("lineObj").gameObject.SetActive(false);
+                sprinkler.Find("ps").GetComponent<ParticleSystem>().Stop();
                 UnlockStep(transform.Find("PzObj/pz1Tool"), "SprinklerTool/RightSpr", m_usetoolList[2].GetComponent<SpriteRenderer>(),Lv1Step.SteamMachine,Lv1Step.Tweezers);
             }, () => {
-                Transform _t = m_sprinklerTrans;
+                Transform sprinkler = m_sprinklerTrans;
                 // m_isLeft works as a latch. The sprite flips only when it crosses world x = 0 in
                 // the opposite direction, not on every frame.
                 if (m_isLeft)
                 {
-                    if (_t.position.x > 0)
+                    if (sprinkler.position.x > 0)
                     {
-                        _t.localEulerAngles = new Vector3(0, 180, 0);
+                        sprinkler.localEulerAngles = new Vector3(0, 180, 0);
                         m_isLeft = false;
                     }
                 }
                 else
                 {
-                    if (_t.position.x < 0)
+                    if (sprinkler.position.x < 0)
                     {
-                        _t.localEulerAngles = Vector3.zero;
+                        sprinkler.localEulerAngles = Vector3.zero;
                         m_isLeft = true;
                     }
                 }
             });
     }
 
-    void tweezersToolListener()
+    void TweezersToolListener()
     {
         LocalByDifOne(m_usetoolList, m_usetoolList[3],
             () => {//进行中
@@ -604,13 +604,13 @@ public class Lv1View : CommonViewManager
 
     public void OnAddBubblesChange(GameObject ob)
     {
-        SpriteAddBubbleTool sabt = ob.GetComponent<SpriteAddBubbleTool>();
-        if (null == sabt)
+        SpriteAddBubbleTool bubbleTool = ob.GetComponent<SpriteAddBubbleTool>();
+        if (null == bubbleTool)
             return;
 
         // The foam's own progress drives the bar. Completion is handled only while the tool still
         // has a BoxCollider2D.
-        clipValue = sabt.progress;
+        clipValue = bubbleTool.progress;
         ui.SetProgress(clipValue, "LVAll/shampoo_use");
         if (clipValue >= 1)
         {
@@ -633,9 +633,9 @@ public class Lv1View : CommonViewManager
                     AudioManager.Instance.PlaySoundEffect("Tools/gou");
 
                     //替换为去油工具
-                    SpriteRemoveBubbleTool _bie = m_usetoolList[1].GetComponent<SpriteRemoveBubbleTool>();
-                    _bie.bubbleTool = sabt;
-                    _bie.onProgress += OnRemoveBullesChange;
+                    SpriteRemoveBubbleTool bubbleRemover = m_usetoolList[1].GetComponent<SpriteRemoveBubbleTool>();
+                    bubbleRemover.bubbleTool = bubbleTool;
+                    bubbleRemover.onProgress += OnRemoveBullesChange;
                     ui.GOStar(delegate
                     {
                         UnlockStep(transform.Find("PzObj/pz1Tool"), "MildyWashTool/RightSpr", m_usetoolList[1].GetComponent<SpriteRenderer>(), Lv1Step.Sprinkler, Lv1Step.SteamMachine);
@@ -666,10 +666,10 @@ public class Lv1View : CommonViewManager
                 RemoveSdAndBc2d(targetTrans);
                 GameObject.DestroyObject(targetTrans.GetComponent<SpriteRemoveBubbleTool>());
                 
-                if (!string.IsNullOrEmpty(m_Id2))
+                if (!string.IsNullOrEmpty(m_waterSoundId))
                 {
-                    AudioManager.Instance.StopMusicByGUID(m_Id2);
-                    m_Id2 = string.Empty;
+                    AudioManager.Instance.StopMusicByGUID(m_waterSoundId);
+                    m_waterSoundId = string.Empty;
                 }
 
                 targetTrans.localEulerAngles = Vector3.zero;
@@ -705,11 +705,11 @@ public class Lv1View : CommonViewManager
             m_triggerList[2] = false;
             RemoveSdAndBc2d(targetTrans);
             
-            Transform _transSave = transform.Find("SaveObj");
-            Transform _trans = targetTrans.parent;
+            Transform saveTrans = transform.Find("SaveObj");
+            Transform oldParent = targetTrans.parent;
             // The steamer is moved under SaveObj so the tray can slide down without carrying it.
             // The old parent is kept and restored at the end.
-            targetTrans.parent = _transSave;
+            targetTrans.parent = saveTrans;
             targetTrans.DOKill();
             // The tray drops out of view during steaming and comes back once the steaming callback
             // runs.
@@ -719,19 +719,19 @@ public class Lv1View : CommonViewManager
                 _steamMachinePs.gameObject.SetActive(true);
                 _steamMachinePs.Play();
                 // The steam sound ID doubles as a guard against starting the loop twice.
-                if (string.IsNullOrEmpty(m_Id22))
-                    m_Id22 = AudioManager.Instance.PlayMusic("LVAll/faceSteam");
+                if (string.IsNullOrEmpty(m_steamSoundId))
+                    m_steamSoundId = AudioManager.Instance.PlayMusic("LVAll/faceSteam");
                 StartCoroutine(SteamMachine(0f, delegate
                 {
                     _steamMachinePs.Stop();
-                    if (!string.IsNullOrEmpty(m_Id22))
+                    if (!string.IsNullOrEmpty(m_steamSoundId))
                     {
-                        AudioManager.Instance.StopMusicByGUID(m_Id22);
-                        m_Id22 = string.Empty;
+                        AudioManager.Instance.StopMusicByGUID(m_steamSoundId);
+                        m_steamSoundId = string.Empty;
                     }
                     m_pzTrans.DOLocalMoveY(0, 1.0f).OnComplete(delegate
                     {
-                        targetTrans.parent = _trans;
+                        targetTrans.parent = oldParent;
                         targetTrans.DOLocalMove(Vector3.zero, 1.0f).OnComplete(delegate
                         {
                             StartCoroutine(SteamMachineWater(0f, null));
@@ -808,7 +808,7 @@ public class Lv1View : CommonViewManager
         StartCoroutine(SteamMachineWater(value, cb));
     }
 
-    private void DealSpiritbulb()
+    private void DealCream()
     {
         Transform _targetTrans = _ddGbSelect;
         if (_targetTrans == null)
@@ -824,7 +824,7 @@ public class Lv1View : CommonViewManager
         m_creamUpTrans.localPosition = Vector3.zero;
         m_creamUpTrans.localScale = Vector3.one;
         SpriteRenderer sr = _targetTrans.GetComponent<SpriteRenderer>();
-        sr.sprite = _cS3;
+        sr.sprite = _creamSpr;
         sr.color = new Color(1f, 1f, 1f, 1f);
         _targetTrans.GetComponent<BoxCollider2D>().enabled = false;
         m_creamUpTrans.GetComponent<SpriteDrag>().enabled = true;
@@ -1027,8 +1027,8 @@ public class Lv1View : CommonViewManager
     }
 
     #region other
-    string m_Id2;
-    string m_Id22;
+    string m_waterSoundId;
+    string m_steamSoundId;
     bool m_isLeft;
     #endregion
 }
