@@ -135,8 +135,7 @@ public class Lv1Ui : CommonUIManager
 		}
 		_carolTrans.gameObject.SetActive(true);
 		SetTxtInfo(_carolTrans,"Let's relax a little bit.",new Vector2(-78f,80f));
-		// ALLCOMPELETE (100) is reused here as a 100 x 100 dialog size, not as a progress value.
-		SetDialogInfo(_carolTrans,new Vector2(ALLCOMPELETE,ALLCOMPELETE),new Vector2(-82f,107f),new Vector2(-82f,49f),new Vector2(-204f,49f),true);
+		SetDialogInfo(_carolTrans,new Vector2(100f,100f),new Vector2(-82f,107f),new Vector2(-82f,49f),new Vector2(-204f,49f),true);
 		ShowCaracter(_carolTrans,() => 
 			{
 				_carolTrans.Find("Caracter/cObj").GetComponent<Animator>().Play("022_guide_spa2");
@@ -167,7 +166,7 @@ public class Lv1Ui : CommonUIManager
 		}
 		_ashlyTrans.gameObject.SetActive(true);
 		SetTxtInfo(_ashlyTrans,"I got a lot of skin issues, \nhelp me fix them.",new Vector2(-78f,80f));
-		SetDialogInfo(_ashlyTrans,new Vector2(ALLCOMPELETE,ALLCOMPELETE),new Vector2(-82f,107f),new Vector2(-82f,49f),new Vector2(-204f,49f),true);
+		SetDialogInfo(_ashlyTrans,new Vector2(100f,100f),new Vector2(-82f,107f),new Vector2(-82f,49f),new Vector2(-204f,49f),true);
 		ShowCaracter(_ashlyTrans,() => 
 			{
 				_ashlyTrans.Find("Caracter/cObj").GetComponent<Animator>().Play("022_guide_spa");
@@ -203,17 +202,17 @@ public class Lv1Ui : CommonUIManager
 	public void UnlockContents()
 	{
 		// Passing true includes inactive children, so icons in hidden panels are unlocked as well.
-		foreach(var temp in hicons.GetComponentsInChildren<ToolIconButton>(true))
+		foreach(var icon in hicons.GetComponentsInChildren<ToolIconButton>(true))
 		{
-			temp.Unlock();
+			icon.Unlock();
 		}
-		foreach(var temp in hcicons.GetComponentsInChildren<ToolIconButton>(true))
+		foreach(var icon in hcicons.GetComponentsInChildren<ToolIconButton>(true))
 		{
-			temp.Unlock();
+			icon.Unlock();
 		}
-		foreach(var temp in ticons.GetComponentsInChildren<ToolIconButton>(true))
+		foreach(var icon in ticons.GetComponentsInChildren<ToolIconButton>(true))
 		{
-			temp.Unlock();
+			icon.Unlock();
 		}
 	}
 
@@ -393,21 +392,21 @@ public class Lv1Ui : CommonUIManager
 
 	public void SetHICSprite(Sprite spr)
 	{
-		foreach(var temp in hairColorImgList)
+		foreach(var image in hairColorImgList)
 		{
-			temp.sprite = spr;
+			image.sprite = spr;
 			// SetNativeSize resizes each image to the new sprite, while the small list keeps a
 			// fixed 72 x 80.
-			temp.SetNativeSize();
+			image.SetNativeSize();
 		}
 	}
 
 	public void SetSmallHICSprite(Sprite spr)
 	{
-		foreach(var temp in hairSmallColorImgList)
+		foreach(var image in hairSmallColorImgList)
 		{
-			temp.sprite = spr;
-			temp.GetComponent<RectTransform>().sizeDelta = new Vector2(72f,80f);
+			image.sprite = spr;
+			image.GetComponent<RectTransform>().sizeDelta = new Vector2(72f,80f);
 		}
 	}
 }
