@@ -10,8 +10,7 @@ using Bones2D;
 public class Lv2Ui : CommonUIManager
 {
     /// <summary>
-    /// Full progress value. Also used as pixels-per-unit when icon sprites are created in
-    /// ChangeToolIcon.
+    /// Full progress value.
     /// </summary>
     const float ALLCOMPELETE = 100;
     /// <summary>
@@ -687,7 +686,7 @@ public class Lv2Ui : CommonUIManager
             // The sprite is centred at a 0.5/0.5 pivot, using 100 pixels per unit and full-rect
             // meshes.
             icon.overrideSprite = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), Vector2.one * 0.5f,
-                ALLCOMPELETE, 1, SpriteMeshType.FullRect);
+                100f, 1, SpriteMeshType.FullRect);
         }
         if (www.error != null && www.error.Length > 0)
         {
