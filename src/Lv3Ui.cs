@@ -293,8 +293,7 @@ public class Lv3Ui : CommonUIManager
 
 	void LoadIconByUI(RectTransform rtf, string path)
 	{
-		UI.Image[] imgs = rtf.GetComponentsInChildren<UI.Image>();
-		foreach (UI.Image img in imgs)
+		foreach (UI.Image img in rtf.GetComponentsInChildren<UI.Image>())
 		{
 			// Names are matched exactly and case-sensitively, so renaming a child in the scene
 			// silently leaves its sprite unset.
@@ -387,34 +386,34 @@ public class Lv3Ui : CommonUIManager
     public void UnlockContents()
     {
         // Passing true includes inactive buttons, so icons in hidden panels are unlocked too.
-        ToolIconButton[] closeButtons = clothIcons.GetComponentsInChildren<ToolIconButton>(true);
-        for (int i = 0; i < closeButtons.Length; i++)
+        ToolIconButton[] clothButtons = clothIcons.GetComponentsInChildren<ToolIconButton>(true);
+        for (int i = 0; i < clothButtons.Length; i++)
         {
-            closeButtons[i].Unlock();
+            clothButtons[i].Unlock();
         }
 
-        ToolIconButton[] heartButtons = dressIcons.GetComponentsInChildren<ToolIconButton>(true);
-        for (int i = 0; i < heartButtons.Length; i++)
+        ToolIconButton[] dressButtons = dressIcons.GetComponentsInChildren<ToolIconButton>(true);
+        for (int i = 0; i < dressButtons.Length; i++)
         {
-            heartButtons[i].Unlock();
+            dressButtons[i].Unlock();
         }
 
-        ToolIconButton[] backsmileButtons = headIcons.GetComponentsInChildren<ToolIconButton>(true);
-        for (int i = 0; i < backsmileButtons.Length; i++)
+        ToolIconButton[] headButtons = headIcons.GetComponentsInChildren<ToolIconButton>(true);
+        for (int i = 0; i < headButtons.Length; i++)
         {
-            backsmileButtons[i].Unlock();
+            headButtons[i].Unlock();
         }
 
-        ToolIconButton[] grabbagButtons = shoesIcons.GetComponentsInChildren<ToolIconButton>(true);
-        for (int i = 0; i < grabbagButtons.Length; i++)
+        ToolIconButton[] shoesButtons = shoesIcons.GetComponentsInChildren<ToolIconButton>(true);
+        for (int i = 0; i < shoesButtons.Length; i++)
         {
-            grabbagButtons[i].Unlock();
+            shoesButtons[i].Unlock();
         }
 
-        ToolIconButton[] dropButtons = earingIcons.GetComponentsInChildren<ToolIconButton>(true);
-        for (int i = 0; i < dropButtons.Length; i++)
+        ToolIconButton[] earingButtons = earingIcons.GetComponentsInChildren<ToolIconButton>(true);
+        for (int i = 0; i < earingButtons.Length; i++)
         {
-            dropButtons[i].Unlock();
+            earingButtons[i].Unlock();
         }
     }
 
@@ -543,7 +542,7 @@ public class Lv3Ui : CommonUIManager
 
 	private void FlyStar(GameObject fromObj)
 	{
-		GameObject starObj = Instantiate(starCloneObj) as GameObject;
+		GameObject starObj = Instantiate(starCloneObj);
 		// The star is parented to the source first, so the zero position, scale and rotation are
 		// relative to it. It starts hidden at scale zero and pops to 2x.
 		starObj.transform.parent = fromObj.transform;
