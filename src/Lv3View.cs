@@ -12,15 +12,15 @@ public class Lv3View : CommonViewManager
     public ParticleSystem neckLacePs;
     public ParticleSystem sodingPs;
     private Transform _bgSprTrans;
-    private GameObject _sObj = null;
+    private GameObject _defaultShoesObj = null;
     public string m_Id2 = null;
 
     public override void PreLoad()
     {
         // This object is never shown; its name "item_13" lets OnResetShoesClick pass it to
         // OnShoesClick, which parses index 13 and loads the _13 shoe assets as the default.
-        _sObj = new GameObject();
-        _sObj.name = "item_13";
+        _defaultShoesObj = new GameObject();
+        _defaultShoesObj.name = "item_13";
         BindController ();
         _bgSprTrans.GetComponent<SpriteRenderer>().sprite = ResManager.Instance.GetAsset("CTW0022/Lv3/dressroom.png", ResManager.AssetPath.StreamingAssets).sprite;
         ResetSoundCount();
@@ -257,7 +257,7 @@ public class Lv3View : CommonViewManager
     {
         // Unlike the other resets, this goes through the normal click path, so it also plays a
         // sound, an animation and StarJudge, and stores the _13 paths instead of clearing them.
-        OnShoesClick(_sObj);
+        OnShoesClick(_defaultShoesObj);
     }
 
     public void OnEaringClick(GameObject ob)
