@@ -63,14 +63,14 @@ public class Lv4View : CommonViewManager
     private SpriteRenderer _dySr;
     public GameObject windLObj;
     public GameObject windRObj;
-    private string m_mId1;
-    private string m_Id2;
+    private string m_dryLoopId;
+    private string m_waterLoopId;
 
     public Transform hairCur1Trans;
     public Transform hairCur2Trans;
     public Transform hairCur3Trans;
     public Transform hairCur4Trans;
-    private Transform m_sTrans;
+    private Transform m_droppedCurlerTrans;
 
     public GameObject gzObj;
 
@@ -125,15 +125,15 @@ public class Lv4View : CommonViewManager
     private SpriteRenderer _rebondingRedSr;
     private SpriteRenderer _haircurler2RightSr;
     private Vector3 combOldV;
-    private GameObject _tempCObj;
+    private GameObject _changeArmObj;
     private List<GameObject> _rollObjList;
     private List<GameObject> _straightObjList;
-    private bool _ccClick;
+    private bool _strandTapsOpen;
     public Armature changeArm;
     /// <summary>
     /// Colour set index used by dye; 1 until a style with an Icon is picked.
     /// </summary>
-    private int m_cIndex = 1;
+    private int m_colorSetIndex = 1;
 
     public override void PreLoad()
     {
@@ -265,7 +265,7 @@ public class Lv4View : CommonViewManager
         waterSr = transform.Find("CaracterObj/ani4/slots/waterSr").GetComponent<SpriteRenderer>();
         _dySr = transform.Find("CaracterObj/ani4/slots/dySr").GetComponent<SpriteRenderer>();
 
-        _tempCObj = transform.Find("CaracterObj/ani4 (1)").gameObject;
+        _changeArmObj = transform.Find("CaracterObj/ani4 (1)").gameObject;
 
         _rollObjList = new List<GameObject>();
         _rollObjList.Clear();
@@ -431,9 +431,9 @@ public class Lv4View : CommonViewManager
         }
 
         #region 头发部分
-        // Hair strip taps only count after rebonding finishes, because that is where _ccClick is
-        // set to true. Before that, taps on the tool icons above are the only ones handled.
-        if (!_ccClick)
+        // Hair strip taps only count after rebonding finishes, because that is where
+        // _strandTapsOpen is set to true. Before that, taps on the tool icons above are the only ones handled.
+        if (!_strandTapsOpen)
         {
             return;
         }
@@ -456,44 +456,44 @@ public class Lv4View : CommonViewManager
         }
         Vector3 recoverPos = Vector3.zero;
         Vector3 moveToPos = Vector3.zero;
-        Vector3 moveToScale = Vector3.zero;
-        string physicalStr = string.Empty;
-        // fIndex 2..5 matches the straight_N, wave_N and roll_straight_N slot suffixes. fIndex - 2
-        // gives the 0..3 index into _rollObjList. An unknown name leaves fIndex at 2 and all
-        // vectors at zero.
-        int fIndex = 2;
+        Vector3 moveToAngles = Vector3.zero;
+        string waveAnim = string.Empty;
+        // slotIndex 2..5 matches the straight_N, wave_N and roll_straight_N slot suffixes.
+        // slotIndex - 2 gives the 0..3 index into _rollObjList. An unknown name leaves slotIndex
+        // at 2 and all vectors at zero.
+        int slotIndex = 2;
         switch (name)
         {
             case "hair2Bc2d":
                 recoverPos = new Vector3(-0.15f, 1.98f, 0f);
                 moveToPos = new Vector3(1.5f, 0, 0);
-                // Despite the name, moveToScale is a set of Euler angles passed to DOLocalRotate.
-                // For example, (0,0,-38) tilts the curler 38° clockwise as it flies off.
-                moveToScale = new Vector3(0, 0, -38);
-                physicalStr = "girl_back_wave1";
-                fIndex = 2;
+                // Euler angles for DOLocalRotate: (0,0,-38) tilts the curler 38° clockwise as it
+                // flies off.
+                moveToAngles = new Vector3(0, 0, -38);
+                waveAnim = "girl_back_wave1";
+                slotIndex = 2;
                 break;
             case "hair3Bc2d":
                 recoverPos = new Vector3(-0.15f, 1.98f, 0);
                 moveToPos = new Vector3(1.538f, 0.08f, 0);
-                moveToScale = Vector3.zero;
-                physicalStr = "girl_back_wave2";
-                fIndex = 3;
+                moveToAngles = Vector3.zero;
+                waveAnim = "girl_back_wave2";
+                slotIndex = 3;
                 break;
             case "hair4Bc2d":
                 recoverPos = new Vector3(0.4f, 1.75f, 0);
                 moveToPos = new Vector3(1.58f, -0.12f, 0);
                 // 38 + 14 gives a 52° rotation about z for this strip.
-                moveToScale = new Vector3(0, 0, 38 + 14);
-                physicalStr = "girl_back_wave3";
-                fIndex = 4;
+                moveToAngles = new Vector3(0, 0, 38 + 14);
+                waveAnim = "girl_back_wave3";
+                slotIndex = 4;
                 break;
             case "hair5Bc2d":
                 recoverPos = new Vector3(1f, 1.6f, 0);
                 moveToPos = new Vector3(1.5f, -0.25f, 0f);
-                moveToScale = Vector3.zero;
-                physicalStr = "girl_back_wave4";
-                fIndex = 5;
+                moveToAngles = Vector3.zero;
+                waveAnim = "girl_back_wave4";
+                slotIndex = 5;
                 break;
             default:
                 break;
@@ -510,16 +510,16 @@ public class Lv4View : CommonViewManager
             // Reparenting keeps the world position, so the localPosition set above is interpreted
             // relative to saveTrans, not the tray, at that moment.
             targetTrans.parent = pzTrans.Find("pz3Tool/HaircurlerTool");
-            _rollObjList[fIndex - 2].SetActive(false);
-            transform.Find("CaracterObj/ani4/slots/straight_" + fIndex).gameObject.SetActive(true);
-            blackGirlArm.GetComponent<Animator>().Play(physicalStr);
+            _rollObjList[slotIndex - 2].SetActive(false);
+            transform.Find("CaracterObj/ani4/slots/straight_" + slotIndex).gameObject.SetActive(true);
+            blackGirlArm.GetComponent<Animator>().Play(waveAnim);
 
             AudioManager.Instance.PlaySoundEffect("Tools/pc");
             targetTrans.transform.DOLocalMove(moveToPos, 1);
-            targetTrans.transform.DOLocalRotate(moveToScale, 1).OnComplete(() =>
+            targetTrans.transform.DOLocalRotate(moveToAngles, 1).OnComplete(() =>
            {
-               transform.Find("CaracterObj/ani4/slots/straight_" + fIndex).gameObject.SetActive(false);
-               transform.Find("CaracterObj/ani4 (1)/slots/wave_" + fIndex + "/wave_show").gameObject.SetActive(true);
+               transform.Find("CaracterObj/ani4/slots/straight_" + slotIndex).gameObject.SetActive(false);
+               transform.Find("CaracterObj/ani4 (1)/slots/wave_" + slotIndex + "/wave_show").gameObject.SetActive(true);
                // Sorting order 33 is the value every returned tool gets in this class, so it draws
                // above the tray.
                targetTrans.GetComponent<SpriteRenderer>().sortingOrder = 33;
@@ -738,23 +738,23 @@ public class Lv4View : CommonViewManager
 
     private void ToolListener()
     {
-        Transform tt = null;
-        // tt is a throwaway target for the ref parameter shared by the single-piece tools. Only
-        // the curlers need to know which object touched, through m_sTrans.
-        ToolAddListener(useToolsTransList[0], (t) => { ToolDoListener(t, triggerBc2dList[0].transform, "ShampooBc2d", ref m_toolsTriggerList[0],ref tt); });
-        ToolAddListener(useToolsTransList[1], (t) => { ToolDoListener(t, triggerBc2dList[1].transform, "SprinklerBc2d", ref m_toolsTriggerList[1], ref tt); });
-        ToolAddListener(useToolsTransList[2], (t) => { ToolDoListener(t.Find("BlowerTriggerPos"), triggerBc2dList[2].transform, "BlowerBc2d", ref m_toolsTriggerList[2],ref tt); });
-        ToolAddListener(useToolsTransList[3], (t) => { ToolDoListener(t, triggerBc2dList[3].transform, "CombBc2d", ref m_toolsTriggerList[3],ref tt); });
-        // All four curlers report into trigger slot 4 and m_sTrans, so only the most recent curler
-        // drop is handled.
-        ToolAddListener(hairCur1Trans,(t) => { ToolDoListener(t, triggerBc2dList[4].transform, "HairCurlerBc2d", ref m_toolsTriggerList[4], ref m_sTrans); });
-        ToolAddListener(hairCur2Trans, (t) => { ToolDoListener(t, triggerBc2dList[4].transform, "HairCurlerBc2d", ref m_toolsTriggerList[4], ref m_sTrans); });
-        ToolAddListener(hairCur3Trans, (t) => { ToolDoListener(t, triggerBc2dList[4].transform, "HairCurlerBc2d", ref m_toolsTriggerList[4], ref m_sTrans); });
-        ToolAddListener(hairCur4Trans, (t) => { ToolDoListener(t, triggerBc2dList[4].transform, "HairCurlerBc2d", ref m_toolsTriggerList[4], ref m_sTrans); });
-        ToolAddListener(useToolsTransList[5],(t) => { ToolDoListener(t, triggerBc2dList[5].transform, "RebondingBc2d", ref m_toolsTriggerList[5],ref tt); });
-        ToolAddListener(useToolsTransList[6], (t) => { ToolDoListener(t, triggerBc2dList[6].transform, "HeadStyleBc2d", ref m_toolsTriggerList[6], ref tt); });
-        ToolAddListener(useToolsTransList[7], (t) => { ToolDoListener(t, triggerBc2dList[7].transform, "HighLightsBc2d", ref m_toolsTriggerList[7], ref tt); });
-        ToolAddListener(useToolsTransList[8], (t) => { ToolDoListener(t, triggerBc2dList[8].transform, "HairDyeBc2d", ref m_toolsTriggerList[8],ref tt); });
+        Transform unusedTrans = null;
+        // unusedTrans is a throwaway target for the ref parameter shared by the single-piece
+        // tools. Only the curlers need to know which object touched, through m_droppedCurlerTrans.
+        ToolAddListener(useToolsTransList[0], (t) => { ToolDoListener(t, triggerBc2dList[0].transform, "ShampooBc2d", ref m_toolsTriggerList[0],ref unusedTrans); });
+        ToolAddListener(useToolsTransList[1], (t) => { ToolDoListener(t, triggerBc2dList[1].transform, "SprinklerBc2d", ref m_toolsTriggerList[1], ref unusedTrans); });
+        ToolAddListener(useToolsTransList[2], (t) => { ToolDoListener(t.Find("BlowerTriggerPos"), triggerBc2dList[2].transform, "BlowerBc2d", ref m_toolsTriggerList[2],ref unusedTrans); });
+        ToolAddListener(useToolsTransList[3], (t) => { ToolDoListener(t, triggerBc2dList[3].transform, "CombBc2d", ref m_toolsTriggerList[3],ref unusedTrans); });
+        // All four curlers report into trigger slot 4 and m_droppedCurlerTrans, so only the most
+        // recent curler drop is handled.
+        ToolAddListener(hairCur1Trans,(t) => { ToolDoListener(t, triggerBc2dList[4].transform, "HairCurlerBc2d", ref m_toolsTriggerList[4], ref m_droppedCurlerTrans); });
+        ToolAddListener(hairCur2Trans, (t) => { ToolDoListener(t, triggerBc2dList[4].transform, "HairCurlerBc2d", ref m_toolsTriggerList[4], ref m_droppedCurlerTrans); });
+        ToolAddListener(hairCur3Trans, (t) => { ToolDoListener(t, triggerBc2dList[4].transform, "HairCurlerBc2d", ref m_toolsTriggerList[4], ref m_droppedCurlerTrans); });
+        ToolAddListener(hairCur4Trans, (t) => { ToolDoListener(t, triggerBc2dList[4].transform, "HairCurlerBc2d", ref m_toolsTriggerList[4], ref m_droppedCurlerTrans); });
+        ToolAddListener(useToolsTransList[5],(t) => { ToolDoListener(t, triggerBc2dList[5].transform, "RebondingBc2d", ref m_toolsTriggerList[5],ref unusedTrans); });
+        ToolAddListener(useToolsTransList[6], (t) => { ToolDoListener(t, triggerBc2dList[6].transform, "HeadStyleBc2d", ref m_toolsTriggerList[6], ref unusedTrans); });
+        ToolAddListener(useToolsTransList[7], (t) => { ToolDoListener(t, triggerBc2dList[7].transform, "HighLightsBc2d", ref m_toolsTriggerList[7], ref unusedTrans); });
+        ToolAddListener(useToolsTransList[8], (t) => { ToolDoListener(t, triggerBc2dList[8].transform, "HairDyeBc2d", ref m_toolsTriggerList[8],ref unusedTrans); });
     }
 
     private void ToolDragListener()
@@ -798,9 +798,9 @@ public class Lv4View : CommonViewManager
         // doesn't stack loops. The end callback stops it and clears the handle.
         LocalByDifOne(useToolsTransList, useToolsTransList[1], () =>
         {
-            if (string.IsNullOrEmpty(m_Id2))
+            if (string.IsNullOrEmpty(m_waterLoopId))
             {
-                m_Id2 = AudioManager.Instance.PlayMusic("Tools/water");
+                m_waterLoopId = AudioManager.Instance.PlayMusic("Tools/water");
             }
             m_isLeft = true;
             Lv4Controller.Instance.ui.ShowProgress(true);
@@ -810,10 +810,10 @@ public class Lv4View : CommonViewManager
             targetTrans.Find("ps").GetComponent<ParticleSystem>().Play();
         }, () =>
         {
-            if (!string.IsNullOrEmpty(m_Id2))
+            if (!string.IsNullOrEmpty(m_waterLoopId))
             {
-                AudioManager.Instance.StopMusicByGUID(m_Id2);
-                m_Id2 = string.Empty;
+                AudioManager.Instance.StopMusicByGUID(m_waterLoopId);
+                m_waterLoopId = string.Empty;
             }
             m_isLeft = true;
             Lv4Controller.Instance.ui.ShowProgress(false);
@@ -852,9 +852,9 @@ public class Lv4View : CommonViewManager
         {
             // The blower's loop sound is started once per drag and its handle kept, so the end
             // callback can stop exactly that loop.
-            if (string.IsNullOrEmpty(m_mId1))
+            if (string.IsNullOrEmpty(m_dryLoopId))
             {
-                m_mId1 = AudioManager.Instance.PlayMusic("Tools/dry");
+                m_dryLoopId = AudioManager.Instance.PlayMusic("Tools/dry");
             }
             Transform targetTrans = useToolsTransList[2];
             Lv4Controller.Instance.ui.ShowProgress(true);
@@ -863,10 +863,10 @@ public class Lv4View : CommonViewManager
         {
             windRObj.SetActive(false);
             windLObj.SetActive(false);
-            if (!string.IsNullOrEmpty(m_mId1))
+            if (!string.IsNullOrEmpty(m_dryLoopId))
             {
-                AudioManager.Instance.StopMusicByGUID(m_mId1);
-                m_mId1 = string.Empty;
+                AudioManager.Instance.StopMusicByGUID(m_dryLoopId);
+                m_dryLoopId = string.Empty;
             }
             foreach (Transform childTrans in hairMirrorList)
             {
@@ -978,9 +978,9 @@ public class Lv4View : CommonViewManager
                     var ui = Lv4Controller.Instance.ui;
                     // Gives the rinse tool the same bubble tool, so rinsing clears the bubbles the
                     // shampoo made. Its progress is sent back through OnRemoveBullesChange.
-                    var bbs = useToolsTransList[1].GetComponent<SpriteRemoveBubbleTool>();
-                    bbs.bubbleTool = tool;
-                    bbs.onProgress += OnRemoveBullesChange;
+                    var bubbleRemover = useToolsTransList[1].GetComponent<SpriteRemoveBubbleTool>();
+                    bubbleRemover.bubbleTool = tool;
+                    bubbleRemover.onProgress += OnRemoveBullesChange;
                     ui.GOStar(() =>
                     {
                         UnlockStep(pzTrans.Find("pz1Tool"), "ShampooTool/RightSpr", useToolsTransList[1].GetComponent<SpriteRenderer>(), HairStep.Sprinkler, HairStep.Blower);
@@ -1019,10 +1019,10 @@ public class Lv4View : CommonViewManager
             {
                 RemoveSdAndBc2d(targetTrans);
                 DestroyObject(targetTrans.GetComponent<SpriteRemoveBubbleTool>());
-                if (!string.IsNullOrEmpty(m_Id2))
+                if (!string.IsNullOrEmpty(m_waterLoopId))
                 {
-                    AudioManager.Instance.StopMusicByGUID(m_Id2);
-                    m_Id2 = string.Empty;
+                    AudioManager.Instance.StopMusicByGUID(m_waterLoopId);
+                    m_waterLoopId = string.Empty;
                 }
                 targetTrans.localEulerAngles = Vector3.zero;
                 targetTrans.DOKill();
@@ -1114,10 +1114,10 @@ public class Lv4View : CommonViewManager
                     RemoveSdAndBc2d(targetTrans);
                     windRObj.SetActive(false);
                     windLObj.SetActive(false);
-                    if (!string.IsNullOrEmpty(m_mId1))
+                    if (!string.IsNullOrEmpty(m_dryLoopId))
                     {
-                        AudioManager.Instance.StopMusicByGUID(m_mId1);
-                        m_mId1 = string.Empty;
+                        AudioManager.Instance.StopMusicByGUID(m_dryLoopId);
+                        m_dryLoopId = string.Empty;
                     }
                     targetTrans.Find("BlowerTriggerPos").gameObject.SetActive(false);
                     // This z rotation is set and then replaced by zero two lines later, so the
@@ -1163,10 +1163,10 @@ public class Lv4View : CommonViewManager
 
     public void OnHairCurlerChange()
     {
-        // m_sTrans is filled by whichever curler's trigger callback fired; all four curlers share
-        // trigger slot 4. It is cleared only at the end of the 2-second sequence below.
-        Transform targetTrans = m_sTrans;
-        if (m_sTrans != null && m_toolsTriggerList[4])
+        // m_droppedCurlerTrans is filled by whichever curler's trigger callback fired; all four
+        // curlers share trigger slot 4. It is cleared only at the end of the 2-second sequence below.
+        Transform targetTrans = m_droppedCurlerTrans;
+        if (m_droppedCurlerTrans != null && m_toolsTriggerList[4])
         {
             // The shared flag is cleared right away, so the same drop is not handled twice by
             // later OnUp calls while the move tween runs.
@@ -1197,20 +1197,20 @@ public class Lv4View : CommonViewManager
             // Parenting under saveTrans is what the strip-tap logic in OnDown counts later. The
             // local target spots below are relative to saveTrans.
             targetTrans.parent = saveTrans;
-            Vector3 tp = Vector3.zero;
+            Vector3 curlerSpot = Vector3.zero;
             switch (m_hairCurCount)
             {
                 case 0:
-                    tp = new Vector3(-0.97f, 0.43f);
+                    curlerSpot = new Vector3(-0.97f, 0.43f);
                     break;
                 case 1:
-                    tp = new Vector3(-0.07f, 0.24f);
+                    curlerSpot = new Vector3(-0.07f, 0.24f);
                     break;
                 case 2:
-                    tp = new Vector3(0.59f, 0.54f);
+                    curlerSpot = new Vector3(0.59f, 0.54f);
                     break;
                 case 3:
-                    tp = new Vector3(1.18f, 0.71f);
+                    curlerSpot = new Vector3(1.18f, 0.71f);
                     break;
                 default:
                     break;
@@ -1219,18 +1219,18 @@ public class Lv4View : CommonViewManager
 
             targetTrans.transform.DOKill();
             AudioManager.Instance.PlaySoundEffect("Tools/pc");
-            targetTrans.DOLocalMove(tp, 1).OnComplete(() =>
+            targetTrans.DOLocalMove(curlerSpot, 1).OnComplete(() =>
              {
                  targetTrans.gameObject.SetActive(false);
                  Debug.LogError("WHY:" + "girl_back_straight" + ( m_hairCurCount+ 1));
-                 if (_tempCObj.GetComponent<Armature>().color != Color.white)
+                 if (_changeArmObj.GetComponent<Armature>().color != Color.white)
                  {
-                     _tempCObj.GetComponent<Armature>().color = Color.white;
+                     _changeArmObj.GetComponent<Armature>().color = Color.white;
                  }
                  // Slot suffixes start at 2, so curler count 0 uses straight_2 and the animation
                  // girl_back_straight1.
-                 int fIndex = m_hairCurCount+2;
-                 transform.Find("CaracterObj/ani4 (1)/slots/straight_" + fIndex + "/straight_" + fIndex).gameObject.SetActive(false);
+                 int slotIndex = m_hairCurCount+2;
+                 transform.Find("CaracterObj/ani4 (1)/slots/straight_" + slotIndex + "/straight_" + slotIndex).gameObject.SetActive(false);
                  backGirlArm.GetComponent<Animator>().Play("girl_back_straight" + (m_hairCurCount + 1));
                  m_hairCurCount++;
                  // Each curler adds a quarter, so the fourth curler brings clipValue from 0.75 to
@@ -1242,9 +1242,9 @@ public class Lv4View : CommonViewManager
                      // index of the curler just placed.
                      int tempIndex = m_hairCurCount - 1;
                      _rollObjList[tempIndex].SetActive(true);
-                     transform.Find("CaracterObj/ani4 (1)/slots/straight_" + fIndex + "/straight_show").gameObject.SetActive(true);
+                     transform.Find("CaracterObj/ani4 (1)/slots/straight_" + slotIndex + "/straight_show").gameObject.SetActive(true);
                      _straightObjList[tempIndex].SetActive(false);
-                     transform.Find("CaracterObj/ani4/slots/straight_" + fIndex).gameObject.SetActive(false);
+                     transform.Find("CaracterObj/ani4/slots/straight_" + slotIndex).gameObject.SetActive(false);
                      if (hairCur1Trans.GetComponent<SpriteDrag>()!=null)
                      {
                          hairCur1Trans.GetComponent<SpriteDrag>().enabled = true;
@@ -1272,7 +1272,7 @@ public class Lv4View : CommonViewManager
                              Lv4Controller.Instance.ui.SetProgress(clipValue);
                          });
                      }
-                     m_sTrans = null;
+                     m_droppedCurlerTrans = null;
                  });
              });
         }
@@ -1364,8 +1364,8 @@ public class Lv4View : CommonViewManager
                         var ui = Lv4Controller.Instance.ui;
                         ui.GOStar(() =>
                         {
-                            // Strip colliders are enabled and _ccClick is set here, which opens
-                            // the strip-tapping phase handled in OnDown.
+                            // Strip colliders are enabled and _strandTapsOpen is set here, which
+                            // opens the strip-tapping phase handled in OnDown.
                             foreach (Collider2D sc2d in hairBc2dList)
                             {
                                 sc2d.enabled = true;
@@ -1374,7 +1374,7 @@ public class Lv4View : CommonViewManager
                             UnlockStep(pzTrans.Find("pz3Tool"), "RebondingTool/RightSpr", useToolsTransList[6].GetComponent<SpriteRenderer>(), HairStep.HeadStyle, HairStep.HighLights);
                             Lv4Controller.Instance.ui.SetProgress(clipValue);
                             ui.ShowStarProgress(true);
-                            _ccClick = true;
+                            _strandTapsOpen = true;
                             foreach (Collider2D c2d in hairBc2dList)
                             {
                                 c2d.enabled = true;
@@ -1525,8 +1525,8 @@ public class Lv4View : CommonViewManager
 
         Lv4Controller.Instance.ui.StarJudge();
         string index = ob.name.Substring(ob.name.IndexOf("_") + 1);
-        // Only menu items that have an "Icon" child update the colour paths and m_cIndex. A
-        // made-up object without one keeps the previous m_cIndex.
+        // Only menu items that have an "Icon" child update the colour paths and m_colorSetIndex.
+        // A made-up object without one keeps the previous m_colorSetIndex.
         if (ob.transform.Find("Icon") != null)
         {
             Lv4Controller.Instance.ui.SetHICSprite(Lv4Controller.Instance.ui.GetHairImage(ob.transform.Find("Icon")));
@@ -1534,7 +1534,7 @@ public class Lv4View : CommonViewManager
             MainRole.Instance.headColorPath1 = string.Format("CTW0022/Lv4/haircolor/head1/haircolor_head1_{0}.png", index);
             MainRole.Instance.headColorPath2 = string.Format("CTW0022/Lv4/haircolor/head2/haircolor_head2_{0}.png", index);
             MainRole.Instance.headColorPath3 = string.Format("CTW0022/Lv4/haircolor/head3/haircolor_head3_{0}.png", index);
-            m_cIndex = int.Parse(index);
+            m_colorSetIndex = int.Parse(index);
         }
         // Each path is written to MainRole only in the load callback, so the stored choice only
         // changes for textures that actually loaded.
@@ -1801,12 +1801,12 @@ public class Lv4View : CommonViewManager
         }
 
 
-        // The colour textures follow m_cIndex, the last chosen style, not the dye index. The dye
-        // only changes hue and saturation.
-        MainRole.Instance.headColorFrontPath = string.Format("CTW0022/Lv4/haircolor/front/haircolor_front_{0}.png", m_cIndex);
-        MainRole.Instance.headColorPath1 = string.Format("CTW0022/Lv4/haircolor/head1/haircolor_head1_{0}.png", m_cIndex);
-        MainRole.Instance.headColorPath2 = string.Format("CTW0022/Lv4/haircolor/head2/haircolor_head2_{0}.png", m_cIndex);
-        MainRole.Instance.headColorPath3 = string.Format("CTW0022/Lv4/haircolor/head3/haircolor_head3_{0}.png", m_cIndex);
+        // The colour textures follow m_colorSetIndex, the last chosen style, not the dye index.
+        // The dye only changes hue and saturation.
+        MainRole.Instance.headColorFrontPath = string.Format("CTW0022/Lv4/haircolor/front/haircolor_front_{0}.png", m_colorSetIndex);
+        MainRole.Instance.headColorPath1 = string.Format("CTW0022/Lv4/haircolor/head1/haircolor_head1_{0}.png", m_colorSetIndex);
+        MainRole.Instance.headColorPath2 = string.Format("CTW0022/Lv4/haircolor/head2/haircolor_head2_{0}.png", m_colorSetIndex);
+        MainRole.Instance.headColorPath3 = string.Format("CTW0022/Lv4/haircolor/head3/haircolor_head3_{0}.png", m_colorSetIndex);
 
         LoadOrReplaceTex(MainRole.Instance.headColorFrontPath, hc1, t =>
         {
@@ -1889,16 +1889,16 @@ public class Lv4View : CommonViewManager
             float powY = Mathf.Pow(Mathf.Abs(pathY), 2);
             // This is the straight-line distance between the old and new positions. For example, a
             // move of (0.06, 0.08) gives 0.1, which is not more than 0.1 and so does not count.
-            float doValue = Mathf.Sqrt(powX + powY);
+            float strokeLength = Mathf.Sqrt(powX + powY);
             combOldV = currentV;
-            if (doValue > 0.1f)
+            if (strokeLength > 0.1f)
             {
                 float delta = 0.01f;
-                float tempAlpha = _dySr.GetComponent<SpriteRenderer>().color.a;
-                tempAlpha -= delta;
-                if (tempAlpha < 0)
+                float alpha = _dySr.GetComponent<SpriteRenderer>().color.a;
+                alpha -= delta;
+                if (alpha < 0)
                 {
-                    tempAlpha = 0;
+                    alpha = 0;
                 }
                 clipValue += delta;
                 Lv4Controller.Instance.ui.SetProgress(clipValue, "Tools/swab");
@@ -1906,10 +1906,10 @@ public class Lv4View : CommonViewManager
                 {
                     clipValue = 1;
                 }
-                _dySr.GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, tempAlpha);
+                _dySr.GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, alpha);
                 // The stage ends when the hair overlay is fully clear, not when progress reaches
                 // 1. After blow-drying, _dySr alpha is 1, so 100 strokes are needed.
-                if (tempAlpha <= 0f)
+                if (alpha <= 0f)
                 {
                     DealCombBySelf();
                 }
