@@ -28,16 +28,16 @@ public class Lv5Ui : CommonUIManager
     /// How long a target stays up before it counts as a miss. The outer ring shrinks over this time
     /// minus 0.2 s, so on easy it shrinks for 2.8 s and the miss is judged at 3 s.
     /// </summary>
-    private const float EASYXSTIEM = 3;
-    private const float NORMALXSTIME = 2.5f;
-    private const float HARDXSTIME = 2;
+    private const float EASYMISSTIME = 3;
+    private const float NORMALMISSTIME = 2.5f;
+    private const float HARDMISSTIME = 2;
 
     /// <summary>
     /// Pause between one target resolving and the next one appearing.
     /// </summary>
-    private const float EASYJGTIEM = 2;
-    private const float NORMALJGTIME = 1.5f;
-    private const float HARDJGTIME = 1;
+    private const float EASYGAPTIME = 2;
+    private const float NORMALGAPTIME = 1.5f;
+    private const float HARDGAPTIME = 1;
 
     public GameObject tipObj;
 
@@ -79,7 +79,7 @@ public class Lv5Ui : CommonUIManager
     /// <summary>
     /// Cycles 1..3 to pick which tap sound plays.
     /// </summary>
-    private int m_clickAdoiu = 1;
+    private int m_clickSoundIndex = 1;
 
     /// <summary>
     /// Remembers the last train_N animation so a miss can play the matching tripN.
@@ -206,9 +206,9 @@ public class Lv5Ui : CommonUIManager
 
     private bool m_clickTime = false;
 
-    private float m_bncTime;
+    private float m_missTime;
 
-    private float m_jgTime;
+    private float m_gapTime;
 
     private float m_compeleteCur = 0;
 
@@ -241,7 +241,7 @@ public class Lv5Ui : CommonUIManager
 
     public Image lightImg;
 
-    private int m_index;
+    private int m_lightFrame;
 
     private float m_redCurTime;
 
@@ -263,25 +263,25 @@ public class Lv5Ui : CommonUIManager
             m_curTime += Time.deltaTime;
         }
         // Cycles the light through sd1sr, sd2sr and sd3sr, changing every 0.1 s, so a full loop
-        // takes about 0.3 s. m_index wraps from 3 back to 0.
+        // takes about 0.3 s. m_lightFrame wraps from 3 back to 0.
         if (m_playRedLight)
         {
             if(m_redCurTime>= 0.1f)
             {
                 m_redCurTime = 0;
-                m_index += 1;
-                if (m_index == 1)
+                m_lightFrame += 1;
+                if (m_lightFrame == 1)
                 {
                     lightImg.sprite = sd1sr;
                 }
-                if (m_index == 2)
+                if (m_lightFrame == 2)
                 {
                     lightImg.sprite = sd2sr;
                 }
-                if (m_index == 3)
+                if (m_lightFrame == 3)
                 {
                     lightImg.sprite = sd3sr;
-                    m_index = 0;
+                    m_lightFrame = 0;
                 }
             }
             m_redCurTime += Time.deltaTime;
@@ -295,7 +295,7 @@ public class Lv5Ui : CommonUIManager
     private void OpenRedLight()
     {
         m_redCurTime = 0;
-        m_index = 0;
+        m_lightFrame = 0;
         m_playRedLight=true;
         lightImg.gameObject.SetActive(true);
     }
@@ -332,9 +332,9 @@ public class Lv5Ui : CommonUIManager
         TipWindowClose(difficultObj, () => {
             switch (int.Parse(ob.name.Substring(ob.name.IndexOf("_") + 1)))
             {
-                case 1: m_bncTime = EASYXSTIEM; m_jgTime = EASYJGTIEM; m_compeleteAdd = EASYCOMPELETE; break;
-                case 2: m_bncTime = NORMALXSTIME; m_jgTime = NORMALJGTIME; m_compeleteAdd = NORMALCOMPELETE; break;
-                case 3: m_bncTime = HARDXSTIME; m_jgTime = HARDJGTIME; m_compeleteAdd = HARDCOMPELETE; break;
+                case 1: m_missTime = EASYMISSTIME; m_gapTime = EASYGAPTIME; m_compeleteAdd = EASYCOMPELETE; break;
+                case 2: m_missTime = NORMALMISSTIME; m_gapTime = NORMALGAPTIME; m_compeleteAdd = NORMALCOMPELETE; break;
+                case 3: m_missTime = HARDMISSTIME; m_gapTime = HARDGAPTIME; m_compeleteAdd = HARDCOMPELETE; break;
             }
             TipWindowOpen(tipObj, null);
         });
@@ -426,7 +426,7 @@ public class Lv5Ui : CommonUIManager
         if (m_btnState == TrainingBtnState.Out)
         {
             m_btnState = TrainingBtnState.InWait;
-            AfterTime(m_jgTime, ()=>{
+            AfterTime(m_gapTime, ()=>{
                 if (m_btnState == TrainingBtnState.InWait)
                 {
                     TraningBtn();
@@ -508,12 +508,12 @@ public class Lv5Ui : CommonUIManager
             // Each ring starts at 1.5x and shrinks to zero just before the miss check, giving a
             // 0.2 s margin.
             btnOut1.localScale = Vector3.one * 1.5f;
-            btnOut1.DOScale(Vector3.zero, m_bncTime - 0.2f);
+            btnOut1.DOScale(Vector3.zero, m_missTime - 0.2f);
             btnOut2.localScale = Vector3.one * 1.5f;
-            btnOut2.DOScale(Vector3.zero, m_bncTime - 0.2f);
+            btnOut2.DOScale(Vector3.zero, m_missTime - 0.2f);
             // Cancels the pending gap timer so that only this miss timer is live.
             this.StopAllCoroutines();
-            AfterTime(m_bncTime, ()=>{
+            AfterTime(m_missTime, ()=>{
                 // A tap that finished the pair has already moved the state to Out or InWait, so
                 // this timer then does nothing.
                 if (m_btnState == TrainingBtnState.OutWait)
@@ -525,7 +525,7 @@ public class Lv5Ui : CommonUIManager
                         {
                             redBtn1Trans.GetComponent<ParticleSystem>().Play();
                             AudioManager.Instance.PlaySoundEffect("Add/miss", 1f, 0.0f, true);
-                            _ljCount = 0;
+                            _comboCount = 0;
                             btnOut1.DOKill(false);
                             btnOut1.localScale = Vector3.zero;
                             redBtn1Trans.GetComponent<Button>().enabled = false;
@@ -552,7 +552,7 @@ public class Lv5Ui : CommonUIManager
                         {
                             redBtn2Trans.GetComponent<ParticleSystem>().Play();
                             AudioManager.Instance.PlaySoundEffect("Add/miss", 1f, 0.0f, true);
-                            _ljCount = 0;
+                            _comboCount = 0;
                             btnOut2.DOKill(false);
                             btnOut2.localScale = Vector3.zero;
                             redBtn2Trans.GetComponent<Button>().enabled = false;
@@ -593,7 +593,7 @@ public class Lv5Ui : CommonUIManager
         blueBtn.gameObject.SetActive(true);
         Transform btn = blueBtn.transform.Find("btn");
         // Range(1, 11) gives 1..10, so each side is equally likely.
-        bool left = UnityEngine.Random.Range(1, 11) % 2 == 0 ? true : false;
+        bool left = UnityEngine.Random.Range(1, 11) % 2 == 0;
         float x = 0;
         float y = 0;
         y = UnityEngine.Random.Range(-280, 370);
@@ -620,9 +620,9 @@ public class Lv5Ui : CommonUIManager
             m_btnState = TrainingBtnState.OutWait;
             Transform btnOut = btn.Find("btnOut");
             btnOut.localScale = Vector3.one * 1.5f;
-            btnOut.DOScale(Vector3.zero, m_bncTime - 0.2f);
+            btnOut.DOScale(Vector3.zero, m_missTime - 0.2f);
             this.StopAllCoroutines();
-            AfterTime(m_bncTime, ()=>{
+            AfterTime(m_missTime, ()=>{
                 // A timely tap moves the state away from OutWait, so the miss branch is skipped.
                 if (m_btnState == TrainingBtnState.OutWait)
                 {
@@ -630,7 +630,7 @@ public class Lv5Ui : CommonUIManager
                     {
                         btn.GetComponent<ParticleSystem>().Play();
                         AudioManager.Instance.PlaySoundEffect("Add/miss", 1f, 0.0f, true);
-                        _ljCount = 0;
+                        _comboCount = 0;
                         btnOut.DOKill(false);
                         btnOut.localScale = Vector3.zero;
                         btn.GetComponent<Button>().enabled = false;
@@ -665,13 +665,13 @@ public class Lv5Ui : CommonUIManager
     {
         if (m_btnState == TrainingBtnState.In || m_btnState == TrainingBtnState.OutWait)
         {
-            if (m_clickAdoiu > 3)
+            if (m_clickSoundIndex > 3)
             {
-                m_clickAdoiu = 1;
+                m_clickSoundIndex = 1;
             }
             // Tap sounds rotate through item_selection_1..3.
-            AudioManager.Instance.PlaySoundEffect("Tools/item_selection_" + m_clickAdoiu, 1f, 0.0f, true);
-            m_clickAdoiu += 1;
+            AudioManager.Instance.PlaySoundEffect("Tools/item_selection_" + m_clickSoundIndex, 1f, 0.0f, true);
+            m_clickSoundIndex += 1;
             if (blueBtn.transform.Find("btn").GetComponent<Button>().enabled == true)
             {
 
@@ -689,13 +689,13 @@ public class Lv5Ui : CommonUIManager
                     m_compeleteCur = ALLCOMPELETE;
                 }
                 FlyStar((blueBtn.transform.Find("btn").gameObject));
-                _ljCount++;
-                LjPlay();
+                _comboCount++;
+                PlayComboCallout();
             }
             if (m_btnState == TrainingBtnState.Out)
             {
                 m_btnState = TrainingBtnState.InWait;
-                AfterTime(m_jgTime, () => {
+                AfterTime(m_gapTime, () => {
                     if (m_btnState == TrainingBtnState.InWait)
                     {
                         TraningBtn();
@@ -713,12 +713,12 @@ public class Lv5Ui : CommonUIManager
     {
         if (m_btnState == TrainingBtnState.In || m_btnState == TrainingBtnState.OutWait)
         {
-            if (m_clickAdoiu > 3)
+            if (m_clickSoundIndex > 3)
             {
-                m_clickAdoiu = 1;
+                m_clickSoundIndex = 1;
             }
-            AudioManager.Instance.PlaySoundEffect("Tools/item_selection_" + m_clickAdoiu, 1f, 0.0f, true);
-            m_clickAdoiu += 1;
+            AudioManager.Instance.PlaySoundEffect("Tools/item_selection_" + m_clickSoundIndex, 1f, 0.0f, true);
+            m_clickSoundIndex += 1;
             if (rBtn.GetComponent<Button>().enabled == true)
             {
                 Transform subBtn = rBtn.Find("btnOut");
@@ -742,13 +742,13 @@ public class Lv5Ui : CommonUIManager
                     m_compeleteCur = ALLCOMPELETE;
                 }
                 FlyStar((rBtn.gameObject));
-                _ljCount++;
-                LjPlay();
+                _comboCount++;
+                PlayComboCallout();
             }
             if (m_btnState == TrainingBtnState.Out)
             {
                 m_btnState = TrainingBtnState.InWait;
-                AfterTime(m_jgTime, () => {
+                AfterTime(m_gapTime, () => {
                     if (m_btnState == TrainingBtnState.InWait)
                     {
                         TraningBtn();
@@ -758,7 +758,7 @@ public class Lv5Ui : CommonUIManager
         }
     }
 
-    private int _ljCount = 0;
+    private int _comboCount = 0;
 
     public Image czTxt;
 
@@ -773,9 +773,9 @@ public class Lv5Ui : CommonUIManager
     /// Combo callouts appear at 3, 5 and 8 consecutive hits. The count resets after 8, so a longer
     /// streak cycles again (callouts at 11, 13 and 16). Any miss sets the count back to 0.
     /// </summary>
-    private void LjPlay()
+    private void PlayComboCallout()
     {
-        if (_ljCount == 3)
+        if (_comboCount == 3)
         {
             AudioManager.Instance.PlaySoundEffect("Lv5/1", 1f, 0.0f, true);
             czTxt.sprite = sr1;
@@ -786,7 +786,7 @@ public class Lv5Ui : CommonUIManager
             czTxt.DOFade(0, 2f);
             czTxt.GetComponent<RectTransform>().DOAnchorPosY(150, 2f);
         }
-        else if (_ljCount == 5)
+        else if (_comboCount == 5)
         {
             AudioManager.Instance.PlaySoundEffect("Lv5/2", 1f, 0.0f, true);
             czTxt.sprite = sr2;
@@ -795,14 +795,14 @@ public class Lv5Ui : CommonUIManager
             czTxt.DOFade(0, 2f);
             czTxt.GetComponent<RectTransform>().DOAnchorPosY(150, 2f);
         }
-        else if (_ljCount == 8)
+        else if (_comboCount == 8)
         {
             // Range(1, 5) picks one of CHEERS1..CHEERS4.
             AudioManager.Instance.PlaySoundEffect("Add/CHEERS" + UnityEngine.Random.Range(1, 5), 1f, 0, true);
             perfectPs.Play();
             AudioManager.Instance.PlaySoundEffect("Lv5/3", 1f, 0.0f, true);
             czTxt.sprite = sr3;
-            _ljCount = 0;
+            _comboCount = 0;
             czTxt.color = new Color(1, 1, 1, 1);
             czTxt.GetComponent<RectTransform>().SetAnchoredPosY(0);
             czTxt.DOFade(0, 2f);
@@ -842,13 +842,13 @@ public class Lv5Ui : CommonUIManager
                     if (m_star == false)
                     {
                         m_star = true;
-                        int s = PlayerPrefs.GetInt("GYMStar", 0);
-                        s += 1;
-                        if (s >= 3)
+                        int star = PlayerPrefs.GetInt("GYMStar", 0);
+                        star += 1;
+                        if (star >= 3)
                         {
-                            s = 3;
+                            star = 3;
                         }
-                        PlayerPrefs.SetInt("GYMStar", s);
+                        PlayerPrefs.SetInt("GYMStar", star);
                     }
                     OverGame();
                 }
