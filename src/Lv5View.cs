@@ -10,7 +10,7 @@ public class Lv5View : CommonViewManager
     public GameObject hide3Obj;
     Transform _bgSprTrans;
 
-    string m_Id2;
+    string m_rollerLoopId;
     public  Lv5View()
     {
         
@@ -63,9 +63,9 @@ public class Lv5View : CommonViewManager
         var trans = girlArm.transform.parent;
         // The guard keeps a repeated call from starting a second looping roller track while one is
         // still playing.
-        if (string.IsNullOrEmpty(m_Id2))
+        if (string.IsNullOrEmpty(m_rollerLoopId))
         {
-            m_Id2 = AudioManager.Instance.PlayMusic("LVAll/roller animation", 1, true,false,true);
+            m_rollerLoopId = AudioManager.Instance.PlayMusic("LVAll/roller animation", 1, true,false,true);
         }
         girlArm.GetComponent<Animator>().Play("0022_action_run");
         // Passing false stops any earlier move where it is, without snapping it to its end, so the
@@ -74,10 +74,10 @@ public class Lv5View : CommonViewManager
         trans.DOLocalMove(new Vector3(0, -3.38f, 0), 3f).OnComplete(()=>
         {
             // The id is cleared after stopping so a later run can start the roller sound again.
-            if (!string.IsNullOrEmpty(m_Id2))
+            if (!string.IsNullOrEmpty(m_rollerLoopId))
             {
-                AudioManager.Instance.StopMusicByGUID(m_Id2);
-                m_Id2 = string.Empty;
+                AudioManager.Instance.StopMusicByGUID(m_rollerLoopId);
+                m_rollerLoopId = string.Empty;
             }
             girlArm.GetComponent<Animator>().Play("022_girl_breath");
             ui.TipWindowOpen(ui.difficultObj, null);

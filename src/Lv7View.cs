@@ -72,7 +72,7 @@ public class Lv7View : CommonViewManager
     public GameObject gsobj21 = null;
     public GameObject htpObj = null;
 
-    private string m_Id2 = null;
+    private string m_rollerLoopId = null;
 
     public GameObject o1 = null;
     public GameObject o2 = null;
@@ -299,7 +299,7 @@ public class Lv7View : CommonViewManager
     }
 
     /// <summary>
-    /// m_Id2 holds the single looping sound id. The check stops a second loop from starting, and
+    /// m_rollerLoopId holds the single looping sound id. The check stops a second loop from starting, and
     /// the move's completion stops the loop and clears the id.
     /// </summary>
     void CloseGuidAndNext()
@@ -310,16 +310,16 @@ public class Lv7View : CommonViewManager
         girl3.Play("0022_action_run");
         o1.SetActive(false);
         o2.SetActive(true);
-            if (string.IsNullOrEmpty(m_Id2))
+            if (string.IsNullOrEmpty(m_rollerLoopId))
             {
-                m_Id2 = AudioManager.Instance.PlayMusic("LVAll/roller animation", 1f, true, audioSoource: false);
+                m_rollerLoopId = AudioManager.Instance.PlayMusic("LVAll/roller animation", 1f, true, audioSoource: false);
             }
         trans.DOLocalMove(new Vector3(0, -3.3f, 0), 3f).OnComplete(() =>
         {
-            if (!string.IsNullOrEmpty(m_Id2))
+            if (!string.IsNullOrEmpty(m_rollerLoopId))
             {
-                AudioManager.Instance.StopMusicByGUID(m_Id2);
-                m_Id2 = string.Empty;
+                AudioManager.Instance.StopMusicByGUID(m_rollerLoopId);
+                m_rollerLoopId = string.Empty;
             }
             girlArm.GetComponent<Animator>().Play("022_girl_breath");
             girl2.Play("022_girl_breath");
@@ -422,23 +422,23 @@ public class Lv7View : CommonViewManager
         girlArm.GetComponent<Animator>().Play(actionName);
             // The loop sound is stopped and started again, so each pick restarts it. It is then
             // stopped once the move's length has passed, unless a later pick has restarted it.
-            if (!string.IsNullOrEmpty(m_Id2))
+            if (!string.IsNullOrEmpty(m_rollerLoopId))
             {
-                AudioManager.Instance.StopMusicByGUID(m_Id2);
-                m_Id2 = string.Empty;
+                AudioManager.Instance.StopMusicByGUID(m_rollerLoopId);
+                m_rollerLoopId = string.Empty;
             }
-            if (string.IsNullOrEmpty(m_Id2))
+            if (string.IsNullOrEmpty(m_rollerLoopId))
             {
-                m_Id2 = AudioManager.Instance.PlayMusic("LVAll/roller animation", 1f, true, audioSoource: false);
+                m_rollerLoopId = AudioManager.Instance.PlayMusic("LVAll/roller animation", 1f, true, audioSoource: false);
             }
 
-        string loopId = m_Id2;
+        string loopId = m_rollerLoopId;
         AfterTime(ActionNameToTime(actionName), () =>
         {
-            if (!string.IsNullOrEmpty(m_Id2) && m_Id2 == loopId)
+            if (!string.IsNullOrEmpty(m_rollerLoopId) && m_rollerLoopId == loopId)
             {
-                AudioManager.Instance.StopMusicByGUID(m_Id2);
-                m_Id2 = string.Empty;
+                AudioManager.Instance.StopMusicByGUID(m_rollerLoopId);
+                m_rollerLoopId = string.Empty;
             }
         });
         girl2.Play(actionName);
@@ -466,10 +466,10 @@ public class Lv7View : CommonViewManager
 
     public void StopLh()
     {
-        if (!string.IsNullOrEmpty(m_Id2))
+        if (!string.IsNullOrEmpty(m_rollerLoopId))
         {
-            AudioManager.Instance.StopMusicByGUID(m_Id2);
-            m_Id2 = string.Empty;
+            AudioManager.Instance.StopMusicByGUID(m_rollerLoopId);
+            m_rollerLoopId = string.Empty;
         }
     }
 
@@ -551,9 +551,9 @@ public class Lv7View : CommonViewManager
         float m_time = 0;
         int index = 0;
         StopLh();
-        if (string.IsNullOrEmpty(m_Id2))
+        if (string.IsNullOrEmpty(m_rollerLoopId))
         {
-            m_Id2 = AudioManager.Instance.PlayMusic("LVAll/roller animation", 1f, true, audioSoource: false);
+            m_rollerLoopId = AudioManager.Instance.PlayMusic("LVAll/roller animation", 1f, true, audioSoource: false);
         }
         foreach (string actionName in m_playAnimatorList)
         {
@@ -612,9 +612,9 @@ public class Lv7View : CommonViewManager
         psObj1.SetActive(true);
         psObj2.SetActive(true);
         psObj3.SetActive(true);
-        if (string.IsNullOrEmpty(m_Id2))
+        if (string.IsNullOrEmpty(m_rollerLoopId))
         {
-            m_Id2 = AudioManager.Instance.PlayMusic("LVAll/roller animation", 1f, true, audioSoource: false);
+            m_rollerLoopId = AudioManager.Instance.PlayMusic("LVAll/roller animation", 1f, true, audioSoource: false);
         }
 
         AfterTime(1f, () =>
