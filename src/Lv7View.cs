@@ -14,7 +14,7 @@ public class Lv7View : CommonViewManager
     public Transform girlTrans = null;
     private List<string> m_playAnimatorList = null;
     public Sprite oldSr = null;
-    private Dictionary<string, MatchMoveType> m_myDir = null;
+    private Dictionary<string, MatchMoveType> m_moveTypes = null;
 
     private byte[] m_photoBytes = null;
 
@@ -244,22 +244,22 @@ public class Lv7View : CommonViewManager
         m_playAnimatorList.Add("022_girl_ending");
         m_playAnimatorList.Add("022_girl_breath");
 
-        m_myDir = new Dictionary<string, MatchMoveType>();
-        m_myDir.Add("action1", MatchMoveType.Near);
-        m_myDir.Add("action2", MatchMoveType.Near);
-        m_myDir.Add("action3", MatchMoveType.Near);
-        m_myDir.Add("action4", MatchMoveType.Near);
-        m_myDir.Add("action5", MatchMoveType.Near);
-        m_myDir.Add("action6", MatchMoveType.Near);
-        m_myDir.Add("action7", MatchMoveType.Near);
-        m_myDir.Add("action8", MatchMoveType.Near);
-        m_myDir.Add("action9", MatchMoveType.Near);
-        m_myDir.Add("action10", MatchMoveType.Near);
-        m_myDir.Add("action11", MatchMoveType.Near);
-        m_myDir.Add("action12", MatchMoveType.Near);
+        m_moveTypes = new Dictionary<string, MatchMoveType>();
+        m_moveTypes.Add("action1", MatchMoveType.Near);
+        m_moveTypes.Add("action2", MatchMoveType.Near);
+        m_moveTypes.Add("action3", MatchMoveType.Near);
+        m_moveTypes.Add("action4", MatchMoveType.Near);
+        m_moveTypes.Add("action5", MatchMoveType.Near);
+        m_moveTypes.Add("action6", MatchMoveType.Near);
+        m_moveTypes.Add("action7", MatchMoveType.Near);
+        m_moveTypes.Add("action8", MatchMoveType.Near);
+        m_moveTypes.Add("action9", MatchMoveType.Near);
+        m_moveTypes.Add("action10", MatchMoveType.Near);
+        m_moveTypes.Add("action11", MatchMoveType.Near);
+        m_moveTypes.Add("action12", MatchMoveType.Near);
 
-        m_myDir.Add("022_girl_ending", MatchMoveType.None);
-        m_myDir.Add("022_girl_breath", MatchMoveType.None);
+        m_moveTypes.Add("022_girl_ending", MatchMoveType.None);
+        m_moveTypes.Add("022_girl_breath", MatchMoveType.None);
     }
 
     /// <summary>
@@ -299,8 +299,8 @@ public class Lv7View : CommonViewManager
     }
 
     /// <summary>
-    /// m_rollerLoopId holds the single looping sound id. The check stops a second loop from starting, and
-    /// the move's completion stops the loop and clears the id.
+    /// m_rollerLoopId holds the single looping sound id. The check stops a second loop from
+    /// starting, and the move's completion stops the loop and clears the id.
     /// </summary>
     void CloseGuidAndNext()
     {
@@ -338,10 +338,10 @@ public class Lv7View : CommonViewManager
     /// </summary>
     private IEnumerator ScreenPlayShow()
     {
-        RenderTexture m_tempRt = RenderTexture.GetTemporary(Screen.width / 2, Screen.height / 2, 0);
-        m_tempRt.DiscardContents();
+        RenderTexture tempRt = RenderTexture.GetTemporary(Screen.width / 2, Screen.height / 2, 0);
+        tempRt.DiscardContents();
         Camera cam2d = this.Camera2d;
-        cam2d.targetTexture = m_tempRt;
+        cam2d.targetTexture = tempRt;
         cam2d.Render();
 
         // m_play becomes 0 once recording starts. Both playback paths play skill particles only
@@ -352,7 +352,7 @@ public class Lv7View : CommonViewManager
         while (m_isVCR)
         {
             GL.Clear(true, true, Color.clear);
-            RenderTexture.active = m_tempRt;
+            RenderTexture.active = tempRt;
             m_tex2d.ReadPixels(m_rect, 0, 0);
             m_tex2d.Apply();
 
@@ -378,7 +378,7 @@ public class Lv7View : CommonViewManager
         }
         cam2d.targetTexture = null;
 
-        RenderTexture.ReleaseTemporary(m_tempRt);
+        RenderTexture.ReleaseTemporary(tempRt);
     }
 
     /// <summary>
@@ -404,21 +404,21 @@ public class Lv7View : CommonViewManager
     /// </summary>
     public void EditorAnimation(GameObject ob)
     {
-        int hIndex = -1;
+        int emptySlot = -1;
         for (int i = 0; i < m_playAnimatorList.Count; i++)
         {
             if (m_playAnimatorList[i].Equals("xxx"))
             {
-                hIndex = i;
+                emptySlot = i;
                 break;
             }
         }
-        if (hIndex == -1) return;
+        if (emptySlot == -1) return;
 
-        string fgName = ob.name.Substring(ob.name.IndexOf("_") + 1);
-        // The UI slot number is one-based (hIndex + 1), while the list is zero-based.
-        Lv7Controller.Instance.ui.FlyIconToEditor(ob, hIndex + 1, Int32.Parse(fgName));
-        string actionName = "action" + fgName;
+        string moveNumber = ob.name.Substring(ob.name.IndexOf("_") + 1);
+        // The UI slot number is one-based (emptySlot + 1), while the list is zero-based.
+        Lv7Controller.Instance.ui.FlyIconToEditor(ob, emptySlot + 1, Int32.Parse(moveNumber));
+        string actionName = "action" + moveNumber;
         girlArm.GetComponent<Animator>().Play(actionName);
             // The loop sound is stopped and started again, so each pick restarts it. It is then
             // stopped once the move's length has passed, unless a later pick has restarted it.
@@ -443,19 +443,19 @@ public class Lv7View : CommonViewManager
         });
         girl2.Play(actionName);
         girl3.Play(actionName);
-        m_playAnimatorList[hIndex] = actionName;
+        m_playAnimatorList[emptySlot] = actionName;
 
-        hIndex = -1;
+        emptySlot = -1;
         for (int i = 0; i < m_playAnimatorList.Count; i++)
         {
             if (m_playAnimatorList[i].Equals("xxx"))
             {
-                hIndex = i;
+                emptySlot = i;
                 break;
             }
         }
         // When the last empty slot is filled, the show can be played and finished.
-        if (hIndex == -1)
+        if (emptySlot == -1)
         {
             Lv7Controller.Instance.ui.SetBtnList();
             Lv7Controller.Instance.ui.AfterEditorCanPlay();
@@ -479,11 +479,11 @@ public class Lv7View : CommonViewManager
     /// </summary>
     public void SubEditorANimation(GameObject ob)
     {
-        string fgName = ob.name.Substring(ob.name.IndexOf("_") + 1);
-        if (!m_playAnimatorList[Int32.Parse(fgName)].Equals("xxx"))
+        string slotNumber = ob.name.Substring(ob.name.IndexOf("_") + 1);
+        if (!m_playAnimatorList[Int32.Parse(slotNumber)].Equals("xxx"))
         {
             AudioManager.Instance.PlaySoundEffect("UI/button_common");
-            m_playAnimatorList[Int32.Parse(fgName)] = "xxx";
+            m_playAnimatorList[Int32.Parse(slotNumber)] = "xxx";
             Lv7Controller.Instance.ui.BeChange(ref ob, oldSr);
         }
     }
@@ -548,7 +548,7 @@ public class Lv7View : CommonViewManager
     public void PlayPreEditorAnimator()
     {
         Lv7Controller.Instance.ui.EditorCanNotPlay();
-        float m_time = 0;
+        float startTime = 0;
         int index = 0;
         StopLh();
         if (string.IsNullOrEmpty(m_rollerLoopId))
@@ -557,7 +557,7 @@ public class Lv7View : CommonViewManager
         }
         foreach (string actionName in m_playAnimatorList)
         {
-            AfterTime(m_time, () =>
+            AfterTime(startTime, () =>
             {
                 // index is shared by all the closures and only grows when a particle plays, so
                 // particles follow play order, not slot numbers.
@@ -581,7 +581,7 @@ public class Lv7View : CommonViewManager
                 girl2.Play(actionName);
                 girl3.Play(actionName);
             });
-            m_time += ActionNameToTime(actionName);
+            startTime += ActionNameToTime(actionName);
         }
     }
 
@@ -591,13 +591,13 @@ public class Lv7View : CommonViewManager
     /// </summary>
     public float GetAllTime()
     {
-        float t = 0f;
-        foreach (string ac in m_playAnimatorList)
+        float total = 0f;
+        foreach (string actionName in m_playAnimatorList)
         {
-            t += ActionNameToTime(ac);
+            total += ActionNameToTime(actionName);
         }
 
-        return t;
+        return total;
     }
 
     /// <summary>
@@ -658,27 +658,27 @@ public class Lv7View : CommonViewManager
             // unlocked page count is capped at 7 and never goes down.
             if (hSj == 0)
             {
-                int h = GameManager.Instance.myPage + 1;
-                if (h > 7)
-                    h = 7;
-                if (PlayerPrefs.GetInt("airPort", 1) < h)
+                int nextPage = GameManager.Instance.myPage + 1;
+                if (nextPage > 7)
+                    nextPage = 7;
+                if (PlayerPrefs.GetInt("airPort", 1) < nextPage)
                 {
-                    PlayerPrefs.SetInt("airPort", h);
+                    PlayerPrefs.SetInt("airPort", nextPage);
                 }
                 PlayerPrefs.SetInt("airPort" + GameManager.Instance.myPage, 1);
                 // airPortW counts finished shows for each page.
-                int w = PlayerPrefs.GetInt("airPortW" + GameManager.Instance.myPage, 0);
-                w++;
-                PlayerPrefs.SetInt("airPortW" + GameManager.Instance.myPage, w);
+                int showCount = PlayerPrefs.GetInt("airPortW" + GameManager.Instance.myPage, 0);
+                showCount++;
+                PlayerPrefs.SetInt("airPortW" + GameManager.Instance.myPage, showCount);
                 PlayerPrefs.SetInt("airWrite" + GameManager.Instance.myPage, 1);
             }
 
-            int rSorce = PlayerPrefs.GetInt("RoleFans", 25000);
+            int fans = PlayerPrefs.GetInt("RoleFans", 25000);
             // The fan gain is 1000 to 1999, since the upper bound is excluded. The fan total
             // starts at 25000 when nothing is stored, and the rank is set equal to it.
-            int add = UnityEngine.Random.Range(1000, 2000);
-            PlayerPrefs.SetInt("RoleFans", rSorce + add);
-            PlayerPrefs.SetInt("GYMRank", rSorce + add);
+            int gain = UnityEngine.Random.Range(1000, 2000);
+            PlayerPrefs.SetInt("RoleFans", fans + gain);
+            PlayerPrefs.SetInt("GYMRank", fans + gain);
             PlayerPrefs.SetInt("GYMStar", 0);
             PlayerPrefs.SetInt("MAPStar", 0);
             #endregion
@@ -931,12 +931,12 @@ public class Lv7View : CommonViewManager
             return;
 
         //获取左右和下上距离的绝对值，）(为了直接判断是左右滑动还是下上滑动)
-        float _tempSubX = Mathf.Abs(m_startFingerPos.x - m_endFingerPos.x);
-        float _tempSubY = Mathf.Abs(m_startFingerPos.y - m_endFingerPos.y);
+        float distX = Mathf.Abs(m_startFingerPos.x - m_endFingerPos.x);
+        float distY = Mathf.Abs(m_startFingerPos.y - m_endFingerPos.y);
         //判断是当前滑动左右距离还是上下距离
-        if (_tempSubX > _tempSubY)
+        if (distX > distY)
         {
-            if (_tempSubX > fingerDistance)
+            if (distX > fingerDistance)
             {
                 af.m_isFigerCompelete = true;
                 int cur = GameManager.Instance.myPage;
