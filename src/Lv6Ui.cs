@@ -95,7 +95,7 @@ public class Lv6Ui : CommonUIManager
 	private Lv6Type m_type = Lv6Type.None;
 	private float m_compeleteAdd = 10f;
 	private Lv6FinishType m_lv6FinishType = Lv6FinishType.None;
-	private int _vClick = 1;
+	private int _voteRound = 1;
 	/// <summary>
 	/// Sprites loaded here, so each is destroyed with its texture when replaced or with the screen.
 	/// </summary>
@@ -297,12 +297,12 @@ public class Lv6Ui : CommonUIManager
 			{
 				// The texture is non-readable, so its pixels cannot be read back on the CPU. Clamp
 				// stops edge pixels from wrapping around.
-				Texture2D texture2 = www.textureNonReadable;
-				texture2.wrapMode = TextureWrapMode.Clamp;
+				Texture2D texture = www.textureNonReadable;
+				texture.wrapMode = TextureWrapMode.Clamp;
 				// The pivot is the centre and the scale is 100 pixels per unit. For example, a
 				// 200×100 image becomes a 2×1 unit sprite.
-				Sprite spr = Sprite.Create(texture2, new Rect(0, 0, texture2.width, texture2.height), Vector2.one * 0.5f, 100f);
-				texture2.name = url;
+				Sprite spr = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.one * 0.5f, 100f);
+				texture.name = url;
 				if (callBack != null)
 					callBack(spr);
 			}
@@ -592,7 +592,7 @@ public class Lv6Ui : CommonUIManager
 	/// </summary>
 	private void FlyStar(GameObject fromObj)
 	{
-		GameObject starObj = Instantiate(starCloneObj) as GameObject;
+		GameObject starObj = Instantiate(starCloneObj);
 		// The star starts as a child of fromObj at zero scale and zero position, so it pops out at
 		// that object's origin.
 		starObj.transform.parent = fromObj.transform;
@@ -649,9 +649,9 @@ public class Lv6Ui : CommonUIManager
 	public void OnVoteClick()
 	{
 		AudioManager.Instance.PlaySoundEffect("UI/button_common");
-		// _vClick counts rounds from 1. After the third round it is 4, so later clicks only play
+		// _voteRound counts rounds from 1. After the third round it is 4, so later clicks only play
 		// the sound.
-		if(_vClick > 3)
+		if(_voteRound > 3)
 		{
 			return;
 		}
@@ -664,12 +664,12 @@ public class Lv6Ui : CommonUIManager
 			{
 				z2Obj.transform.DOScale(Vector3.zero, 0.5f).OnComplete(delegate()
 					{
-						// The round number picks the star slot s1Obj, s2Obj or s3Obj, so _vClick
+						// The round number picks the star slot s1Obj, s2Obj or s3Obj, so _voteRound
 						// must still hold the current round here. It is incremented only
 						// afterwards.
-						Transform _st = PfObj.transform.Find("StarObj/s" + _vClick + "Obj");
+						Transform starSlot = PfObj.transform.Find("StarObj/s" + _voteRound + "Obj");
 						AudioManager.Instance.PlaySoundEffect("LVAll/Ding");
-						_st.DOScale(Vector3.one, 1).OnComplete(delegate()
+						starSlot.DOScale(Vector3.one, 1).OnComplete(delegate()
 							{
 								// New distinct pictures (1 to 10) are loaded for the next pair.
 								// This also happens after the third round, just before the panel
@@ -682,10 +682,10 @@ public class Lv6Ui : CommonUIManager
 								}
 								LoadSprToController("CTW0022/Lv6/" + r1 + ".png",PfObj.transform.Find("Dialog1Obj/img").gameObject);
 								LoadSprToController("CTW0022/Lv6/" + r2 + ".png",PfObj.transform.Find("Dialog2Obj/img").gameObject);
-								_vClick++;
+								_voteRound++;
 								// Rounds 1 and 2 show the vote buttons again. The third round goes
 								// straight to the result through OnYesClick.
-								if (_vClick <= 3)
+								if (_voteRound <= 3)
 								{
 									z1Obj.transform.DOScale(Vector3.one, 0.5f);
 									z2Obj.transform.DOScale(Vector3.one, 0.5f).OnComplete(delegate()
