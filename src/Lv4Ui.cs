@@ -348,8 +348,7 @@ public class Lv4Ui : CommonUIManager
 
     public Sprite GetHairImage(Transform ob)
     {
-        Image img = ob.GetComponent<Image>();
-        return img.sprite;
+        return ob.GetComponent<Image>().sprite;
     }
 
     public Material GetHairMaterail(Transform ob)
