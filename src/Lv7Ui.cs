@@ -95,7 +95,7 @@ public class Lv7Ui : CommonUIManager
     {
 
 
-        var btn = bookRt.Find("btnObj").GetComponentsInChildren<Button>();
+        var buttons = bookRt.Find("btnObj").GetComponentsInChildren<Button>();
         AudioManager.Instance.PlaySoundEffect("Tools/fly");
         bookRt.DOAnchorPosX(-20, 1f).SetEase(Ease.OutBack).OnComplete(delegate ()
         {
@@ -106,13 +106,13 @@ public class Lv7Ui : CommonUIManager
             // "airPort" stores the reached level and defaults to 1. Only on level 1 does the book
             // enable its level buttons and bounce the play button; any other level turns the book
             // to that page instead.
-            int ap = PlayerPrefs.GetInt("airPort", 1);
-            if (ap == 1)
+            int reachedPage = PlayerPrefs.GetInt("airPort", 1);
+            if (reachedPage == 1)
             {
 
-                foreach (var t in btn)
+                foreach (var button in buttons)
                 {
-                    t.enabled = true;
+                    button.enabled = true;
                 }
 
                 bookRt.transform.Find("playBtn").transform.DOScale(Vector3.one, 0.5f).SetEase(Ease.OutBounce).OnComplete(delegate ()
@@ -126,7 +126,7 @@ public class Lv7Ui : CommonUIManager
             }
             else
             {
-                bookObj.GetComponent<AutoFlip>().GoPage(ap);
+                bookObj.GetComponent<AutoFlip>().GoPage(reachedPage);
             }
         });
 
@@ -139,10 +139,10 @@ public class Lv7Ui : CommonUIManager
         // Input is switched off before the slide-out starts, so no button fires while the book is
         // leaving. cb runs only after the one second tween ends.
         bookRt.transform.Find("playBtn").GetComponent<Button>().enabled = false;
-        var btn = bookRt.Find("btnObj").GetComponentsInChildren<Button>();
-        foreach (var t in btn)
+        var buttons = bookRt.Find("btnObj").GetComponentsInChildren<Button>();
+        foreach (var button in buttons)
         {
-            t.enabled = false;
+            button.enabled = false;
         }
         AudioManager.Instance.PlaySoundEffect("Tools/fly");
         bookRt.DOAnchorPosX(-450, 1f).OnComplete(() =>
@@ -245,10 +245,10 @@ public class Lv7Ui : CommonUIManager
         // Levels from 0 up to the stored "airPort" value have their button images made fully
         // transparent. The value must not be larger than LvbtnList.Count, or the loop indexes past
         // the end.
-        var t = PlayerPrefs.GetInt("airPort", 1);
-        for (int u = 0; u < t; u++)
+        var reached = PlayerPrefs.GetInt("airPort", 1);
+        for (int i = 0; i < reached; i++)
         {
-            LvbtnList[u].GetComponent<Image>().color = new Color(1, 1, 1, 0);
+            LvbtnList[i].GetComponent<Image>().color = new Color(1, 1, 1, 0);
         }
 
     }
@@ -713,10 +713,10 @@ public class Lv7Ui : CommonUIManager
         // Button names are expected to look like "Tx_3": the text after the first underscore must
         // parse as an integer, or int.Parse throws. A name with no underscore is parsed whole,
         // because IndexOf returns -1 and the substring starts at 0.
-        string name = ob.name.Substring(ob.name.IndexOf("_") + 1);
+        string colorNumber = ob.name.Substring(ob.name.IndexOf("_") + 1);
         // Numbers 1 to 4 pick a start colour, and both trails always fade to white. Any other
         // number keeps the current colours but still turns the trails on.
-        switch (int.Parse(name))
+        switch (int.Parse(colorNumber))
         {
             case 1:
                 tr1.startColor = new Color(1, 0.5176471f, 0);
