@@ -501,27 +501,26 @@ public class MapView : CommonViewManager
         GL.Clear(true, true, Color.clear);
         RenderTexture.active = null;
 
-        Camera camera = this.camera;
         camera.targetTexture = m_Rt;
         camera.Render();
         camera.targetTexture = null;
 
-        Texture2D texture2D = new Texture2D(m_Rt.width, m_Rt.height, TextureFormat.RGBA32, false);
+        Texture2D roleTexture = new Texture2D(m_Rt.width, m_Rt.height, TextureFormat.RGBA32, false);
 
         RenderTexture.active = m_Rt;
-        texture2D.ReadPixels(new Rect(0.0f, 0.0f, m_Rt.width, m_Rt.height), 0, 0);
-        texture2D.Apply();
+        roleTexture.ReadPixels(new Rect(0.0f, 0.0f, m_Rt.width, m_Rt.height), 0, 0);
+        roleTexture.Apply();
 
-        Texture2D texture2D1 = new Texture2D(m_Rt.width, m_Rt.height, TextureFormat.RGBA32, false);
-        texture2D1.ReadPixels(new Rect(0, 0, m_Rt.width, m_Rt.height), 0, 0);
-        texture2D1.Apply();
+        Texture2D silhouetteTexture = new Texture2D(m_Rt.width, m_Rt.height, TextureFormat.RGBA32, false);
+        silhouetteTexture.ReadPixels(new Rect(0, 0, m_Rt.width, m_Rt.height), 0, 0);
+        silhouetteTexture.Apply();
 
         // In the second copy, every partly transparent pixel is forced to opaque white. Fully
         // clear pixels and fully opaque pixels are left as they are, which produces a
         // silhouette-style version of the role image.
-        texture2D1.ReadPixels(new Rect(0, 0, m_Rt.width, m_Rt.height), 0, 0);
+        silhouetteTexture.ReadPixels(new Rect(0, 0, m_Rt.width, m_Rt.height), 0, 0);
         RenderTexture.active = null;
-        Color[] allColor = texture2D1.GetPixels();
+        Color[] allColor = silhouetteTexture.GetPixels();
         for (int i = 0; i < allColor.Length; i++)
         {
             if (allColor[i].a > 0 && allColor[i].a < 1)
@@ -529,8 +528,8 @@ public class MapView : CommonViewManager
                 allColor[i] = new Color(1, 1, 1, 1);
             }
         }
-        texture2D1.SetPixels(allColor);
-        texture2D1.Apply();
+        silhouetteTexture.SetPixels(allColor);
+        silhouetteTexture.Apply();
 
         Vector3 pos = Camera.main.WorldToScreenPoint(rolePos.position);
 
@@ -539,9 +538,9 @@ public class MapView : CommonViewManager
         // projected into screen space, moved inside the texture where the square would not fit.
         pos.x = Mathf.Clamp(pos.x, 0, m_Rt.width - 160 * Screen.height / 800);
         pos.y = Mathf.Clamp(pos.y, 0, m_Rt.height - 160 * Screen.height / 800);
-        m_roleSpr = Sprite.Create(texture2D, new Rect(pos.x, pos.y, (160 * Screen.height / 800), (160 * Screen.height / 800)), Vector2.zero);
+        m_roleSpr = Sprite.Create(roleTexture, new Rect(pos.x, pos.y, (160 * Screen.height / 800), (160 * Screen.height / 800)), Vector2.zero);
 
-        m_tempRoleSpr = Sprite.Create(texture2D1, new Rect(pos.x, pos.y, (160 * Screen.height / 800), (160 * Screen.height / 800)), Vector2.zero);
+        m_tempRoleSpr = Sprite.Create(silhouetteTexture, new Rect(pos.x, pos.y, (160 * Screen.height / 800), (160 * Screen.height / 800)), Vector2.zero);
 
         Debug.Log("OK");
     }
