@@ -132,9 +132,9 @@ public class MapView : CommonViewManager
     /// A tap counts only if the button is released over the same level object it was pressed on.
     /// Any mismatch clears the pending press and does nothing.
     /// </summary>
-    private void OnUpOut(GameObject ob)
+    private void OnUpOut(GameObject lvObj)
     {
-        if (m_clickName != ob.name)
+        if (m_clickName != lvObj.name)
         {
             m_clickName = string.Empty;
             return;
@@ -142,7 +142,7 @@ public class MapView : CommonViewManager
 
         m_clickName = string.Empty;
 
-        if (ob == null)
+        if (lvObj == null)
         {
             return;
         }
@@ -151,7 +151,7 @@ public class MapView : CommonViewManager
             return;
         }
 
-        float v = 1f;
+        float scale = 1f;
 
         Sequence seq = DOTween.Sequence();
         AudioManager.Instance.PlaySoundEffect("UI/button_common", 1, 0, true);
@@ -159,16 +159,16 @@ public class MapView : CommonViewManager
         // A level is treated as locked when its armature is tinted any colour other than pure
         // white. Locked levels only wobble and are not entered. CheakLvState and PlayPsByLv set
         // that tint, so the lock test depends on their colours.
-        if (ob.GetComponentInChildren<Armature>().color != new Color(1, 1, 1))
+        if (lvObj.GetComponentInChildren<Armature>().color != new Color(1, 1, 1))
         {
-            seq.Append(ob.transform.DOScale(new Vector3(v + 0.05f, v - 0.05f, 1), 0.15f));
-            seq.Append(ob.transform.DOScale(new Vector3(v - 0.05f, v + 0.05f, 1), 0.2f));
-            seq.Append(ob.transform.DOScale(new Vector3(v, v, 1), 0.15f));
+            seq.Append(lvObj.transform.DOScale(new Vector3(scale + 0.05f, scale - 0.05f, 1), 0.15f));
+            seq.Append(lvObj.transform.DOScale(new Vector3(scale - 0.05f, scale + 0.05f, 1), 0.2f));
+            seq.Append(lvObj.transform.DOScale(new Vector3(scale, scale, 1), 0.15f));
             seq.Play();
 
             // Only the competition level (Lv7Obj) explains why it is locked. Other locked levels
             // give no message.
-            if (ob.name.Equals("Lv7Obj"))
+            if (lvObj.name.Equals("Lv7Obj"))
             {
                 ConfirmPopUpByYesController.CreateAlert().Show("Win more stars to unlock the competition!", (result) =>
                   {
@@ -183,24 +183,22 @@ public class MapView : CommonViewManager
 
         // An unlocked level wobbles around 1.05 instead of 1, so it stays slightly enlarged after
         // the tap.
-        v = 1.05f;
+        scale = 1.05f;
 
         seq = DOTween.Sequence();
 
-        seq.Append(ob.transform.DOScale(new Vector3(v + 0.05f, v - 0.05f, 1), 0.15f));
-        seq.Append(ob.transform.DOScale(new Vector3(v - 0.05f, v + 0.05f, 1), 0.2f));
-        seq.Append(ob.transform.DOScale(new Vector3(v, v, 1), 0.15f));
+        seq.Append(lvObj.transform.DOScale(new Vector3(scale + 0.05f, scale - 0.05f, 1), 0.15f));
+        seq.Append(lvObj.transform.DOScale(new Vector3(scale - 0.05f, scale + 0.05f, 1), 0.2f));
+        seq.Append(lvObj.transform.DOScale(new Vector3(scale, scale, 1), 0.15f));
         seq.Play();
 
-        ob.transform.GetComponentInChildren<Animator>().Play("dianji");
+        lvObj.transform.GetComponentInChildren<Animator>().Play("dianji");
 
         // m_isClick blocks any further level taps once a scene load has started. DoNotClick and
         // DoClick also set and clear it through the confirm-popup events.
         m_isClick = true;
 
-        string name = ob.name;
-
-        CheakLv(name);
+        CheakLv(lvObj.name);
     }
 
     private void OnUpClick()
@@ -824,13 +822,13 @@ public class MapView : CommonViewManager
         }, 1);
     }
 
-    private void ShowMask(Vector2 pos, Action cb = null, float v = 1)
+    private void ShowMask(Vector2 pos, Action cb = null, float scale = 1)
     {
         mapMask.transform.DOKill(false);
 
         mapMask.transform.localPosition = pos;
 
-        mapMask.transform.DOScale(Vector3.one * v, 1).OnComplete(() =>
+        mapMask.transform.DOScale(Vector3.one * scale, 1).OnComplete(() =>
         {
             if (cb != null)
             {
@@ -1046,13 +1044,13 @@ public class MapView : CommonViewManager
 
         AudioManager.Instance.PlaySoundEffect("Tools/particle", 1, 0, true);
 
-        float v = 1f;
+        float scale = 1f;
 
         Sequence seq = DOTween.Sequence();
 
-        seq.Append(arm.transform.parent.DOScale(new Vector3(v + 0.05f, v - 0.05f, 1), 0.15f));
-        seq.Append(arm.transform.parent.DOScale(new Vector3(v - 0.05f, v + 0.05f, 1), 0.2f));
-        seq.Append(arm.transform.parent.DOScale(new Vector3(v, v, 1), 0.15f));
+        seq.Append(arm.transform.parent.DOScale(new Vector3(scale + 0.05f, scale - 0.05f, 1), 0.15f));
+        seq.Append(arm.transform.parent.DOScale(new Vector3(scale - 0.05f, scale + 0.05f, 1), 0.2f));
+        seq.Append(arm.transform.parent.DOScale(new Vector3(scale, scale, 1), 0.15f));
         seq.Play();
 
 
