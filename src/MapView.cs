@@ -23,7 +23,7 @@ public class MapView : CommonViewManager
 
     public Transform moveTargetTrans;
 
-    private RankingController alert;
+    private RankingController m_rankingAlert;
 
     private RenderTexture m_Rt;
     private Sprite m_roleSpr;
@@ -114,14 +114,14 @@ public class MapView : CommonViewManager
         m_bgTrans = transform.Find("MoveObj/BgObj/bgSpr");
     }
 
-    private bool oneClick = true;
+    private bool m_canStartUp = true;
     public void StartUp()
     {
-        if (!oneClick)
+        if (!m_canStartUp)
         {
             return;
         }
-        oneClick = false;
+        m_canStartUp = false;
 
         SetRateUsInfo();
 
@@ -262,7 +262,7 @@ public class MapView : CommonViewManager
 
     /// <summary>
     /// Every level entered from the map sets its "WriteLv{n}" flag to 1. CheakLvState and
-    /// OtherJudge read that flag later to decide whether the level is shown unlocked.
+    /// PlayStarsAndLevelReveal read that flag later to decide whether the level is shown unlocked.
     /// </summary>
     private void CheakLv(string lvName)
     {
@@ -479,9 +479,9 @@ public class MapView : CommonViewManager
 
         // The instance pre-created in SetRankingInfo is reused when it exists. Otherwise a new
         // popup is created.
-        if (null != alert)
+        if (null != m_rankingAlert)
         {
-            alert.Show(null);
+            m_rankingAlert.Show(null);
         }
         else
         {
@@ -594,15 +594,15 @@ public class MapView : CommonViewManager
         VideoShowController.CreateAlert().Show(null);
     }
 
-    private bool sbn = true;
+    private bool m_canStartByNew = true;
     private void StartByNew()
     {
-        if (!sbn)
+        if (!m_canStartByNew)
         {
             return;
         }
 
-        sbn = false;
+        m_canStartByNew = false;
 
         // The competition level starts greyed out on every entry. StarAnimatorByNew makes it white
         // again once three or more map stars are recorded.
@@ -612,26 +612,24 @@ public class MapView : CommonViewManager
         GameManager.Instance.canDrag = false;
 
         // A new ranking result takes priority. In that case the star and unlock flow waits for
-        // MAP_RANKING_AFTER, which calls NewOJ.
+        // MAP_RANKING_AFTER, which calls OnRankingAfter.
         if (PlayerPrefs.GetInt("GYMRank", 0) != PlayerPrefs.GetInt("MAPRank", 0))
         {
             RankingAnimatorByNew();
         }
         else
         {
-            OtherJudge();
+            PlayStarsAndLevelReveal();
         }
     }
 
-    private void OtherJudge()
+    private void PlayStarsAndLevelReveal()
     {
         int curOpenLv = PlayerPrefs.GetInt("OpenLv", 1);
 
         // "WriteLv{OpenLv}" equal to 1 means the newest open level has already been revealed, so
         // only star animations play.
-        bool isBl = PlayerPrefs.GetInt("WriteLv" + curOpenLv, 0) == 1 ? true : false;
-
-        if (isBl)
+        if (PlayerPrefs.GetInt("WriteLv" + curOpenLv, 0) == 1)
         {
             StarAnimatorByNew(() =>
             {
@@ -756,9 +754,9 @@ public class MapView : CommonViewManager
 
             // The scroll lasts 1.5 s for each page crossed. "CurPage" is saved only after the move
             // completes.
-            float temp = Mathf.Abs(fromPage - toPage) * 1.5f;
+            float duration = Mathf.Abs(fromPage - toPage) * 1.5f;
 
-            moveTargetTrans.DOLocalMove(pos, temp).OnComplete(() =>
+            moveTargetTrans.DOLocalMove(pos, duration).OnComplete(() =>
             {
                 SetCurPage(toPage);
                 UpdateCurPage();
@@ -874,11 +872,11 @@ public class MapView : CommonViewManager
 
     private void SetRankingInfo()
     {
-        alert = RankingController.CreateAlert();
+        m_rankingAlert = RankingController.CreateAlert();
 
-        if (alert != null)
+        if (m_rankingAlert != null)
         {
-            alert.transform.localScale = Vector3.zero;
+            m_rankingAlert.transform.localScale = Vector3.zero;
         }
     }
 
@@ -989,7 +987,8 @@ public class MapView : CommonViewManager
                     PlayPsByLv(gymCompetetionArm, ps2);
 
                     // Reaching three stars reveals the competition level once. "FirLv7" is set to
-                    // 1 on the first reveal so that OtherJudge will not play it a second time.
+                    // 1 on the first reveal so that PlayStarsAndLevelReveal will not play it a
+                    // second time.
                     if (PlayerPrefs.GetInt("WriteLv7", 0) == 0)
                     {
                         if (PlayerPrefs.GetInt("FirLv7", 0) == 0)
@@ -1113,8 +1112,7 @@ public class MapView : CommonViewManager
                 }
                 else
                 {
-                    int isBl = PlayerPrefs.GetInt("WriteLv" + i, 0);
-                    if (isBl == 1)
+                    if (PlayerPrefs.GetInt("WriteLv" + i, 0) == 1)
                     {
                         lvArmList[i - 1].color = new Color(1, 1, 1, 1);
                     }
@@ -1138,25 +1136,25 @@ public class MapView : CommonViewManager
 
         Messenger.AddListener("MAP_WINDOW_OPEN", OnWindowOpen);
         Messenger.AddListener("MAP_WINDOW_CLOSE", OnWindowClose);
-        Messenger.AddListener("MAP_RANKING_AFTER", NewOJ);
+        Messenger.AddListener("MAP_RANKING_AFTER", OnRankingAfter);
 
         Messenger.AddListener("EVENT_UNLOCK_CANDYLV", CheakLvState);
     }
 
-    private void NewOJ()
+    private void OnRankingAfter()
     {
         if (PlayerPrefs.GetInt("candyStart", 0) == 0)
         {
             PlayerPrefs.SetInt("candyStart", 1);
             StartAnimator(() =>
             {
-                OtherJudge();
+                PlayStarsAndLevelReveal();
 
             });
         }
         else
         {
-            OtherJudge();
+            PlayStarsAndLevelReveal();
         }
     }
 
@@ -1187,7 +1185,7 @@ public class MapView : CommonViewManager
 
         Messenger.RemoveListener("MAP_WINDOW_OPEN", OnWindowOpen);
         Messenger.RemoveListener("MAP_WINDOW_CLOSE", OnWindowClose);
-        Messenger.RemoveListener("MAP_RANKING_AFTER", NewOJ);
+        Messenger.RemoveListener("MAP_RANKING_AFTER", OnRankingAfter);
         Messenger.RemoveListener("EVENT_UNLOCK_CANDYLV", CheakLvState);
     }
 
