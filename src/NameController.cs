@@ -124,22 +124,7 @@ public class NameController : MonoBehaviour
     /// </summary>
     bool JudgeLoadIsCompelete()
     {
-        bool isSuccess = bgImg.sprite!=null;
-
-        if (!isSuccess)
-        {
-            return isSuccess;
-        }
-
-        isSuccess= yesImg.sprite != null;
-
-        if (!isSuccess)
-        {
-            return isSuccess;
-        }
-
-        isSuccess = noImg.sprite != null;
-        return isSuccess;
+        return bgImg.sprite != null && yesImg.sprite != null && noImg.sprite != null;
     }
 
     public void Show(Action<bool> callBack = null)
@@ -153,8 +138,7 @@ public class NameController : MonoBehaviour
         container.localScale = Vector3.zero;
         yield return new WaitUntil(() =>
         {
-            bool isActice = true;
-            return JudgeLoadIsCompelete() == isActice;
+            return JudgeLoadIsCompelete();
         });
         maskImg.DOFade(0.5f, 0.25f);
 
