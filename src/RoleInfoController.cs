@@ -212,33 +212,22 @@ public class RoleInfoController : MonoBehaviour
 
     bool JudgeLoadIsCompelete()
     {
-        bool isCompelete = _bgImg.sprite != null;
-        if (!isCompelete) { return isCompelete; }
-        isCompelete = _closeImg.sprite != null;
-        if (!isCompelete) { return isCompelete; }
-        isCompelete = _cNameBImg.sprite != null;
-        if (!isCompelete) { return isCompelete; }
-        isCompelete = _fitnessImg.sprite != null;
-        if (!isCompelete) { return isCompelete; }
-        isCompelete = _fitnessSrImg.sprite != null;
-        if (!isCompelete) { return isCompelete; }
-        isCompelete = _floorImg.sprite != null;
-        if (!isCompelete) { return isCompelete; }
-        isCompelete = _floorSrImg.sprite != null;
-        if (!isCompelete) { return isCompelete; }
-        isCompelete = _styleImg.sprite != null;
-        if (!isCompelete) { return isCompelete; }
-        isCompelete = _styleSrImg.sprite != null;
-
-        return isCompelete;
+        return _bgImg.sprite != null
+            && _closeImg.sprite != null
+            && _cNameBImg.sprite != null
+            && _fitnessImg.sprite != null
+            && _fitnessSrImg.sprite != null
+            && _floorImg.sprite != null
+            && _floorSrImg.sprite != null
+            && _styleImg.sprite != null
+            && _styleSrImg.sprite != null;
     }
 
     IEnumerator ShowByWait(Sprite sr, Sprite tsr, Action<bool> callBack = null)
     {
         yield return new WaitUntil(() =>
         {
-            bool isCompelete = true;
-            return JudgeLoadIsCompelete() == isCompelete;
+            return JudgeLoadIsCompelete();
         });
 
         this.maskImg.DOFade(0.5f, 0.25f);
@@ -340,20 +329,17 @@ public class RoleInfoController : MonoBehaviour
             PlayerPrefs.SetInt(exePath, exe);
         }
         // For example, 45 exp fills the bar to 0.45.
-        float progress = exe / 100.0f;
-        bar.progress = progress;
+        bar.progress = exe / 100.0f;
         text.text = "Lv." + lv;
     }
 
     public void OnOpenCountry()
     {
-        var m = CountryController.CreateAlert();
-        m.Show(null);
+        CountryController.CreateAlert().Show(null);
     }
 
     public void OnOpenName()
     {
-        var m = NameController.CreateAlert();
-        m.Show(null);
+        NameController.CreateAlert().Show(null);
     }
 }
