@@ -200,14 +200,14 @@ public class RoleInfoController : MonoBehaviour
     /// The zeroed scale keeps the window invisible while the art loads. The texts and portraits are
     /// filled straight away.
     /// </summary>
-    public void Show(Sprite sr, Sprite tsr, Action<bool> callBack = null)
+    public void Show(Sprite roleSpr, Sprite tempRoleSpr, Action<bool> callBack = null)
     {
         Messenger.DispatchEvent("MAP_WINDOW_OPEN");
 
         container.localScale = Vector3.zero;
-        SetRoleInfo(sr, tsr);
+        SetRoleInfo(roleSpr, tempRoleSpr);
 
-        StartCoroutine(ShowByWait(sr, tsr, callBack));
+        StartCoroutine(ShowByWait(roleSpr, tempRoleSpr, callBack));
     }
 
     bool JudgeLoadIsCompelete()
@@ -223,7 +223,7 @@ public class RoleInfoController : MonoBehaviour
             && _styleSrImg.sprite != null;
     }
 
-    IEnumerator ShowByWait(Sprite sr, Sprite tsr, Action<bool> callBack = null)
+    IEnumerator ShowByWait(Sprite roleSpr, Sprite tempRoleSpr, Action<bool> callBack = null)
     {
         yield return new WaitUntil(() =>
         {
@@ -288,7 +288,7 @@ public class RoleInfoController : MonoBehaviour
         }
     }
 
-    public void SetRoleInfo(Sprite sr,Sprite tsr)
+    public void SetRoleInfo(Sprite roleSpr, Sprite tempRoleSpr)
     {
         // Without a role nothing is filled, and the texts keep their prefab values.
         if (MainRole.Instance == null || MainRole.Instance.role == null)
@@ -299,8 +299,8 @@ public class RoleInfoController : MonoBehaviour
         nameTxt.text = PlayerPrefs.GetString("RoleName", "Shelly");
         fansTxt.text = role.fans.ToString();
 
-        roleImg.sprite = sr;
-        tempImg.sprite = tsr;
+        roleImg.sprite = roleSpr;
+        tempImg.sprite = tempRoleSpr;
 
         rankTxt.text = MainRole.Instance.rank.ToString();
 
