@@ -23,7 +23,7 @@ public class MapView : CommonViewManager
 
     public Transform moveTargetTrans;
 
-    private RankingController alert;
+    private RankingController m_rankingAlert;
 
     private RenderTexture m_Rt;
     private Sprite m_roleSpr;
@@ -114,14 +114,14 @@ public class MapView : CommonViewManager
         m_bgTrans = transform.Find("MoveObj/BgObj/bgSpr");
     }
 
-    private bool oneClick = true;
+    private bool m_canStartUp = true;
     public void StartUp()
     {
-        if (!oneClick)
+        if (!m_canStartUp)
         {
             return;
         }
-        oneClick = false;
+        m_canStartUp = false;
 
         SetRateUsInfo();
 
@@ -132,9 +132,9 @@ public class MapView : CommonViewManager
     /// A tap counts only if the button is released over the same level object it was pressed on.
     /// Any mismatch clears the pending press and does nothing.
     /// </summary>
-    private void OnUpOut(GameObject ob)
+    private void OnUpOut(GameObject lvObj)
     {
-        if (m_clickName != ob.name)
+        if (m_clickName != lvObj.name)
         {
             m_clickName = string.Empty;
             return;
@@ -142,7 +142,7 @@ public class MapView : CommonViewManager
 
         m_clickName = string.Empty;
 
-        if (ob == null)
+        if (lvObj == null)
         {
             return;
         }
@@ -151,7 +151,7 @@ public class MapView : CommonViewManager
             return;
         }
 
-        float v = 1f;
+        float scale = 1f;
 
         Sequence seq = DOTween.Sequence();
         AudioManager.Instance.PlaySoundEffect("UI/button_common", 1, 0, true);
@@ -159,16 +159,16 @@ public class MapView : CommonViewManager
         // A level is treated as locked when its armature is tinted any colour other than pure
         // white. Locked levels only wobble and are not entered. CheakLvState and PlayPsByLv set
         // that tint, so the lock test depends on their colours.
-        if (ob.GetComponentInChildren<Armature>().color != new Color(1, 1, 1))
+        if (lvObj.GetComponentInChildren<Armature>().color != new Color(1, 1, 1))
         {
-            seq.Append(ob.transform.DOScale(new Vector3(v + 0.05f, v - 0.05f, 1), 0.15f));
-            seq.Append(ob.transform.DOScale(new Vector3(v - 0.05f, v + 0.05f, 1), 0.2f));
-            seq.Append(ob.transform.DOScale(new Vector3(v, v, 1), 0.15f));
+            seq.Append(lvObj.transform.DOScale(new Vector3(scale + 0.05f, scale - 0.05f, 1), 0.15f));
+            seq.Append(lvObj.transform.DOScale(new Vector3(scale - 0.05f, scale + 0.05f, 1), 0.2f));
+            seq.Append(lvObj.transform.DOScale(new Vector3(scale, scale, 1), 0.15f));
             seq.Play();
 
             // Only the competition level (Lv7Obj) explains why it is locked. Other locked levels
             // give no message.
-            if (ob.name.Equals("Lv7Obj"))
+            if (lvObj.name.Equals("Lv7Obj"))
             {
                 ConfirmPopUpByYesController.CreateAlert().Show("Win more stars to unlock the competition!", (result) =>
                   {
@@ -183,24 +183,22 @@ public class MapView : CommonViewManager
 
         // An unlocked level wobbles around 1.05 instead of 1, so it stays slightly enlarged after
         // the tap.
-        v = 1.05f;
+        scale = 1.05f;
 
         seq = DOTween.Sequence();
 
-        seq.Append(ob.transform.DOScale(new Vector3(v + 0.05f, v - 0.05f, 1), 0.15f));
-        seq.Append(ob.transform.DOScale(new Vector3(v - 0.05f, v + 0.05f, 1), 0.2f));
-        seq.Append(ob.transform.DOScale(new Vector3(v, v, 1), 0.15f));
+        seq.Append(lvObj.transform.DOScale(new Vector3(scale + 0.05f, scale - 0.05f, 1), 0.15f));
+        seq.Append(lvObj.transform.DOScale(new Vector3(scale - 0.05f, scale + 0.05f, 1), 0.2f));
+        seq.Append(lvObj.transform.DOScale(new Vector3(scale, scale, 1), 0.15f));
         seq.Play();
 
-        ob.transform.GetComponentInChildren<Animator>().Play("dianji");
+        lvObj.transform.GetComponentInChildren<Animator>().Play("dianji");
 
         // m_isClick blocks any further level taps once a scene load has started. DoNotClick and
         // DoClick also set and clear it through the confirm-popup events.
         m_isClick = true;
 
-        string name = ob.name;
-
-        CheakLv(name);
+        CheakLv(lvObj.name);
     }
 
     private void OnUpClick()
@@ -264,7 +262,7 @@ public class MapView : CommonViewManager
 
     /// <summary>
     /// Every level entered from the map sets its "WriteLv{n}" flag to 1. CheakLvState and
-    /// OtherJudge read that flag later to decide whether the level is shown unlocked.
+    /// PlayStarsAndLevelReveal read that flag later to decide whether the level is shown unlocked.
     /// </summary>
     private void CheakLv(string lvName)
     {
@@ -481,9 +479,9 @@ public class MapView : CommonViewManager
 
         // The instance pre-created in SetRankingInfo is reused when it exists. Otherwise a new
         // popup is created.
-        if (null != alert)
+        if (null != m_rankingAlert)
         {
-            alert.Show(null);
+            m_rankingAlert.Show(null);
         }
         else
         {
@@ -501,27 +499,26 @@ public class MapView : CommonViewManager
         GL.Clear(true, true, Color.clear);
         RenderTexture.active = null;
 
-        Camera camera = this.camera;
         camera.targetTexture = m_Rt;
         camera.Render();
         camera.targetTexture = null;
 
-        Texture2D texture2D = new Texture2D(m_Rt.width, m_Rt.height, TextureFormat.RGBA32, false);
+        Texture2D roleTexture = new Texture2D(m_Rt.width, m_Rt.height, TextureFormat.RGBA32, false);
 
         RenderTexture.active = m_Rt;
-        texture2D.ReadPixels(new Rect(0.0f, 0.0f, m_Rt.width, m_Rt.height), 0, 0);
-        texture2D.Apply();
+        roleTexture.ReadPixels(new Rect(0.0f, 0.0f, m_Rt.width, m_Rt.height), 0, 0);
+        roleTexture.Apply();
 
-        Texture2D texture2D1 = new Texture2D(m_Rt.width, m_Rt.height, TextureFormat.RGBA32, false);
-        texture2D1.ReadPixels(new Rect(0, 0, m_Rt.width, m_Rt.height), 0, 0);
-        texture2D1.Apply();
+        Texture2D silhouetteTexture = new Texture2D(m_Rt.width, m_Rt.height, TextureFormat.RGBA32, false);
+        silhouetteTexture.ReadPixels(new Rect(0, 0, m_Rt.width, m_Rt.height), 0, 0);
+        silhouetteTexture.Apply();
 
         // In the second copy, every partly transparent pixel is forced to opaque white. Fully
         // clear pixels and fully opaque pixels are left as they are, which produces a
         // silhouette-style version of the role image.
-        texture2D1.ReadPixels(new Rect(0, 0, m_Rt.width, m_Rt.height), 0, 0);
+        silhouetteTexture.ReadPixels(new Rect(0, 0, m_Rt.width, m_Rt.height), 0, 0);
         RenderTexture.active = null;
-        Color[] allColor = texture2D1.GetPixels();
+        Color[] allColor = silhouetteTexture.GetPixels();
         for (int i = 0; i < allColor.Length; i++)
         {
             if (allColor[i].a > 0 && allColor[i].a < 1)
@@ -529,8 +526,8 @@ public class MapView : CommonViewManager
                 allColor[i] = new Color(1, 1, 1, 1);
             }
         }
-        texture2D1.SetPixels(allColor);
-        texture2D1.Apply();
+        silhouetteTexture.SetPixels(allColor);
+        silhouetteTexture.Apply();
 
         Vector3 pos = Camera.main.WorldToScreenPoint(rolePos.position);
 
@@ -539,9 +536,9 @@ public class MapView : CommonViewManager
         // projected into screen space, moved inside the texture where the square would not fit.
         pos.x = Mathf.Clamp(pos.x, 0, m_Rt.width - 160 * Screen.height / 800);
         pos.y = Mathf.Clamp(pos.y, 0, m_Rt.height - 160 * Screen.height / 800);
-        m_roleSpr = Sprite.Create(texture2D, new Rect(pos.x, pos.y, (160 * Screen.height / 800), (160 * Screen.height / 800)), Vector2.zero);
+        m_roleSpr = Sprite.Create(roleTexture, new Rect(pos.x, pos.y, (160 * Screen.height / 800), (160 * Screen.height / 800)), Vector2.zero);
 
-        m_tempRoleSpr = Sprite.Create(texture2D1, new Rect(pos.x, pos.y, (160 * Screen.height / 800), (160 * Screen.height / 800)), Vector2.zero);
+        m_tempRoleSpr = Sprite.Create(silhouetteTexture, new Rect(pos.x, pos.y, (160 * Screen.height / 800), (160 * Screen.height / 800)), Vector2.zero);
 
         Debug.Log("OK");
     }
@@ -597,15 +594,15 @@ public class MapView : CommonViewManager
         VideoShowController.CreateAlert().Show(null);
     }
 
-    private bool sbn = true;
+    private bool m_canStartByNew = true;
     private void StartByNew()
     {
-        if (!sbn)
+        if (!m_canStartByNew)
         {
             return;
         }
 
-        sbn = false;
+        m_canStartByNew = false;
 
         // The competition level starts greyed out on every entry. StarAnimatorByNew makes it white
         // again once three or more map stars are recorded.
@@ -615,26 +612,24 @@ public class MapView : CommonViewManager
         GameManager.Instance.canDrag = false;
 
         // A new ranking result takes priority. In that case the star and unlock flow waits for
-        // MAP_RANKING_AFTER, which calls NewOJ.
+        // MAP_RANKING_AFTER, which calls OnRankingAfter.
         if (PlayerPrefs.GetInt("GYMRank", 0) != PlayerPrefs.GetInt("MAPRank", 0))
         {
             RankingAnimatorByNew();
         }
         else
         {
-            OtherJudge();
+            PlayStarsAndLevelReveal();
         }
     }
 
-    private void OtherJudge()
+    private void PlayStarsAndLevelReveal()
     {
         int curOpenLv = PlayerPrefs.GetInt("OpenLv", 1);
 
         // "WriteLv{OpenLv}" equal to 1 means the newest open level has already been revealed, so
         // only star animations play.
-        bool isBl = PlayerPrefs.GetInt("WriteLv" + curOpenLv, 0) == 1 ? true : false;
-
-        if (isBl)
+        if (PlayerPrefs.GetInt("WriteLv" + curOpenLv, 0) == 1)
         {
             StarAnimatorByNew(() =>
             {
@@ -759,9 +754,9 @@ public class MapView : CommonViewManager
 
             // The scroll lasts 1.5 s for each page crossed. "CurPage" is saved only after the move
             // completes.
-            float temp = Mathf.Abs(fromPage - toPage) * 1.5f;
+            float duration = Mathf.Abs(fromPage - toPage) * 1.5f;
 
-            moveTargetTrans.DOLocalMove(pos, temp).OnComplete(() =>
+            moveTargetTrans.DOLocalMove(pos, duration).OnComplete(() =>
             {
                 SetCurPage(toPage);
                 UpdateCurPage();
@@ -825,13 +820,13 @@ public class MapView : CommonViewManager
         }, 1);
     }
 
-    private void ShowMask(Vector2 pos, Action cb = null, float v = 1)
+    private void ShowMask(Vector2 pos, Action cb = null, float scale = 1)
     {
         mapMask.transform.DOKill(false);
 
         mapMask.transform.localPosition = pos;
 
-        mapMask.transform.DOScale(Vector3.one * v, 1).OnComplete(() =>
+        mapMask.transform.DOScale(Vector3.one * scale, 1).OnComplete(() =>
         {
             if (cb != null)
             {
@@ -877,11 +872,11 @@ public class MapView : CommonViewManager
 
     private void SetRankingInfo()
     {
-        alert = RankingController.CreateAlert();
+        m_rankingAlert = RankingController.CreateAlert();
 
-        if (alert != null)
+        if (m_rankingAlert != null)
         {
-            alert.transform.localScale = Vector3.zero;
+            m_rankingAlert.transform.localScale = Vector3.zero;
         }
     }
 
@@ -992,7 +987,8 @@ public class MapView : CommonViewManager
                     PlayPsByLv(gymCompetetionArm, ps2);
 
                     // Reaching three stars reveals the competition level once. "FirLv7" is set to
-                    // 1 on the first reveal so that OtherJudge will not play it a second time.
+                    // 1 on the first reveal so that PlayStarsAndLevelReveal will not play it a
+                    // second time.
                     if (PlayerPrefs.GetInt("WriteLv7", 0) == 0)
                     {
                         if (PlayerPrefs.GetInt("FirLv7", 0) == 0)
@@ -1047,13 +1043,13 @@ public class MapView : CommonViewManager
 
         AudioManager.Instance.PlaySoundEffect("Tools/particle", 1, 0, true);
 
-        float v = 1f;
+        float scale = 1f;
 
         Sequence seq = DOTween.Sequence();
 
-        seq.Append(arm.transform.parent.DOScale(new Vector3(v + 0.05f, v - 0.05f, 1), 0.15f));
-        seq.Append(arm.transform.parent.DOScale(new Vector3(v - 0.05f, v + 0.05f, 1), 0.2f));
-        seq.Append(arm.transform.parent.DOScale(new Vector3(v, v, 1), 0.15f));
+        seq.Append(arm.transform.parent.DOScale(new Vector3(scale + 0.05f, scale - 0.05f, 1), 0.15f));
+        seq.Append(arm.transform.parent.DOScale(new Vector3(scale - 0.05f, scale + 0.05f, 1), 0.2f));
+        seq.Append(arm.transform.parent.DOScale(new Vector3(scale, scale, 1), 0.15f));
         seq.Play();
 
 
@@ -1116,8 +1112,7 @@ public class MapView : CommonViewManager
                 }
                 else
                 {
-                    int isBl = PlayerPrefs.GetInt("WriteLv" + i, 0);
-                    if (isBl == 1)
+                    if (PlayerPrefs.GetInt("WriteLv" + i, 0) == 1)
                     {
                         lvArmList[i - 1].color = new Color(1, 1, 1, 1);
                     }
@@ -1141,25 +1136,25 @@ public class MapView : CommonViewManager
 
         Messenger.AddListener("MAP_WINDOW_OPEN", OnWindowOpen);
         Messenger.AddListener("MAP_WINDOW_CLOSE", OnWindowClose);
-        Messenger.AddListener("MAP_RANKING_AFTER", NewOJ);
+        Messenger.AddListener("MAP_RANKING_AFTER", OnRankingAfter);
 
         Messenger.AddListener("EVENT_UNLOCK_CANDYLV", CheakLvState);
     }
 
-    private void NewOJ()
+    private void OnRankingAfter()
     {
         if (PlayerPrefs.GetInt("candyStart", 0) == 0)
         {
             PlayerPrefs.SetInt("candyStart", 1);
             StartAnimator(() =>
             {
-                OtherJudge();
+                PlayStarsAndLevelReveal();
 
             });
         }
         else
         {
-            OtherJudge();
+            PlayStarsAndLevelReveal();
         }
     }
 
@@ -1190,7 +1185,7 @@ public class MapView : CommonViewManager
 
         Messenger.RemoveListener("MAP_WINDOW_OPEN", OnWindowOpen);
         Messenger.RemoveListener("MAP_WINDOW_CLOSE", OnWindowClose);
-        Messenger.RemoveListener("MAP_RANKING_AFTER", NewOJ);
+        Messenger.RemoveListener("MAP_RANKING_AFTER", OnRankingAfter);
         Messenger.RemoveListener("EVENT_UNLOCK_CANDYLV", CheakLvState);
     }
 
