@@ -173,16 +173,16 @@ public class NameController : MonoBehaviour
     #region 静态函数速用
     public static NameController CreateAlert()
     {
-        RectTransform rt = Resources.Load<RectTransform>("NameModify");
+        RectTransform prefab = Resources.Load<RectTransform>("NameModify");
 
-        if (rt)
+        if (prefab)
         {
-            RectTransform instance = Instantiate(rt);
-            instance.SetParent(GameObject.FindGameObjectWithTag("Canvas").transform);
-            instance.localScale = Vector3.one;
-            instance.localPosition = Vector3.zero;
+            RectTransform trans = Instantiate(prefab);
+            trans.SetParent(GameObject.FindGameObjectWithTag("Canvas").transform);
+            trans.localScale = Vector3.one;
+            trans.localPosition = Vector3.zero;
 
-            return instance.GetComponent<NameController>();
+            return trans.GetComponent<NameController>();
         }
         return null;
     }
