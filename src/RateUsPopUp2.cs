@@ -73,10 +73,10 @@ public class RateUsPopUp2 : MonoBehaviour
 
 	bool JudgeLoadIsCompelete()
 	{
-		if (rateUsObj.GetComponent<Image>().sprite == null) { return false; }
-		if (notNowObj.GetComponent<Image>().sprite == null) { return false; }
-		if (wordObj.GetComponent<Image>().sprite == null) { return false; }
-		return bgObj.GetComponent<Image>().sprite != null;
+		return rateUsObj.GetComponent<Image>().sprite != null
+			&& notNowObj.GetComponent<Image>().sprite != null
+			&& wordObj.GetComponent<Image>().sprite != null
+			&& bgObj.GetComponent<Image>().sprite != null;
 	}
 
 	/// <summary>
