@@ -166,19 +166,19 @@ public class CommonUIManager : MonoBehaviour
         txtTrans.localPosition = pos;
     }
 
-    protected void SetDialogInfo(Transform dialogTrans, Vector2 size, Vector2 offset1, Vector2 offset2, Vector2 offset3, bool flag)
+    protected void SetDialogInfo(Transform dialogTrans, Vector2 size, Vector2 offset1, Vector2 offset2, Vector2 offset3, bool leftTail)
     {
-        // The bubble body is its Up and Down halves; the tail is Left (flag) or Right.
+        // The bubble body is its Up and Down halves; the tail is Left (leftTail) or Right.
         Transform up = dialogTrans.Find("Dialog/Up");
         Transform down = dialogTrans.Find("Dialog/Down");
-        Transform tail = dialogTrans.Find(flag ? "Dialog/Left" : "Dialog/Right");
+        Transform tail = dialogTrans.Find(leftTail ? "Dialog/Left" : "Dialog/Right");
         up.GetComponent<SpriteRenderer>().size = size;
         down.GetComponent<SpriteRenderer>().size = size;
         up.localPosition = offset1;
         down.localPosition = offset2;
         tail.localPosition = offset3;
         tail.gameObject.SetActive(true);
-        dialogTrans.Find(flag ? "Dialog/Right" : "Dialog/Left").gameObject.SetActive(false);
+        dialogTrans.Find(leftTail ? "Dialog/Right" : "Dialog/Left").gameObject.SetActive(false);
     }
 
     protected void ShowCaracter(Transform dialogTrans, Action cb)
