@@ -136,10 +136,7 @@ public class NameController : MonoBehaviour
     {
         // Kept at zero scale until the images are ready, so a half-loaded popup is never shown.
         container.localScale = Vector3.zero;
-        yield return new WaitUntil(() =>
-        {
-            return JudgeLoadIsCompelete();
-        });
+        yield return new WaitUntil(() => JudgeLoadIsCompelete());
         maskImg.DOFade(0.5f, 0.25f);
 
         AudioManager.Instance.PlaySoundEffect("UI/pop_up_open");

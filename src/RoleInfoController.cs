@@ -225,10 +225,7 @@ public class RoleInfoController : MonoBehaviour
 
     IEnumerator ShowByWait(Sprite roleSpr, Sprite tempRoleSpr, Action<bool> callBack = null)
     {
-        yield return new WaitUntil(() =>
-        {
-            return JudgeLoadIsCompelete();
-        });
+        yield return new WaitUntil(() => JudgeLoadIsCompelete());
 
         this.maskImg.DOFade(0.5f, 0.25f);
         AudioManager.Instance.PlaySoundEffect("UI/pop_up_open");

@@ -156,7 +156,7 @@ public class VideoShowController : MonoBehaviour
 
         // Blocks until every image has a sprite; a file that fails to load leaves its sprite null,
         // so this wait never ends and the panel stays at zero scale.
-        yield return new WaitUntil(()=> { return JudgeLoadIsCompelete() == true; });
+        yield return new WaitUntil(() => JudgeLoadIsCompelete());
         maskImg.DOFade(0.5f, 0.25f);
         AudioManager.Instance.PlaySoundEffect("UI/pop_up_open");
         container.DOScale(Vector3.one, 0.7f).SetEase(Ease.OutBack).SetDelay(0.1f).OnComplete(
